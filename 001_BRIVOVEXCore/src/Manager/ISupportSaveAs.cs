@@ -1,0 +1,10 @@
+namespace BRIVOVEX.Core.Manager
+{
+    /// <summary>
+    /// Implemented by managers that support saving under a new identity.
+    /// </summary>
+    public interface ISupportSaveAs
+    {
+        void SaveAs();
+    }
+}
