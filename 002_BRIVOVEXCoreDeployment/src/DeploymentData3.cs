@@ -1,7 +1,6 @@
 using System.ServiceModel;
 using System.Runtime.Serialization;
 using BRIVOVEX.Core.DataManager;
-using BRIVOVEX.Core.SystemSettings;
 
 namespace BRIVOVEX.Core.Deployment
 {

@@ -1,12 +1,7 @@
 using BRIVOVEX.Core.Deployment;
 using BRIVOVEX.Core.Deployment.Admin;
-using BRIVOVEX.Core.Deployment.Agent;
-using BRIVOVEX.Core.Deployment.Global;
-using BRIVOVEX.Core.HelpID;
-using BRIVOVEX.Core.Messaging;
 using BRIVOVEX.Core.Utility;
 using BRIVOVEX.Core.Utility.Surrogates;
-using Microsoft.Web.Administration;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -46,6 +46,7 @@ namespace BRIVOVEX.LaunchPad
             
             _launchpadFolder = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\') + "\\";
             _tempFolder = _launchpadFolder + "Temp\\";
+            Directory.CreateDirectory(_tempFolder);
 
             _downloadThread = new Thread(DownloadAndUpdateFiles);
             _downloadThread.SetApartmentState(ApartmentState.STA);

@@ -151,7 +151,7 @@ namespace BRIVOVEX.LaunchPad
 
                     Mouse.OverrideCursor = null;
                     var cp = new BRIVOVEX.Core.User.Admin.ChangePassword(false);
-                    cp.SetChangeRequestFrom = BRIVOVEX.Core.Utility.Cache.ChangeRequestFrom.Login;
+                    cp.SetChangeRequestFrom = BRIVOVEX.Core.Utility.Cache.ChangeRequestFrom.Launchpad;
                     cp.Username = txtUsername.Text;
                     cp.CurrentPassword = txtPassword.Password;
                     if (cp.ShowDialog() == true)

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.ServiceModel;
 using BRIVOVEX.Core.User.Admin;
 using BRIVOVEX.Core.Utility;
-using BRIVOVEX.Core.Utility.Cache;
+using static BRIVOVEX.Core.Utility.Cache;
 using BRIVOVEX.Core.Utility.Surrogates;
 
 namespace BRIVOVEX.Core.User

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Media;
 using BRIVOVEX.Core.Utility;
-using Telerik.Windows.Controls.Data.PropertyGrid;
 
 namespace BRIVOVEX.Core.User
 {

@@ -8,7 +8,6 @@
   using System.Windows.Media.Animation;
   using System.ServiceModel;
   using System.ComponentModel.DataAnnotations;
-  using Telerik.Windows.Controls.TreeListView;
   using System.Windows.Controls.Primitives;
   using BRIVOVEX.Core;
   using BRIVOVEX.Core.Utility;

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Telerik.Windows.Controls.ScheduleView;
 using BRIVOVEX.Core.Utility.Misc;
 using BRIVOVEX.Core.Utility.MsgBox;
 

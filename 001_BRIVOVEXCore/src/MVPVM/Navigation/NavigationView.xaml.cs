@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using Telerik.Windows.Controls.Input;
 using Telerik.Windows.Controls.GridView;
 using LumenWorks.Framework.IO.Csv;
 using LumenWorks.Framework.IO;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
-using Telerik.Windows.Controls.Navigation;
 using BRIVOVEX.Core.AdhocReport;
 
 namespace BRIVOVEX.Core.MVPVM.Searches

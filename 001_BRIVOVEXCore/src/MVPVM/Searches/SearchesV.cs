@@ -5,7 +5,6 @@ using Telerik.Windows.Controls.Docking;
 using Telerik.Windows.Controls;
 using gv = Telerik.Windows.Controls.GridView;
 using BRIVOVEX.Core.Utility;
-using Telerik.Windows.Controls.Navigation;
 using BRIVOVEX.Core.AdhocReport;
 
 using BRIVOVEX.Core.MVPVM.Searches.Utilities;

@@ -1,12 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using BRIVOVEX.Core.Global;
 using BRIVOVEX.Core.Utility;
 using System;
-using BRIVOVEX.Core.Utility.Data;
 using System.Configuration;
-using BRIVOVEX.Core.Utility.Messenger;
 
 namespace BRIVOVEX.Core.User.Admin
 {

@@ -11,11 +11,10 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using BRIVOVEX.Core.DataManager;
-using BRIVOVEX.Core.Utility.Cache;
+using static BRIVOVEX.Core.Utility.Cache;
 using BRIVOVEX.Core.Utility;
 using System.Text.RegularExpressions;
 using System.IO;
-using Telerik.Windows.Controls;
 using GalaSoft.MvvmLight.Messaging;
 #endregion
 

@@ -4,7 +4,6 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Microsoft.Win32;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.ToolBar;
 using Telerik.Windows.Documents.FormatProviders.Html;
 using Telerik.Windows.Documents.FormatProviders.Rtf;
 

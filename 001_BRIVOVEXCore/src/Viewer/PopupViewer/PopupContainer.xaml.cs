@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using BRIVOVEX.Core.Part;
 using BRIVOVEX.Core.Utility;
-using BRIVOVEX.Core.UI;
 
 namespace BRIVOVEX.Core.Viewer.PopupViewer
 {

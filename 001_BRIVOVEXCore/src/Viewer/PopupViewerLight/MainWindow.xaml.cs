@@ -11,14 +11,10 @@ using BRIVOVEX.Core.DataManager;
 using BRIVOVEX.Core.Manager;
 using BRIVOVEX.Core.Part;
 using BRIVOVEX.Core.Utility;
-using BRIVOVEX.Core.Utility.Threading;
-using BRIVOVEX.Core.Viewer.ProcessCtrl;
 using BRIVOVEX.Core.Utility.MsgBox;
 using System.Data;
 using System.ComponentModel;
 using System.Diagnostics;
-using BRIVOVEX.Core.Utility.Logging;
-using BRIVOVEX.Core.Manager.Template;
 
 namespace BRIVOVEX.Core.Viewer.PopupViewerLight
 {

@@ -15,6 +15,7 @@ namespace BRIVOVEX.Core.Viewer.WizardViewer
     public delegate void evtHeaderDescriptionChanged(object sender, EventArgs e);
     public delegate void evtHeaderTitleChanged(object sender, EventArgs e);
     public delegate void evtShowBackChanged(object sender, EventArgs e);
+    public delegate void evtShowNextChanged(object sender, EventArgs e);
 
     public delegate void evtResizeChanged(object sender, EventArgs e);
 }

@@ -1,7 +1,7 @@
 using System.Collections.Specialized;
 using System.Text.RegularExpressions;
 
-namespace BRIVOVEX.LaunchPad
+namespace BRIVOVEX.Core.Utility
 {
     public class CLIParser
     {

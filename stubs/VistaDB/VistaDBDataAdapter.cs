@@ -1,0 +1,25 @@
+// Stand-in for VistaDB: hands the work to SQLite (Microsoft.Data.Sqlite over SQLitePCLRaw).
+// Fill runs the select command in SQLite and loads its result sets with System.Data's DbDataAdapter.
+
+using System.Data.Common;
+
+namespace VistaDB.Provider
+{
+   /// <summary>
+   /// Fills a DataSet from a <see cref="VistaDBCommand"/>. A command with several SELECT statements
+   /// gives the result sets "Table", "Table1", ... which TableMappings can route to named tables.
+   /// Column types are those of VistaDBDataReader. Only filling is provided.
+   /// </summary>
+   public sealed class VistaDBDataAdapter : DbDataAdapter
+   {
+      public VistaDBDataAdapter()
+      {
+      }
+
+      public new VistaDBCommand SelectCommand
+      {
+         get { return (VistaDBCommand)base.SelectCommand; }
+         set { base.SelectCommand = value; }
+      }
+   }
+}
