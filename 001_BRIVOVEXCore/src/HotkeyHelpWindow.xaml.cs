@@ -25,6 +25,8 @@ namespace BRIVOVEX.Core
         private HotkeyHelpWindow()
         {
             InitializeComponent();
+            // A close by the title bar or Alt+F4 drops the reference too, so ShowHelp builds a new one.
+            Closed += (sender, e) => { if (_instance == this) _instance = null; };
         }
 
         private void cmdClose_Click(object sender, RoutedEventArgs e)

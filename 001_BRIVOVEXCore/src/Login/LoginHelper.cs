@@ -95,7 +95,7 @@ namespace BRIVOVEX.Core.Login
             CommandLineArguments.Token = parser["token"];
             CommandLineArguments.Username = parser["username"];
             CommandLineArguments.Password = parser["password"];
-            CommandLineArguments.BaseURI = parser["baseuri"];
+            CommandLineArguments.BaseURI = parser["baseuri"] ?? parser["LaunchPadBaseURI"];
             // Debug is on only when the argument is exactly "1".
             CommandLineArguments.Debug = parser["debug"] == "1" ? true : false;
             CommandLineArguments.DBName = parser["dbname"];

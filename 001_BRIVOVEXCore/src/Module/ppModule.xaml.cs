@@ -8,7 +8,6 @@ using System.Windows.Data;
 using System.Xml;
 using ICSharpCode.AvalonEdit.Highlighting;
 using ICSharpCode.AvalonEdit.Highlighting.Xshd;
-using ICSharpCode.AvalonEdit.Rendering;
 using BRIVOVEX.Core.Part;
 using BRIVOVEX.Core.Utility;
 using BRIVOVEX.Core.Utility.Undo;

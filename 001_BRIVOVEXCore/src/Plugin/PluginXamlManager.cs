@@ -123,7 +123,8 @@ namespace BRIVOVEX.Core.Plugin
                 // The server's rows are merged back into the local tables and the changes
                 // accepted, so HasChanges reports false afterwards.
                 DataSetMerge.MergeTables(ppResult.Data.ProfileProperty, _pluginData.Data.ProfileProperty, MergeType.MergeExclusive);
-                DataSetMerge.MergeTables(ppResult.DataValidation.Validation, _pluginData.DataValidation.Validation, MergeType.MergeExclusive);
+                if (ppResult.DataValidation != null)
+                    DataSetMerge.MergeTables(ppResult.DataValidation.Validation, _pluginData.DataValidation.Validation, MergeType.MergeExclusive);
                 _pluginData.Data.AcceptChanges();
                 _pluginData.DataValidation.AcceptChanges();
                 MessageBox.Show("The Plugin XAML data has been saved.", "Plugin XAML Saved", MessageBoxButton.OK, MessageBoxImage.Asterisk);

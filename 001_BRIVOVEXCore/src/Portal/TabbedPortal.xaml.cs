@@ -168,6 +168,9 @@ namespace BRIVOVEX.Core.Portal
 
 			foreach (IPortalController item in _portalItems.OrderBy(x => x.DisplayOrder))
 			{
+				// The module key is the one this program records its traces under; controllers
+				// read their module's settings by it before they are shown.
+				item.SetModuleKey("BRIVOVEX");
 				item.SetPortalViewPort(this);
 
 				FrameworkElement itemContent = item.GetTabContent();

@@ -132,7 +132,7 @@ namespace BRIVOVEX.Core.Portal
 
         private static MessageBoxResult CloseAllWindowsMsg(Window owner)
         {
-            return MsgBox.MsgBox.Show(owner, "Windows are currently open.  Do you want to lose all unsaved data and close all application windows?", "CloseMPDashboard Child Windows", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
+            return Utility.MsgBox.MsgBox.Show(owner, "Windows are currently open.  Do you want to lose all unsaved data and close all application windows?", "CloseMPDashboard Child Windows", MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
         }
     }
 }

@@ -141,7 +141,11 @@ namespace BRIVOVEX.Core.Portal
         private void InitControls()
         {
             if (_portalController != null)
+            {
+                // Same module key as the portal's traces; set before the controller is shown.
+                _portalController.SetModuleKey("BRIVOVEX");
                 _portalController.SetPortalViewPort(this);
+            }
         }
 
         #endregion

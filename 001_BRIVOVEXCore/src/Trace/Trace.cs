@@ -111,6 +111,14 @@ namespace BRIVOVEX.Core.Trace
       }
 
       /// <summary>
+      /// Records an event that carries no data.
+      /// </summary>
+      public static void Record(string traceTypeKey, string moduleKey, string title, string description)
+      {
+         Record(traceTypeKey, moduleKey, title, description, null);
+      }
+
+      /// <summary>
       /// Uploads pending rows right away on the caller's thread, outside the worker's schedule.
       /// </summary>
       public static void Cleanup()

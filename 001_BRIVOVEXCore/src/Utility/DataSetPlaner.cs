@@ -435,10 +435,10 @@ namespace BRIVOVEX.Core.Utility
                             }
                         }
 
-                        if (col == 100)
+                        if (col == byte.MaxValue)
                         {
                             //ok we are going to error here 
-                            throw new ApplicationException(string.Format("Over 100 columns with the same name on table {0}", CurrentTable.TableName));
+                            throw new ApplicationException(string.Format("Over {0} columns with the same name on table {1}", byte.MaxValue, CurrentTable.TableName));
                         }
                     }
 

@@ -1,12 +1,13 @@
 namespace BRIVOVEX.Core.Utility
 {
     /// <summary>
-    /// Values are numbered by position: MergeInclusive is 0 and MergeExclusive is 1.
+    /// Values are numbered by position: MergeInclusive is 0, MergeExclusive is 1 and Replace is 2.
     /// </summary>
     public enum MergeType : int
     {
         MergeInclusive,
-        MergeExclusive
+        MergeExclusive,
+        Replace
     }
 
     public enum EncodingType

@@ -57,9 +57,26 @@ namespace BRIVOVEX.Core.Utility
         public static Type[] GetModulesSupporting(params Type[] interfaces)
         {
             return ModuleAssemblies.SelectMany(GetLoadableTypes)
-                .Where(t => t.IsClass && !t.IsAbstract && interfaces.All(i => i.IsAssignableFrom(t)))
+                .Where(t => Implements(t, interfaces))
                 .OrderBy(t => t.FullName, StringComparer.Ordinal)
                 .ToArray();
+        }
+
+        /// <summary>A type whose base types or interfaces cannot be loaded implements nothing.</summary>
+        private static bool Implements(Type type, Type[] interfaces)
+        {
+            try
+            {
+                return type.IsClass && !type.IsAbstract && interfaces.All(i => i.IsAssignableFrom(type));
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
+            catch (FileNotFoundException)
+            {
+                return false;
+            }
         }
 
         /// <summary>The types with the given full names found in the module assemblies of the folder.</summary>
@@ -69,10 +86,16 @@ namespace BRIVOVEX.Core.Utility
             return typeFullNames.Select(name => types.FirstOrDefault(t => t.FullName == name)).Where(t => t != null).ToList();
         }
 
-        /// <summary>Reads a non-public instance property, e.g. the WebProxy behind WebRequest.DefaultWebProxy.</summary>
+        /// <summary>
+        /// Reads a non-public instance property, e.g. the WebProxy behind WebRequest.DefaultWebProxy;
+        /// an object without that property that is itself a T (a runtime whose default proxy is the
+        /// WebProxy) is returned as it is.
+        /// </summary>
         public static T GetPrivatePropertyValue<T>(object obj, string propertyName)
         {
             var property = obj.GetType().GetProperty(propertyName, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            if (property == null && obj is T)
+                return (T)obj;
             return (T)property.GetValue(obj, null);
         }
     }

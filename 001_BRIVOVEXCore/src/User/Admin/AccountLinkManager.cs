@@ -113,7 +113,7 @@ namespace BRIVOVEX.Core.User.Admin
             // grid.
             dsdFabUserAccountLink merged = userClient.LoadUserAccounts(Cache.SessionToken, UserID, false);
 
-            DataSetMerge2.MergeTable(merged.FabUserAccountLink, _userAccountLinkData.FabUserAccountLink);
+            DataSetMerge.MergeTables(merged.FabUserAccountLink, _userAccountLinkData.FabUserAccountLink);
 
             // Accepts everything after the merge, so no row is left pending for the next Save.
             _userAccountLinkData.AcceptChanges();

@@ -4,13 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using BRIVOVEX.Core.PluginInterface.Session;
-using BRIVOVEX.Core.PluginInterface.Prop;
-using BRIVOVEX.Core.Plugin.Report;
-using BRIVOVEX.Core.Plugin.Exceptions;
-using BRIVOVEX.Core.Plugin.Enums;
 using BRIVOVEX.Core.Notification;
-using BRIVOVEX.Utility.Helper;
 using BRIVOVEX.Core.Utility.MsgBox;
 
 namespace BRIVOVEX.Core.Utility.Reports

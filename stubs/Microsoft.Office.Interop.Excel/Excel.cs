@@ -1,0 +1,46 @@
+// Stand-in for the Excel automation interfaces that DataSetPlaner.FlattenToExcel calls, written from
+// those calls. Excel is a host program and is not rebuilt: the export reaches these interfaces only
+// through the Excel COM object that Windows creates where Excel is installed; elsewhere creating it
+// fails and the export reports that.
+namespace Microsoft.Office.Interop.Excel
+{
+    public enum XlWBATemplate
+    {
+        xlWBATWorksheet = -4167
+    }
+
+    public enum XlSaveAsAccessMode
+    {
+        xlNoChange = 1
+    }
+
+    public interface Application
+    {
+        bool DisplayAlerts { get; set; }
+        int SheetsInNewWorkbook { get; set; }
+        Workbooks Workbooks { get; }
+        Range Cells { get; }
+        Workbook ActiveWorkbook { get; }
+        void Quit();
+    }
+
+    public interface Workbooks
+    {
+        Workbook Add(object Template);
+    }
+
+    public interface Range
+    {
+        object this[object RowIndex, object ColumnIndex] { get; set; }
+    }
+
+    public interface _Workbook
+    {
+        void SaveAs(object Filename, object FileFormat, object Password, object WriteResPassword, object ReadOnlyRecommended, object CreateBackup, XlSaveAsAccessMode AccessMode, object ConflictResolution, object AddToMru, object TextCodepage, object TextVisualLayout, object Local);
+        void Close(object SaveChanges, object Filename, object RouteWorkbook);
+    }
+
+    public interface Workbook : _Workbook
+    {
+    }
+}
