@@ -28,13 +28,16 @@ namespace BRIVOVEX.LaunchPad
                 if (updates.Count > 0)
                 {
                     var update = new LaunchpadUpdate(updates);
-                    update.ShowDialog();
+                    bool? updated = update.ShowDialog();
                     if (update.NeedsToRerun)
                     {
                         Process.Start(Process.GetCurrentProcess().MainModule.FileName, string.Join(" ", e.Args.Select(a => "\"" + a + "\"")));
                         Shutdown();
                         return;
                     }
+                    // A failed update has already opened the Login window, unless a request started the LaunchPad.
+                    if (updated == false && e.Args.Length == 0)
+                        return;
                 }
             }
 

@@ -136,8 +136,7 @@ namespace BRIVOVEX.LaunchPad
                 //Don't open login if downloading ClickOnce files
                 if (!(args.Count() > 1))
                 {
-                    Login login = new Login();
-                    login.Show();
+                    Application.Current.Dispatcher.BeginInvoke(new Action(() => new Login().Show()));
                 }
             }
 

@@ -267,7 +267,10 @@ namespace BRIVOVEX.LaunchPad
                             {
                                 Visibility = System.Windows.Visibility.Hidden;
                                 if (!(download.ShowDialog().Value))
+                                {
+                                    Visibility = System.Windows.Visibility.Visible;
                                     return;
+                                }
                                 SetSetting(lastUpdatedOnKey, download.MaxFileUpdateDate.AddSeconds(1).ToString("MM/dd/yyyy HH:mm:ss"));
                                 Visibility = System.Windows.Visibility.Visible;
                             }

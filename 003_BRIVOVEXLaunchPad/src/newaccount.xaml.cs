@@ -21,6 +21,7 @@ namespace BRIVOVEX.LaunchPad
         {
             InitializeComponent();
             this.Icon = LaunchpadHelper.WindowIcon;
+            pcPasswordControl.SetChangeRequestFrom = Core.Utility.Cache.ChangeRequestFrom.NewAccount;
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
