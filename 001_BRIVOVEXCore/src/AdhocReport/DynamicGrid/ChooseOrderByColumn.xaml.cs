@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Data;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Controls;

@@ -46,9 +46,10 @@
 
 
     /// <summary>
-    /// Call before the window is shown. templateRow must belong to a dsdAdhocReportTemplate data
-    /// set, because its table's DataSet is cast to that type. isWatchlist decides whether the
-    /// watch-list option can be changed.
+    /// Call before the window is shown, with the window's DataContext set to templateRow.
+    /// templateRow must belong to a dsdAdhocReportTemplate data set that holds only this template,
+    /// because that data set is what OK sends. isWatchlist decides whether the watch-list option
+    /// can be changed.
     /// </summary>
     public void SetDataBinding(dsdFabricatedData fabData, 
         dsdAdhocReportTemplate.AdhocReportTemplateRow templateRow, 
@@ -90,7 +91,8 @@
 
     /// <summary>
     /// Option slots: 1 is the row limit, 4 is auto-refresh, 5 is group by, 8 is auto expand groups
-    /// and 11 is watch-list only.
+    /// and 11 is watch-list only. The share choice is read from the template's UserID and
+    /// ProfileID.
     /// </summary>
     private void ReadOptions()
       {
@@ -138,11 +140,19 @@
       // Auto Expand Groups
       chkAutoExpandGroups.IsChecked = (Grid.GetGridOption(_templateRow, 8) == "1");
 
+      // Share: a user's own template, a profile's, or the system's (neither set).
+      if (!_templateRow.IsUserIDNull())
+        rdoShareUser.IsChecked = true;
+      else if (!_templateRow.IsProfileIDNull())
+        rdoShareProfile.IsChecked = true;
+      else
+        rdoShareSystem.IsChecked = true;
       }
 
     /// <summary>
     /// This reverses ReadOptions. An unchecked row limit and an indeterminate auto-refresh both
-    /// store an empty string, which ReadOptions reads back as unset.
+    /// store an empty string, which ReadOptions reads back as unset. The share choice sets the
+    /// template's UserID and ProfileID.
     /// </summary>
     private void WriteOptions()
       {
@@ -176,6 +186,23 @@
       else
         Grid.SetGridOption(_templateRow, 11, "0");
 
+      // Share: the user's own template keeps the user, a profile's the active profile.
+      var session = Cache.GetSessionInfo();
+      if (rdoShareUser.IsChecked == true)
+        {
+        _templateRow.UserID = session.User[0].UserID;
+        _templateRow.SetProfileIDNull();
+        }
+      else if (rdoShareProfile.IsChecked == true)
+        {
+        _templateRow.SetUserIDNull();
+        _templateRow.ProfileID = session.User[0].ProfileID;
+        }
+      else if (rdoShareSystem.IsChecked == true)
+        {
+        _templateRow.SetUserIDNull();
+        _templateRow.SetProfileIDNull();
+        }
       }
 
 
@@ -252,17 +279,11 @@
 
           AdhocTemplateData tData;
           // If this is a new template, create it and apply.  If this is an existing one, lock it, apply changes, and save / lock it.
+          // The template's own data set is sent, so its columns, sort order, filters, options and
+          // roles go with the template row, each with its row state.
           if (_templateRow.RowState == DataRowState.Added)
             {
-            // Create new Template Row, apply.
-            dsdAdhocReportTemplate dTemplate = new dsdAdhocReportTemplate();
-            // A new template is copied into a fresh data set that holds only this one row. The
-            // constructor arguments are initial values that come before the merge from
-            // _templateRow.
-            var newTemplateRow = dTemplate.AdhocReportTemplate.AddAdhocReportTemplateRow(0, 0, 0, "", "", false, 0);
-
-            DataSetMerge.MergeRow(_templateRow, newTemplateRow);
-            tData = client.SaveTemplate(Cache.SessionToken, dTemplate, "", true);
+            tData = client.SaveTemplate(Cache.SessionToken, _templateDataSet, "", true);
             // Brings the values returned by the service back into the local row.
             DataSetMerge.MergeRow(tData.Data.AdhocReportTemplate[0], _templateRow);
             }
@@ -270,12 +291,9 @@
 
           else
             {
-            // Lock the existing template, apply the changes, save / relock it
+            // Lock the existing template, then save the changes under the lock token.
             tData = client.LoadTemplate(Cache.SessionToken, false, _templateRow.AdhocReportTemplateID);
-            // Local edits are applied onto the freshly loaded copy, whose lock token is then
-            // passed to SaveTemplate.
-            DataSetMerge.MergeRow(_templateRow, tData.Data.AdhocReportTemplate[0]);
-            tData = client.SaveTemplate(Cache.SessionToken, tData.Data, tData.LockToken, true);
+            tData = client.SaveTemplate(Cache.SessionToken, _templateDataSet, tData.LockToken, true);
             DataSetMerge.MergeRow(tData.Data.AdhocReportTemplate[0], _templateRow);
             }
           }
