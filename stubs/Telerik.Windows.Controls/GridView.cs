@@ -284,6 +284,7 @@ namespace Telerik.Windows.Controls.GridView
             _selectedItems.CollectionChanged += OnSelectedItemsChanged;
             _sortDescriptors.CollectionChanged += (s, e) => ApplySortDescriptors();
             _groupDescriptors.CollectionChanged += (s, e) => ApplyGroupDescriptors();
+            _filterDescriptors.CollectionChanged += OnFilterDescriptorsChanged;
         }
 
         public new GridViewColumnCollection Columns
@@ -365,8 +366,8 @@ namespace Telerik.Windows.Controls.GridView
         }
 
         /// <summary>
-        /// Held only: the one descriptor BRIVOVEX adds (its own CustomFilterDescriptor, whose source
-        /// is not in the repository) calls nothing the stand-in could apply.
+        /// Applied to a DataView source (the grids here show DataViews) as its filter: the rows must
+        /// pass every descriptor's RowFilter.
         /// </summary>
         public ObservableCollection<FilterDescriptorBase> FilterDescriptors
         {
@@ -627,6 +628,7 @@ namespace Telerik.Windows.Controls.GridView
             base.OnItemsSourceChanged(oldValue, newValue);
             ApplySortDescriptors();
             ApplyGroupDescriptors();
+            ApplyFilterDescriptors();
             var loaded = DataLoaded;
             if (loaded != null)
                 loaded(this, EventArgs.Empty);
@@ -703,6 +705,33 @@ namespace Telerik.Windows.Controls.GridView
             }
         }
 
+        // ---- filtering ----
+
+        private void OnFilterDescriptorsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.OldItems != null)
+                foreach (FilterDescriptorBase descriptor in e.OldItems)
+                    descriptor.PropertyChanged -= OnFilterDescriptorChanged;
+            if (e.NewItems != null)
+                foreach (FilterDescriptorBase descriptor in e.NewItems)
+                    descriptor.PropertyChanged += OnFilterDescriptorChanged;
+            ApplyFilterDescriptors();
+        }
+
+        private void OnFilterDescriptorChanged(object sender, PropertyChangedEventArgs e)
+        {
+            ApplyFilterDescriptors();
+        }
+
+        private void ApplyFilterDescriptors()
+        {
+            var view = ItemsSource == null ? null : CollectionViewSource.GetDefaultView(ItemsSource) as BindingListCollectionView;
+            if (view == null || !view.CanCustomFilter || _filterDescriptors.Count == 0)
+                return;
+            view.CustomFilter = string.Join(" AND ", _filterDescriptors.Select(d => d.RowFilter)
+                .Where(f => !string.IsNullOrEmpty(f)).Select(f => "(" + f + ")"));
+        }
+
         private void ApplyGroupDescriptors()
         {
             if (!Items.CanGroup)
@@ -721,11 +750,25 @@ namespace Telerik.Windows.Controls.GridView
 namespace Telerik.Windows.Data
 {
     /// <summary>
-    /// Element type of RadGridView.FilterDescriptors. BRIVOVEX's CustomFilterDescriptor (not in the
-    /// repository) derives from it; no member of it is called.
+    /// Element type of RadGridView.FilterDescriptors. BRIVOVEX's CustomFilterDescriptor derives from
+    /// it: the grid shows the rows that pass RowFilter (a DataView filter expression; "" lets every
+    /// row pass) and filters again when the descriptor raises PropertyChanged.
     /// </summary>
-    public abstract class FilterDescriptorBase
+    public abstract class FilterDescriptorBase : INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public virtual string RowFilter
+        {
+            get { return ""; }
+        }
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
+                handler(this, new PropertyChangedEventArgs(propertyName));
+        }
     }
 
     /// <summary>Base of ColumnGroupDescriptor; BRIVOVEX reads and writes DisplayContent.</summary>

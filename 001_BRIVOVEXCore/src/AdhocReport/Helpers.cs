@@ -256,6 +256,9 @@ namespace BRIVOVEX.Core.AdhocReport
         {
             DataSet data = LoadAdhocReportTemplateData(AdhocName, AdhocTemplateName, false, Filter, FilterParameters, ReplaceFilter);
 
+            // A cancelled prompt returns no data, and nothing is shown.
+            if (data == null) return;
+
             foreach (DataTable table in data.Tables)
             {
                 if (RefPicklistInfo.ContainsKey(table.TableName))
@@ -304,6 +307,7 @@ namespace BRIVOVEX.Core.AdhocReport
         public static void PreviewReport(string AdhocName, string AdhocTemplateName, string Filter, Dictionary<string, string> FilterParameters, bool ReplaceFilter)
         {
             DataSet data = LoadAdhocReportTemplateData(AdhocName, AdhocTemplateName, false, Filter, FilterParameters, ReplaceFilter);
+            if (data == null) return;
 
             LaunchReportPreview(data);
         }
@@ -311,6 +315,7 @@ namespace BRIVOVEX.Core.AdhocReport
         public static void PreviewReport(string AdhocName, string AdhocTemplateName, string SearchString, string QueryTable, Dictionary<string, string> QueryColumns, bool ReplaceFilter)
         {
             DataSet data = LoadAdhocReportTemplateData(AdhocName, AdhocTemplateName, false, SearchString, QueryTable, QueryColumns, ReplaceFilter);
+            if (data == null) return;
 
             LaunchReportPreview(data);
         }
@@ -344,9 +349,12 @@ namespace BRIVOVEX.Core.AdhocReport
             }
         }
 
+        /// <summary>
+        /// Runs the picklist's template without a search or filter of its own.
+        /// </summary>
         public static DataSet LoadPicklistData(string PickerName, bool FlattenData)
         {
-            return LoadPicklistData(PickerName,  FlattenData);
+            return LoadPicklistData(PickerName, FlattenData, "", new Dictionary<string, string>());
         }
 
         public static DataSet LoadPicklistData(string AdhocReportName, bool FlattenData, string SearchString, string QueryTable, Dictionary<string, string> QueryColumns)

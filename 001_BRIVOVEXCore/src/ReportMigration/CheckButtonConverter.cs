@@ -13,15 +13,14 @@ namespace BRIVOVEX.Core.ReportMigration
          {
              System.Data.DataView viewItem = (System.Data.DataView)value;
 
-             // Counts are taken over the view's whole Table, not only the rows the view exposes
-             // for this report.
-             dsdReportSelection.AdhocReportTemplateDataTable tableItem = (dsdReportSelection.AdhocReportTemplateDataTable)viewItem.Table;
+             // Counts are taken over the rows the view exposes, the templates of this report.
+             var tableItem = viewItem.Cast<System.Data.DataRowView>().Select(x => (dsdReportSelection.AdhocReportTemplateRow)x.Row);
 
 
-             // True when no template is unticked, including when the table is empty. Only this
+             // True when no template is unticked, including when the report has none. Only this
              // case yields "Uncheck All".
-             bool countZero = ((System.Data.TypedTableBase<dsdReportSelection.AdhocReportTemplateRow>)tableItem).Where(x => x.IsDefault == false).Count() == 0 ? true : false;
-             bool nonZero = ((System.Data.TypedTableBase<dsdReportSelection.AdhocReportTemplateRow>)tableItem).Where(x => x.IsDefault == true).Count() == 0 ? true : false;
+             bool countZero = tableItem.Where(x => x.IsDefault == false).Count() == 0 ? true : false;
+             bool nonZero = tableItem.Where(x => x.IsDefault == true).Count() == 0 ? true : false;
 
              if (countZero)
                  return "Uncheck All";

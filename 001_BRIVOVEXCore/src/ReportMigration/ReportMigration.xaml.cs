@@ -16,9 +16,7 @@ using Microsoft.Win32;
 
 using Cache = BRIVOVEX.Core.Utility.Cache;
 using BRIVOVEX.Core.Utility;
-using BRIVOVEX.Core.Window;
 using BRIVOVEX.Core.Portal;
-using BRIVOVEX.Core.Server;
 using BRIVOVEX.Core.Utility.MsgBox;
 
 
@@ -57,7 +55,8 @@ namespace BRIVOVEX.Core.ReportMigration
             // Report Tree
             _cvsReportListData = (CollectionViewSource)this.FindResource("cvsReportListData");
             _selectedReports = dataAccess.GetAdhocReportList(Cache.SessionToken);
-            DataSetHelper.SetDataSource(_cvsReportListData, _selectedReports);
+            // The tree lists the reports, each with its templates through the relation.
+            DataSetHelper.SetDataSource(_cvsReportListData, _selectedReports.AdhocReport);
 
         }
         #endregion
@@ -121,23 +120,28 @@ namespace BRIVOVEX.Core.ReportMigration
             }
 
             Mouse.OverrideCursor = Cursors.Wait;
-            IReportMigration dataAccess = WCF.Create<IReportMigration>();
-            // The whole dataset goes to the server with its IsDefault flags, along with the combo
-            // box text ("dbo" or "DG35Core").
-            MemoryStream sourceFile = dataAccess.GetMigrationScript(Cache.SessionToken, _selectedReports, cboDestSchema.Text);
+            try
+            {
+                IReportMigration dataAccess = WCF.Create<IReportMigration>();
+                // The whole dataset goes to the server with its IsDefault flags, along with the combo
+                // box text ("dbo" or "DG35Core").
+                MemoryStream sourceFile = dataAccess.GetMigrationScript(Cache.SessionToken, _selectedReports, cboDestSchema.Text);
                         
-            byte[] readByteArr =  StreamHelper.ReadBytesToEnd(sourceFile);
-            sourceFile.Close();
-            // FileMode.Create truncates an existing file. The buffer size equals the script
-            // length, and an empty script gives zero, which FileStream rejects with an exception.
-            FileStream destFile = new FileStream(txtFilePath.Text, FileMode.Create, System.IO.FileAccess.ReadWrite, FileShare.None, (int)readByteArr.Length);
+                byte[] readByteArr =  StreamHelper.ReadBytesToEnd(sourceFile);
+                sourceFile.Close();
+                // FileMode.Create truncates an existing file. The buffer size follows the script
+                // length; FileStream takes no buffer of zero, so an empty script uses one byte.
+                FileStream destFile = new FileStream(txtFilePath.Text, FileMode.Create, System.IO.FileAccess.ReadWrite, FileShare.None, Math.Max(1, readByteArr.Length));
             
-            destFile.Write(readByteArr, 0, readByteArr.Length);
-            destFile.Flush();
-            destFile.Close();
-
-
-            Mouse.OverrideCursor = null;
+                destFile.Write(readByteArr, 0, readByteArr.Length);
+                destFile.Flush();
+                destFile.Close();
+            }
+            finally
+            {
+                // The wait cursor is cleared also when the service or the file write fails.
+                Mouse.OverrideCursor = null;
+            }
             MessageBox.Show("The script has been created.", "Script Generation Completed", MessageBoxButton.OK, MessageBoxImage.Asterisk);
         }
         #endregion

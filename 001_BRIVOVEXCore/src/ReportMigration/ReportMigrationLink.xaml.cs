@@ -2,10 +2,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using BRIVOVEX.Core.Server;
 using Cache = BRIVOVEX.Core.Utility.Cache;
 using BRIVOVEX.Core.Utility;
-using BRIVOVEX.Core.Window;
 using BRIVOVEX.Core.Portal;
 
 namespace BRIVOVEX.Core.ReportMigration

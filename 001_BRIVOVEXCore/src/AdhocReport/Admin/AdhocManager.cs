@@ -8,10 +8,8 @@ using System.Windows.Controls;
 using BRIVOVEX.Core.Utility;
 using BRIVOVEX.Core.DataManager;
 using System.Windows;
-using BRIVOVEX.Core.PartManager;
 using BRIVOVEX.Core.Manager;
 using BRIVOVEX.Core.Viewer;
-using BRIVOVEX.Core.Manager.SecurityPathManager;
 using System.Data;
 
 #endregion
@@ -134,7 +132,7 @@ namespace BRIVOVEX.Core.AdhocReport.Admin
     /// This will show a Part.
     /// </summary>
 
-    public void ShowPartByDataRow(System.Data.DataRow Row, Boolean IsNewRow)
+    public void ShowPartByDataRow(System.Data.DataRow Row, Boolean IsNewRow = false)
       {
       if (Row is dsdAdhocReport.AdhocReportRoleRow)
         {

@@ -233,7 +233,7 @@ namespace BRIVOVEX.Core.AdhocReport.Admin
 
             // The result is used as the row's position in its view: -1 counts as not found and 0
             // as already first.
-            int selectedRowIndex = selectedRowView.GetDataViewFromDataRowView();
+            int selectedRowIndex = DataSetHelper.GetRowIndexInDataView(selectedRowView.Row, selectedRowView.DataView);
             if(selectedRowIndex == -1 || selectedRowIndex == 0) { return; }
             
             int lastDisplayOrder = (int)selectedRowView.DataView[selectedRowIndex - 1]["DisplayOrder"];
@@ -257,7 +257,7 @@ namespace BRIVOVEX.Core.AdhocReport.Admin
             var selectedRowView = (DataRowView)lstAdhocReportColumn.SelectedItem;
             if (selectedRowView == null) { return; }
 
-            int selectedRowIndex = selectedRowView.GetDataViewFromDataRowView();
+            int selectedRowIndex = DataSetHelper.GetRowIndexInDataView(selectedRowView.Row, selectedRowView.DataView);
             if (selectedRowIndex == -1 || selectedRowIndex == selectedRowView.DataView.Count - 1) { return; }
 
             int nextDisplayOrder = (int)selectedRowView.DataView[selectedRowIndex + 1]["DisplayOrder"];

@@ -137,7 +137,7 @@ namespace BRIVOVEX.Core.AdhocReport.Picker
             }
 
             // Setup the data
-            this.FindResource("cvsData").SetDataSource(this.PickerDataView);
+            DataSetHelper.SetDataSource(this.FindResource("cvsData"), this.PickerDataView);
         }
         
         /// <summary>
@@ -264,14 +264,14 @@ namespace BRIVOVEX.Core.AdhocReport.Picker
                 var cacheResult = Cache.GetObject(string.Format("{0}_LastPicklistSearch", this.PickerName));
 
                 if (cacheResult != null)
-                    this.FindResource("cvsData").SetDataSource(cacheResult);
+                    DataSetHelper.SetDataSource(this.FindResource("cvsData"), cacheResult);
             }
             else if (PickerCacheMode == PickerCacheModeType.FullCache)
             {
                 var cacheResult = Cache.GetObject(string.Format("{0}_PicklistFullCache", this.PickerName));
 
                 if (cacheResult != null)
-                    this.FindResource("cvsData").SetDataSource(cacheResult);
+                    DataSetHelper.SetDataSource(this.FindResource("cvsData"), cacheResult);
                 else
                 {
                     RefreshPicklist();

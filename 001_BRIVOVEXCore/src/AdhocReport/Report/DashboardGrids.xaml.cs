@@ -1,7 +1,5 @@
 using BRIVOVEX.Core.Portal;
-using BRIVOVEX.Core.Report;
 using BRIVOVEX.Core.Utility;
-using BRIVOVEX.Core.Utility.WCF_Proxy;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -9,7 +7,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using BRIVOVEX.Core.Utility.Misc;
 using BRIVOVEX.Core.Utility.MsgBox;
 
 namespace BRIVOVEX.Core.AdhocReport.Report

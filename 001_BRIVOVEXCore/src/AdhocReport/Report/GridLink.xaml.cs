@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using BRIVOVEX.Core.Portal;
+using BRIVOVEX.Core.Utility;
 
 namespace BRIVOVEX.Core.AdhocReport.Report
 {
@@ -26,7 +27,7 @@ namespace BRIVOVEX.Core.AdhocReport.Report
         /// </summary>
         private int _displayOrder = 10;
         private int _groupDisplayOrder = 30;
-        private bool _isDisplayed = false;
+        private bool _isDisplayed = Roles.HasAccess("AdhocReportTemplateWrite");
 
         public GridLink(PortalController Controller)
         {

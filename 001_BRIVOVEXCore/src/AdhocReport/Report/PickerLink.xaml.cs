@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using BRIVOVEX.Core.Portal;
+using BRIVOVEX.Core.Utility;
 
 namespace BRIVOVEX.Core.AdhocReport.Report
 {
@@ -17,7 +18,7 @@ namespace BRIVOVEX.Core.AdhocReport.Report
         /// </summary>
         private DashBoardPickers _pickerDashboard = null;
 
-        private string _masterTableHeaderName = "Grids";
+        private string _masterTableHeaderName = "Pickers";
         private string _groupName = "Adhoc Reporting Management";
 
         /// <summary>
@@ -25,7 +26,7 @@ namespace BRIVOVEX.Core.AdhocReport.Report
         /// </summary>
         private int _displayOrder = 20;
         private int _groupDisplayOrder = 30;
-        private bool _isDisplayed = false;
+        private bool _isDisplayed = Roles.HasAccess("AdhocReportTemplateWrite");
 
 
         public PickerLink(PortalController Controller)

@@ -1,5 +1,4 @@
 using BRIVOVEX.Core.DataManager;
-using BRIVOVEX.Core.ExcelExport;
 using BRIVOVEX.Core.Manager;
 using BRIVOVEX.Core.Utility;
 using BRIVOVEX.Core.Utility.MsgBox;
@@ -324,7 +323,7 @@ namespace BRIVOVEX.Core.AdhocReport.Report
                 return null;
 
             IAdhocReport service = WCF.Create<IAdhocReport>();
-            DataSet DataSource = service.RunReport(Cache.SessionToken, templateData, 250, 0);
+            DataSet DataSource = service.RunReport(Cache.SessionToken, templateData, TopCount, 0);
 
             return DataSource;
         }

@@ -15,11 +15,8 @@ using DevExpress.Data.Filtering;
 using BRIVOVEX.Core.Part;
 using BRIVOVEX.Core.Manager;
 using BRIVOVEX.Core.Utility;
-using BRIVOVEX.Core.AdhocReport.PartCommand;
 using System.Data;
 using System.Windows.Input;
-using BRIVOVEX.Core.Plugin.Command;
-using BRIVOVEX.Core.Exceptions;
 using System.Globalization;
 using Label = Telerik.Windows.Controls.Label;
 
@@ -109,7 +106,7 @@ namespace BRIVOVEX.Core.AdhocReport.Report
             this.Title = _title;
             
             //get the template filter part for the logical field name
-            _filterRow = _template.AdhocReportTemplateFilter.Where(x => x.FilterData.Contains("__PROMPTUSER__")).FirstOrDefault();
+            _filterRow = _template.AdhocReportTemplateFilter.Where(f => f.FilterData.Contains("__PROMPTUSER__")).FirstOrDefault();
 
             //get the report details so we can format the user prompt values
             IAdhocReport Service = WCF.Create<IAdhocReport>();
@@ -475,9 +472,9 @@ namespace BRIVOVEX.Core.AdhocReport.Report
                     if (val.StartsWith("%") && val.EndsWith("%"))
                         inner = IsNegated ? "Does Not Contain" : "Contains";
                     else if (val.StartsWith("%"))
-                        inner = IsNegated ? "Does Not Begin With" : "Begins With";
-                    else if (val.EndsWith("%"))
                         inner = IsNegated ? "Does Not End With" : "Ends With";
+                    else if (val.EndsWith("%"))
+                        inner = IsNegated ? "Does Not Begin With" : "Begins With";
                     UserPrompts.Children.Add(CreateLabel(inner, GridRow, 1));
                 }
 
