@@ -66,7 +66,7 @@ namespace BRIVOVEX.Core.AdhocReport.Admin
         }
 
         /// <summary>
-        /// Saving replaces the job's metadata wholesale: every existing row is removed, then only
+        /// Saving replaces the job's metadata wholesale: every existing row is deleted, then only
         /// non-empty e-mail fields are added back. A cancelled part skips this and leaves the
         /// metadata as it was.
         /// </summary>
@@ -77,7 +77,8 @@ namespace BRIVOVEX.Core.AdhocReport.Admin
             dsdAdhocReportTemplate.AdhocReportTemplateJobMetadataRow[] metadatarows = _data[0].GetAdhocReportTemplateJobMetadataRows();
             foreach (dsdAdhocReportTemplate.AdhocReportTemplateJobMetadataRow x in metadatarows)
             {
-                _manager.Data.AdhocReportTemplateJobMetadata.RemoveAdhocReportTemplateJobMetadataRow(x);
+                // Deleted rather than removed, so the stored rows reach SaveTemplate as deletions.
+                x.Delete();
             }
 
 

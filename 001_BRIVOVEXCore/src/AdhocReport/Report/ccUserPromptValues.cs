@@ -912,6 +912,19 @@ namespace BRIVOVEX.Core.AdhocReport.Report
                             break;
                     }
                 }
+                else if (Data.Parent is FunctionOperator)
+                {
+                    switch (Data.Indicator)
+                    {
+                        case "LeftOperand":
+                            ((FunctionOperator)Data.Parent).Operands[0] = Op;
+                            break;
+
+                        case "RightOperand":
+                            ((FunctionOperator)Data.Parent).Operands[1] = Op;
+                            break;
+                    }
+                }
                 else if (Data.Parent is BetweenOperator)
                 {
                     switch (Data.Indicator)
@@ -956,6 +969,19 @@ namespace BRIVOVEX.Core.AdhocReport.Report
 
                         case "RightOperand":
                             ((BinaryOperator)Data.Parent).RightOperand = Data.OriginalOperand;
+                            break;
+                    }
+                }
+                else if (Data.Parent is FunctionOperator)
+                {
+                    switch (Data.Indicator)
+                    {
+                        case "LeftOperand":
+                            ((FunctionOperator)Data.Parent).Operands[0] = Data.OriginalOperand;
+                            break;
+
+                        case "RightOperand":
+                            ((FunctionOperator)Data.Parent).Operands[1] = Data.OriginalOperand;
                             break;
                     }
                 }
@@ -1017,6 +1043,19 @@ namespace BRIVOVEX.Core.AdhocReport.Report
                             break;
                     }
                 }
+                else if (Data.Parent is FunctionOperator)
+                {
+                    switch (Data.Indicator)
+                    {
+                        case "LeftOperand":
+                            ((FunctionOperator)Data.Parent).Operands[0] = Op;
+                            break;
+
+                        case "RightOperand":
+                            ((FunctionOperator)Data.Parent).Operands[1] = Op;
+                            break;
+                    }
+                }
                 else if (Data.Parent is BetweenOperator)
                 {
                     switch (Data.Indicator)
@@ -1061,6 +1100,19 @@ namespace BRIVOVEX.Core.AdhocReport.Report
 
                         case "RightOperand":
                             ((BinaryOperator)Data.Parent).RightOperand = Data.OriginalOperand;
+                            break;
+                    }
+                }
+                else if (Data.Parent is FunctionOperator)
+                {
+                    switch (Data.Indicator)
+                    {
+                        case "LeftOperand":
+                            ((FunctionOperator)Data.Parent).Operands[0] = Data.OriginalOperand;
+                            break;
+
+                        case "RightOperand":
+                            ((FunctionOperator)Data.Parent).Operands[1] = Data.OriginalOperand;
                             break;
                     }
                 }
@@ -1120,6 +1172,19 @@ namespace BRIVOVEX.Core.AdhocReport.Report
                             break;
                     }
                 }
+                else if (Data.Parent is FunctionOperator)
+                {
+                    switch (Data.Indicator)
+                    {
+                        case "LeftOperand":
+                            ((FunctionOperator)Data.Parent).Operands[0] = Op;
+                            break;
+
+                        case "RightOperand":
+                            ((FunctionOperator)Data.Parent).Operands[1] = Op;
+                            break;
+                    }
+                }
                 else if (Data.Parent is BetweenOperator)
                 {
                     switch (Data.Indicator)
@@ -1164,6 +1229,19 @@ namespace BRIVOVEX.Core.AdhocReport.Report
 
                         case "RightOperand":
                             ((BinaryOperator)Data.Parent).RightOperand = Data.OriginalOperand;
+                            break;
+                    }
+                }
+                else if (Data.Parent is FunctionOperator)
+                {
+                    switch (Data.Indicator)
+                    {
+                        case "LeftOperand":
+                            ((FunctionOperator)Data.Parent).Operands[0] = Data.OriginalOperand;
+                            break;
+
+                        case "RightOperand":
+                            ((FunctionOperator)Data.Parent).Operands[1] = Data.OriginalOperand;
                             break;
                     }
                 }
