@@ -715,6 +715,16 @@ namespace Telerik.Windows.Controls.GridView
                     Items.GroupDescriptions.Add(new PropertyGroupDescription(path));
             }
         }
+
+        /// <summary>
+        /// Typed object, as code assigns a DataTable too: a list source (DataTable, DataSet) is
+        /// shown through its list (the table's DefaultView).
+        /// </summary>
+        public new object ItemsSource
+        {
+            get { return base.ItemsSource; }
+            set { base.ItemsSource = value is IListSource ? ((IListSource)value).GetList() : (IEnumerable)value; }
+        }
     }
 }
 

@@ -3,7 +3,6 @@ using BRIVOVEX.Core.Utility.MsgBox;
 using BRIVOVEX.Core.Viewer;
 using BRIVOVEX.Core.Viewer.PopupViewerLight;
 using BRIVOVEX.Core.Manager;
-using BRIVOVEX.Core.LookupFactory;
 using BRIVOVEX.Core.DataManager;
 using System.Data;
 using System.ServiceModel;

@@ -11,6 +11,7 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.Diagrams;
 using Telerik.Windows.Controls.Diagrams.Extensions;
 using BRIVOVEX.Core.Utility;
+using MsgBox = BRIVOVEX.Core.Utility.MsgBox;
 using Telerik.Windows.Diagrams.Core;
 using BRIVOVEX.Core.BIE.Steps;
 using BRIVOVEX.Core.DataManager;
@@ -191,12 +192,8 @@ namespace BRIVOVEX.Core.BIE
 
         private void window_Closed_1(object sender, EventArgs e)
         {
-            // Unlock the Case if its not readOnly
-            if (!_manager.ReadOnly)
-            {
-                IBIE sc = WCF.Create<IBIE>();
-                sc.Unlock(Cache.SessionToken, _manager.Payload.LockToken);
-            }
+            // The lock stays with the BIEManager: the flowchart viewer that opened this editor is
+            // still open, saves with that lock, and releases it when it closes (BIEManager.Close).
         }
 
         /// <summary>
@@ -337,8 +334,9 @@ namespace BRIVOVEX.Core.BIE
 
         private void cmdReferenceData_Click(object sender, RoutedEventArgs e)
         {
-            // Only one viewer is created per editor. Later clicks reuse it.
-            if (dataViewer == null)
+            // Only one viewer is open per editor. Later clicks reuse it while it is open; once
+            // closed, the next click opens a new one.
+            if (dataViewer == null || !dataViewer.IsLoaded)
             {
                 dataViewer = new ReferenceDataViewer(BIECache.ReferenceData);
                 dataViewer.Show();

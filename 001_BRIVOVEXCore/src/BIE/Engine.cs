@@ -5,7 +5,6 @@ using System.Dynamic;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
-using BRIVOVEX.Core.BIE.Service;
 using BRIVOVEX.Core.Utility;
 
 namespace BRIVOVEX.Core.BIE
@@ -17,7 +16,7 @@ namespace BRIVOVEX.Core.BIE
   /// </summary>
   public class Engine
   {
-    public object StepBag = new ExpandoObject();
+    public dynamic StepBag = new ExpandoObject();
     private List<AuditItem> _auditLog = new List<AuditItem>();
     private Stack<string> _flowchartStack = new Stack<string>();
 
@@ -58,9 +57,13 @@ namespace BRIVOVEX.Core.BIE
           // GetStep creates a new instance each time, so step fields never carry over between rows
           // or between visits.
           StepBase step = GetStep(startStep);
+          // Each step works on the row the previous step handed on (a loop hands on its child rows,
+          // then the parent again).
+          DataRow current = row;
           while (step != null)
           {
-            StepResult result = step.ExecuteStep(this, row, DataBag as ExpandoObject);
+            StepResult result = step.ExecuteStep(this, current, DataBag as ExpandoObject);
+            current = result.CurrentData;
 
             // Read straight after ExecuteStep, because each run replaces the step's audit item.
             if (step is IGetAuditInfo)
@@ -105,7 +108,7 @@ namespace BRIVOVEX.Core.BIE
       try
       {
         //look up step type, get assembly and class names of the step
-        Assembly a = Assembly.LoadFile(System.Environment.CurrentDirectory + "\\" + flowchartStepRow.BIEStepTypeRow.AssemblyFile);
+        Assembly a = Assembly.LoadFile(System.IO.Path.Combine(System.Environment.CurrentDirectory, flowchartStepRow.BIEStepTypeRow.AssemblyFile));
         Type t = a.GetType(flowchartStepRow.BIEStepTypeRow.ClassName);
         step = (StepBase)Activator.CreateInstance(t);
       }

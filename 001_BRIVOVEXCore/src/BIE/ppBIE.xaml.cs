@@ -48,14 +48,13 @@ namespace BRIVOVEX.Core.BIE
     }
 
     /// <summary>
-    /// Subscribing throws NotSupportedException, so the title cannot be observed. Unsubscribing
-    /// does nothing.
+    /// The title never changes, so the event is never raised: subscribing and unsubscribing do
+    /// nothing.
     /// </summary>
     public event System.EventHandler PartTitleChanged
     {
       add
       {
-        throw new System.NotSupportedException();
       }
       remove
       {
@@ -114,6 +113,8 @@ namespace BRIVOVEX.Core.BIE
       DataSetHelper.SetDataSource(_cvsBIEFlowchart, _payload.Data.BIEFlowchart);
 
       if (_cancelTracker != null) _cancelTracker.Dispose();
+      _cancelTracker = new CancelTracker(GetCurrentRow());
+      _cancelTracker.StartTracking();
     }
 
     private void cmdDiagram_Click_1(object sender, RoutedEventArgs e)
@@ -137,7 +138,7 @@ namespace BRIVOVEX.Core.BIE
       // Pushes the focused text box's pending text into its binding before saving, then restores
       // its selection.
       CurrentTextBoxHelper.UpdateCurrentTextBoxSource();
-      _manager.Save();
+      _manager.Save(false);
       CurrentTextBoxHelper.RestoreCurrentTextBoxSelection();
     }
   }

@@ -61,6 +61,9 @@ namespace BRIVOVEX.Core.BIE.Steps
 						case "FilterCriteriaXml":
 							_ui.FilterCriteriaXml = property.Value;
 							break;
+						case "RelationName":
+							_ui.RelationName = property.Value;
+							break;
 					}
 				}
 			}
@@ -77,10 +80,12 @@ namespace BRIVOVEX.Core.BIE.Steps
 			if (stepProperties.Count() == 0)
 			{
 				StepData.BIEFlowchartStepProperty.AddBIEFlowchartStepPropertyRow(stepRow, "FilterCriteriaXml", _ui.FilterCriteriaXml);
+				StepData.BIEFlowchartStepProperty.AddBIEFlowchartStepPropertyRow(stepRow, "RelationName", _ui.RelationName);
 			}
 			else
 			{
 				BIEHelper.SetPropertyRow(stepProperties, "FilterCriteriaXml", _ui.FilterCriteriaXml);
+				BIEHelper.SetPropertyRow(stepProperties, "RelationName", _ui.RelationName);
 			}
 		}
 

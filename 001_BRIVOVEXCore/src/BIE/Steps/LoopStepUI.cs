@@ -20,13 +20,24 @@ namespace BRIVOVEX.Core.BIE.Steps
 		#endregion
 
 		/// <summary>
-		/// Carries the filter as XML of a CriteriaOperator. This text is what LoopStep deserializes
+		/// The child relation of the current row whose rows the loop walks.
+		/// </summary>
+		public string RelationName
+		{
+			get { return txtRelationName.Text; }
+			set { txtRelationName.Text = value; }
+		}
+
+		/// <summary>
+		/// Carries the filter as XML of a CriteriaOperator, or "" when no filter is set (LoopStep
+		/// then walks every child row). This text is what LoopStep deserializes
 		/// at run time.
 		/// </summary>
 		public string FilterCriteriaXml
 		{
 			get
 			{
+				if (this.filterControl.ActualFilterCriteria == null) return "";
 				MemoryStream ms = new MemoryStream();
 
 				XmlSerializer serializer = new XmlSerializer(typeof(DevExpress.Data.Filtering.CriteriaOperator));
@@ -34,12 +45,17 @@ namespace BRIVOVEX.Core.BIE.Steps
 				ms.Flush();
 				ms.Position = 0;
 
-				return System.Text.Encoding.Default.GetString(ms.GetBuffer());
+				return new StreamReader(ms).ReadToEnd();
 			}
 			set
 			{
-				// The value must be XML that deserializes to a CriteriaOperator, like the getter's
-				// output.
+				// The value must be "" or XML that deserializes to a CriteriaOperator, like the
+				// getter's output.
+				if (value == "")
+				{
+					this.filterControl.FilterCriteria = null;
+					return;
+				}
 				XmlSerializer serializer = new XmlSerializer(typeof(DevExpress.Data.Filtering.CriteriaOperator));
 				MemoryStream ms = new MemoryStream();
 				StreamWriter sw = new StreamWriter(ms);

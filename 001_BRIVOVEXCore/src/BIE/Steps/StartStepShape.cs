@@ -137,7 +137,7 @@ namespace BRIVOVEX.Core.BIE.Steps
             connection.Source = Shape;
 
             Border lbl = new Border();
-            Label inner = new Label();
+            System.Windows.Controls.Label inner = new System.Windows.Controls.Label();
             inner.Background = Brushes.Green;
             inner.Foreground = Brushes.White;
             inner.FontWeight = FontWeights.Bold;

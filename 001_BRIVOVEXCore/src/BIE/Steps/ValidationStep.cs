@@ -79,10 +79,11 @@ namespace BRIVOVEX.Core.BIE.Steps
             string val;
             // A missing key leaves that field at its earlier value, which is null before the first
             // load.
-            if(stepProperties.TryGetValue("Name",out val)) _name = val;
-            if (stepProperties.TryGetValue("Description", out val)) _description = val;
-            if (stepProperties.TryGetValue("Type", out val)) _type = val;
-            if (stepProperties.TryGetValue("ColumnName", out val)) _colName = val;
+            // The names ValidationStepShape saves the settings under.
+            if(stepProperties.TryGetValue("ValidationName",out val)) _name = val;
+            if (stepProperties.TryGetValue("ValidationDescription", out val)) _description = val;
+            if (stepProperties.TryGetValue("ValidationType", out val)) _type = val;
+            if (stepProperties.TryGetValue("ValidationColumnName", out val)) _colName = val;
         }
 
         /// <summary>
