@@ -66,10 +66,10 @@ namespace Telerik.Windows.Controls
         public event EventHandler<ShapeSerializationRoutedEventArgs> ShapeDeserialized;
         public event EventHandler<ConnectionSerializationRoutedEventArgs> ConnectionSerialized;
 
-        /// <summary>Declared for the XAML that wires it; the stand-in has no connection dragging, so it is not raised.</summary>
+        /// <summary>Declared for the XAML that wires it; not raised (dragging a connection's end, below, raises no event).</summary>
         public event EventHandler<ManipulationRoutedEventArgs> ConnectionManipulationStarted;
 
-        /// <summary>Declared for the XAML that wires it; the stand-in has no connection dragging, so it is not raised.</summary>
+        /// <summary>Declared for the XAML that wires it; not raised (dragging a connection's end, below, raises no event).</summary>
         public event EventHandler<ManipulationRoutedEventArgs> ConnectionManipulationCompleted;
 
         public void RemoveShape(IShape shape)
@@ -456,6 +456,49 @@ namespace Telerik.Windows.Controls
                 figure.Segments.Add(new LineSegment(end - direction * size - normal * size / 2, false));
                 drawingContext.DrawGeometry(Stroke ?? Brushes.Black, null, new PathGeometry(new[] { figure }));
             }
+        }
+
+        // ---- dragging the end point onto a shape ----
+        // The step shapes add links whose target end lies loose below them; the user drags that end
+        // onto the next step, which becomes the Target.
+
+        private bool _draggingEnd;
+
+        protected override void OnMouseLeftButtonDown(MouseButtonEventArgs e)
+        {
+            var canvas = VisualTreeHelper.GetParent(this) as IInputElement;
+            if (canvas != null && (e.GetPosition(canvas) - EndPoint).Length <= 10)
+            {
+                _draggingEnd = true;
+                CaptureMouse();
+                e.Handled = true;
+                return;
+            }
+            base.OnMouseLeftButtonDown(e);
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            var canvas = VisualTreeHelper.GetParent(this) as IInputElement;
+            if (_draggingEnd && IsMouseCaptured && canvas != null)
+                EndPoint = e.GetPosition(canvas);
+        }
+
+        /// <summary>The end is dropped: the shape under it (other than the source) becomes the Target, or none.</summary>
+        protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
+        {
+            base.OnMouseLeftButtonUp(e);
+            if (!_draggingEnd)
+                return;
+            _draggingEnd = false;
+            if (IsMouseCaptured)
+                ReleaseMouseCapture();
+            var diagram = ItemsControl.ItemsControlFromItemContainer(this) as RadDiagram;
+            if (diagram == null)
+                return;
+            Target = diagram.Shapes.FirstOrDefault(s => s != Source
+                && new Rect(Canvas.GetLeft(s), Canvas.GetTop(s), s.ActualWidth, s.ActualHeight).Contains(EndPoint));
         }
     }
 }
