@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
+using System.Windows.Media;
 using BRIVOVEX.Core.Utility;
 using Microsoft.Win32;
 using Telerik.Windows.Controls;
@@ -448,10 +449,13 @@ namespace BRIVOVEX.Core.AdhocReport.DynamicGrid
         {
             base.OnVisualParentChanged(oldParent);
 
-            if (_ribbonGroup != null || Parent == null)
+            // A panel sets the visual parent before the logical one.
+            DependencyObject parent = Parent ?? VisualTreeHelper.GetParent(this);
+
+            if (_ribbonGroup != null || parent == null)
                 return;
 
-            _ribbonGroup = FindRibbonGroup(Parent);
+            _ribbonGroup = FindRibbonGroup(parent);
             if (_ribbonGroup != null)
                 _ribbonGroup.Grid = this;
         }
