@@ -72,7 +72,7 @@ namespace BRIVOVEX.Core.Deployment
         dsdAvailDeployments3 GetAllInactiveDeployments(string Token);
 
         /// <summary>
-        /// Queues a build for the named database; the client treats an empty result as failure.
+        /// Queues a build for the named database; an empty result means queued, other text is the error.
         /// </summary>
         [OperationContract]
         string DeployCode(string Token, string DatabaseName, int BuildID);

@@ -1,5 +1,4 @@
 using BRIVOVEX.Core;
-using BRIVOVEX.Core.HelpID;
 using System.ServiceModel;
 using BRIVOVEX.Core.Deployment.Admin;
 using BRIVOVEX.Core.Utility;

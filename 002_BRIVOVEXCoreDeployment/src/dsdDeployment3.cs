@@ -41,7 +41,7 @@ namespace BRIVOVEX.Core.Deployment
             Tables.Add(new DeploymentScriptDataTable());
             Tables.Add(new DeploymentServerSpecDataTable());
             Relations.Add("FK_Deployment_DeploymentFile", Deployment.Columns["DeploymentID"], DeploymentFile.Columns["DeploymentID"]);
-            Relations.Add("FK_DeploymentFilePermission_DeploymentFile", DeploymentFile.Columns["DeploymentFileID"], DeploymentFilePermission.Columns["DeploymentFileID"]);
+            Relations.Add("FK_DeploymentFile_DeploymentFilePermission", DeploymentFile.Columns["DeploymentFileID"], DeploymentFilePermission.Columns["DeploymentFileID"]);
             Relations.Add("FK_DeploymentFile_DeploymentFileProfile", DeploymentFile.Columns["DeploymentFileID"], DeploymentFileProfile.Columns["DeploymentFileID"]);
             Relations.Add("FK_Deployment_DeploymentPermission", Deployment.Columns["DeploymentID"], DeploymentPermission.Columns["DeploymentID"]);
             Relations.Add("FK_Deployment_DeploymentProfile", Deployment.Columns["DeploymentID"], DeploymentProfile.Columns["DeploymentID"]);
@@ -169,9 +169,9 @@ namespace BRIVOVEX.Core.Deployment
                 AddColumn("PermissionKey", typeof(string));
             }
 
-            public DeploymentFilePermissionRow AddDeploymentFilePermissionRow(DeploymentFileRow parentDeploymentFileRowByFK_DeploymentFilePermission_DeploymentFile, string PermissionKey)
+            public DeploymentFilePermissionRow AddDeploymentFilePermissionRow(DeploymentFileRow parentDeploymentFileRowByFK_DeploymentFile_DeploymentFilePermission, string PermissionKey)
             {
-                return AddRow(parentDeploymentFileRowByFK_DeploymentFilePermission_DeploymentFile?.DeploymentFileID, PermissionKey);
+                return AddRow(parentDeploymentFileRowByFK_DeploymentFile_DeploymentFilePermission?.DeploymentFileID, PermissionKey);
             }
         }
 
@@ -461,7 +461,7 @@ namespace BRIVOVEX.Core.Deployment
 
             public DeploymentFilePermissionRow[] GetDeploymentFilePermissionRows()
             {
-                return Children<DeploymentFilePermissionRow>("FK_DeploymentFilePermission_DeploymentFile");
+                return Children<DeploymentFilePermissionRow>("FK_DeploymentFile_DeploymentFilePermission");
             }
         }
 

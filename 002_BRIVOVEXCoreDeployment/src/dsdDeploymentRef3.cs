@@ -6,7 +6,7 @@ using BRIVOVEX.Core.Utility;
 namespace BRIVOVEX.Core.Deployment
 {
     /// <summary>
-    /// Reference lists of the deployment editor (IDeployment3.GetReferenceData): deployment stages and file check types.
+    /// Reference lists of the deployment editor (IDeployment3.GetReferenceData): deployment stages and file check types, each with a Title to show.
     /// </summary>
     [Serializable]
     public class dsdDeploymentRef3 : DataSet
@@ -51,6 +51,7 @@ namespace BRIVOVEX.Core.Deployment
             public DeploymentStageDataTable() : base("DeploymentStage")
             {
                 AddColumn("DeploymentStageID", typeof(long), true);
+                AddColumn("Title", typeof(string));
             }
         }
 

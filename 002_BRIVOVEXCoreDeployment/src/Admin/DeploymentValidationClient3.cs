@@ -65,7 +65,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
             //1. Validate
             if (fileRow.GetDeploymentFilePermissionRows().Count() <= 0)
             {
-                validationData.AddValidation(ValidationType.ValidationError, "Role is required",
+                validationData.AddValidation(ValidationType.Error, "Role is required",
                                    "Add a role for the deployment file.", fileRow, "Title");
                 // The error is attached to the Title column so it shows against the file's title
                 // in the editors.

@@ -128,6 +128,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
                     OpenFile(sourcePath, filemsg);
 
                     proxy.UploadFile(filemsg);
+                    filemsg.FileData.Close();
 
                     // Runs after UploadFile has consumed the stream.
                     CleanupTempFile();
@@ -169,6 +170,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
             {
                 // Compress it
                 string filename = Path.GetTempFileName();
+                _tempFile = filename;
                 FileStream o = File.OpenWrite(filename);
                 System.IO.Compression.GZipStream g = new System.IO.Compression.GZipStream(o, System.IO.Compression.CompressionMode.Compress);
 
@@ -228,7 +230,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
             if (_errors.Count > 0)
             {
                 // ask them if they want to continue
-                MessageBoxResult res = MsgBox.MsgBox.Show(this, "There were errors with some of the files specified.\r\n\r\n" + string.Join("\r\n", _errors.ToArray()) + "\r\n\r\nContinue?", "Continue with errors?", MessageBoxButton.YesNo);
+                MessageBoxResult res = Utility.MsgBox.MsgBox.Show(this, "There were errors with some of the files specified.\r\n\r\n" + string.Join("\r\n", _errors.ToArray()) + "\r\n\r\nContinue?", "Continue with errors?", MessageBoxButton.YesNo);
                 if (res == MessageBoxResult.No)
                 {
                     Close();
@@ -239,7 +241,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
             {
                 if (_updateItems.Count == 0)
                 {
-                    MsgBox.MsgBox.Show(this, "There are no files that require updates.");
+                    Utility.MsgBox.MsgBox.Show(this, "There are no files that require updates.");
 
                     Close();
                     return;
@@ -259,7 +261,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
             if (_uploadThread != null)
             {
                 // Answering No cancels the close and leaves the upload running.
-                MessageBoxResult res = MsgBox.MsgBox.Show(this, "Closing this window will halt all uploads, do you want to continue?", "Halt Uploads", MessageBoxButton.YesNo);
+                MessageBoxResult res = Utility.MsgBox.MsgBox.Show(this, "Closing this window will halt all uploads, do you want to continue?", "Halt Uploads", MessageBoxButton.YesNo);
                 if (res == MessageBoxResult.No)
                 {
                     e.Cancel = true;

@@ -75,7 +75,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
             DataRowView drv = (DataRowView)mergeToGrid.SelectedItem;
 
             // Only No and Cancel abort; Yes goes ahead with the merge.
-            MessageBoxResult mbr = MsgBox.MsgBox.Show(this, "Are you sure you want to merge the following deployments?\r\n\n" +
+            MessageBoxResult mbr = Utility.MsgBox.MsgBox.Show(this, "Are you sure you want to merge the following deployments?\r\n\n" +
                                                          "Source: " + _sourceData.Data.Deployment[0]["Name"] + "\r\n" +
                                                          "Destination: " + drv["Name"] + "\n\n" +
                                                          "Warning: Deployment Files in \"" + drv["Name"] + "\" will be permanently overwritten!",
@@ -134,7 +134,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
                     newRow.DeploymentID = dd.DeploymentID;
 
                     // Permissions
-                    foreach (dsdDeployment3.DeploymentFilePermissionRow perm in dRow.GetChildRows("FK_DeploymentFilePermission_DeploymentFile"))
+                    foreach (dsdDeployment3.DeploymentFilePermissionRow perm in dRow.GetChildRows("FK_DeploymentFile_DeploymentFilePermission"))
                     {
                         // The imported permission rows keep their original DeploymentFileID, so
                         // they link to the copied file only if the server keeps those IDs.
@@ -153,7 +153,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
                 _destinationData.Data.DeploymentFilePermission.AcceptChanges();
                 foreach (dsdDeployment3.DeploymentFileRow row in _destinationData.Data.DeploymentFile.Rows)
                 {
-                    foreach (dsdDeployment3.DeploymentFilePermissionRow permRow in row.GetChildRows("FK_DeploymentFilePermission_DeploymentFile"))
+                    foreach (dsdDeployment3.DeploymentFilePermissionRow permRow in row.GetChildRows("FK_DeploymentFile_DeploymentFilePermission"))
                     {
                         permRow.SetAdded();
                     }
@@ -203,7 +203,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
                 if (extCheck.IsChecked == true) proxySession.Logout(token);
 
                 // Close window
-                MessageBoxResult mr = MsgBox.MsgBox.Show(this, "Open the merged target to update the files", "Merge Deployments", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                MessageBoxResult mr = Utility.MsgBox.MsgBox.Show(this, "Open the merged target to update the files", "Merge Deployments", MessageBoxButton.OK, MessageBoxImage.Asterisk);
                 if (mr == MessageBoxResult.OK) this.Close();
             }
         }

@@ -272,7 +272,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
                     _deploymentData.Data.DeploymentFilePermission.AddDeploymentFilePermissionRow(deploymentFileRow, "Public");
 
                     // Copy to target deployment file
-                    foreach (var fileRow in _fileTable.Rows)
+                    foreach (DataRow fileRow in _fileTable.Rows)
                     {
                         if (((dsdDeployment3.DeploymentFileRow)fileRow).RelativeSourceFilename.ToLower() == row["RelativeSourceFilename"].ToString().ToLower())
                         {

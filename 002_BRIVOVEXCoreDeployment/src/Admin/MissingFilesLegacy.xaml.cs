@@ -125,7 +125,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
             // Make sure directory exists
             if (!Directory.Exists(directory))
             {
-                MsgBox.MsgBox.Show(this, "The following directory does not exist: " + directory);
+                Utility.MsgBox.MsgBox.Show(this, "The following directory does not exist: " + directory);
                 return;
             }
 
@@ -151,7 +151,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
         {
             if (missingFilesGrid.SelectedItems.Count == 0)
             {
-                MsgBox.MsgBox.Show(this, "No files have been selected.");
+                Utility.MsgBox.MsgBox.Show(this, "No files have been selected.");
                 return;
             }
 

@@ -70,7 +70,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
                 // instances never unlock.
                 if (_releaseData.LockToken != null && _releaseData.LockToken.Length > 0)
                 {
-                    IDeployment3 R = WCF.Create<IDeployment3>();
+                    IRelease R = WCF.Create<IRelease>();
                     R.Unlock(Cache.SessionToken, _releaseData.LockToken);
                     // After unlocking, the instance holds no data and cannot be reused without a
                     // fresh ReleaseData.
@@ -328,9 +328,9 @@ namespace BRIVOVEX.Core.Deployment.Admin
 
                 Debug.Print(Result);
 
-                // A non-empty service result is reported as queued; an empty result shows the
-                // error box with an empty message.
-                if (!string.IsNullOrEmpty(Result))
+                // An empty or null reply means the build was queued; any other text is shown as
+                // the error.
+                if (string.IsNullOrEmpty(Result))
                     MsgBox.Show(
                         "The deployment for directory " + bi.BuildPath + " has been queued and will be deployed shortly.",
                                         "Deployment Is Queued",

@@ -10,7 +10,6 @@ using BRIVOVEX.Core.Utility.Undo;
 using BRIVOVEX.Core.Utility;
 using BRIVOVEX.Core.Part;
 using OpenFileDialog = System.Windows.Forms.OpenFileDialog;
-using dsdDeployment3 = BRIVOVEX.Core.DataSource.dsdDeployment3;
 
 
 namespace BRIVOVEX.Core.Deployment.Admin
@@ -194,7 +193,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
 
             if (string.IsNullOrEmpty(selection.BuildDefinitionName))
             {
-                MsgBox.MsgBox.Show("You must specify a BuildDefinitionName property for this deployment.", "Missing Deployment Property", MessageBoxButton.OK, MessageBoxImage.Warning);
+                Utility.MsgBox.MsgBox.Show("You must specify a BuildDefinitionName property for this deployment.", "Missing Deployment Property", MessageBoxButton.OK, MessageBoxImage.Warning);
             }
             else
             {
@@ -211,7 +210,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
                     // the case differs, the filename keeps the full absolute path.
                     if (!dialog.FileName.ToLower().StartsWith(dialog.InitialDirectory.ToLower()))
                     {
-                        MessageBoxResult result = MsgBox.MsgBox.Show("The file selected is not a child of the root path: "
+                        MessageBoxResult result = Utility.MsgBox.MsgBox.Show("The file selected is not a child of the root path: "
                             + dialog.InitialDirectory + "\r\nThis may cause upgrade problems since the file path is fixed.\r\n\r\nDo you want to continue?"
                             , "Continue?", MessageBoxButton.YesNo, MessageBoxImage.Warning);
                         if (result == MessageBoxResult.No) return;
@@ -225,7 +224,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
                     // and Description follow the destination in both cases.
                     if (dr.RelativeDestinationFilename.Length > 0 && dr.RelativeDestinationFilename.ToLower() != dr.RelativeSourceFilename.ToLower())
                     {
-                        MessageBoxResult result = MsgBox.MsgBox.Show("The relative destination filename " + dr.RelativeDestinationFilename
+                        MessageBoxResult result = Utility.MsgBox.MsgBox.Show("The relative destination filename " + dr.RelativeDestinationFilename
                             + " is not the same as the new file selected: " + dr.RelativeSourceFilename + "\r\n\r\nUse the newly selected filename?"
                             , "Use New File?", MessageBoxButton.YesNo);
                         if (result == MessageBoxResult.Yes)

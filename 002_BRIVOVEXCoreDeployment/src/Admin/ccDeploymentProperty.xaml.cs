@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using BRIVOVEX.Core.Utility.Undo;
 using BRIVOVEX.Core.Utility;
 using BRIVOVEX.Core.Part;
-using dsdDeployment3 = BRIVOVEX.Core.DataSource.dsdDeployment3;
 
 namespace BRIVOVEX.Core.Deployment.Admin
 {

@@ -7,7 +7,6 @@ using BRIVOVEX.Core.Utility.Undo;
 using BRIVOVEX.Core.Utility;
 using BRIVOVEX.Core.Part;
 
-using dsdDeployment3 = BRIVOVEX.Core.DataSource.dsdDeployment3;
 
 
 namespace BRIVOVEX.Core.Deployment.Admin

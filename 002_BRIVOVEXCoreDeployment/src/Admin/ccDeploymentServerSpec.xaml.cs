@@ -268,7 +268,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
                 return;
             }
 
-            BRIVOVEX.Core.Deployment.BuildSelection cc = new BRIVOVEX.Core.Deployment.BuildSelection();
+            BuildSelection cc = new BuildSelection();
             dsdDeployment3.DeploymentRow deployment = GetCurrentRow().DeploymentRow;
 
             // The target name comes from the deployment's DBName property and is upper-cased. A

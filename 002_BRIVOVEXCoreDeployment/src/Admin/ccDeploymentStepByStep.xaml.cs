@@ -1,8 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using BRIVOVEX.LogsClient;
-using BRIVOVEX.Packaging;
-using BRIVOVEX.UI;
 using Microsoft.Web.Administration;
 using Telerik.Windows.Controls.GridView;
 

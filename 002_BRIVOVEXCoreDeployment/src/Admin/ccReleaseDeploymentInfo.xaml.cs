@@ -17,7 +17,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
 
             // The list is bound once, on the first load, from every deployment returned by
             // Helpers3.
-            BRIVOVEX.Core.Utility.DataSetHelper.SetDataSource(FindResource("cvsDeploymentRef"), BRIVOVEX.Core.Deployment.Admin.Helpers3.GetAllDeployments().Deployment);
+            BRIVOVEX.Core.Utility.DataSetHelper.SetDataSource(FindResource("cvsDeploymentRef"), BRIVOVEX.Core.Deployment.Helpers3.GetAllDeployments().Deployment);
         }
 
         private void btnRemoveDeployment_Click(object sender, RoutedEventArgs e)

@@ -16,7 +16,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
             Loaded -= new RoutedEventHandler(CcReleaseModuleLinkInfo_Loaded);
 
             // The list is bound once, on the first load, from every module returned by Helpers3.
-            BRIVOVEX.Core.Utility.DataSetHelper.SetDataSource(FindResource("cvsModuleRef"), BRIVOVEX.Core.Deployment.Admin.Helpers3.GetAllModules().Module);
+            BRIVOVEX.Core.Utility.DataSetHelper.SetDataSource(FindResource("cvsModuleRef"), BRIVOVEX.Core.Deployment.Helpers3.GetAllModules().Module);
         }
 
         private void btnRemoveModule_Click(object sender, RoutedEventArgs e)

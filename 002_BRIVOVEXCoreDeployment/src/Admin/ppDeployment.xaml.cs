@@ -374,7 +374,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
         /// <param name="e">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
         private void cmdNew_Click(object sender, RoutedEventArgs e)
         {
-            _manager.Create();
+            new DeploymentManager().Create();
         }
 
         /// <summary>

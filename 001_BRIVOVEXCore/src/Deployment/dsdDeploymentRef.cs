@@ -1,0 +1,35 @@
+using System;
+using System.Data;
+using System.Runtime.Serialization;
+
+namespace BRIVOVEX.Core.Deployment
+{
+    /// <summary>
+    /// Reference data of the first deployment service (IDeployment.GetReferenceData); the client reads no table of it.
+    /// </summary>
+    [Serializable]
+    public class dsdDeploymentRef : DataSet
+    {
+        private SchemaSerializationMode _schemaSerializationMode = SchemaSerializationMode.IncludeSchema;
+
+        public dsdDeploymentRef()
+        {
+            InitializeDerivedDataSet();
+        }
+
+        protected dsdDeploymentRef(SerializationInfo info, StreamingContext context) : base(info, context, false)
+        {
+        }
+
+        public override SchemaSerializationMode SchemaSerializationMode
+        {
+            get { return _schemaSerializationMode; }
+            set { _schemaSerializationMode = value; }
+        }
+
+        protected override void InitializeDerivedDataSet()
+        {
+            DataSetName = "dsdDeploymentRef";
+        }
+    }
+}
