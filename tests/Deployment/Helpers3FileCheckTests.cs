@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using BRIVOVEX.Core.Deployment;
 using Xunit;
 
@@ -64,6 +65,24 @@ namespace BRIVOVEX.Tests.Deployment
             _row.FileChecksum = Helpers3.GetFileChecksum(_file);
             Assert.False(Helpers3.DoesFileRequireUpdate(_row, _file));
             Assert.True(Helpers3.DoesFileRequireUpdate(_row, _file + ".missing"));
+        }
+
+        [Fact]
+        public void OtherCheckTypesAskForNothingAndAMissingFileFollowsItsCheck()
+        {
+            _row.DeploymentCheckTypeID = 3;
+            Assert.False(Helpers3.DoesFileRequireUpdate(_row, _file));
+            _row.DeploymentCheckTypeID = 2;
+            Assert.False(Helpers3.DoesFileRequireUpdate(_row, _file + ".missing"));
+            _row.DeploymentCheckTypeID = 5;
+            Assert.Throws<FileNotFoundException>(() => Helpers3.DoesFileRequireUpdate(_row, _file + ".missing"));
+        }
+
+        [Fact]
+        public void UploadedVersionHasFourNumbersOrIsEmpty()
+        {
+            Assert.Matches(new Regex(@"^\d+\.\d+\.\d+\.\d+$"), Helpers3.GetFileVersion(typeof(object).Assembly.Location));
+            Assert.Equal("", Helpers3.GetFileVersion(_file));
         }
     }
 }
