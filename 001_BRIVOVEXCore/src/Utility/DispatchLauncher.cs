@@ -1,24 +1,39 @@
 using System;
+using System.Linq;
+using System.Threading;
 using System.Windows.Threading;
+using BRIVOVEX.Core.Viewer;
 
 namespace BRIVOVEX.Core.Utility
 {
     /// <summary>
-    /// Starts the work behind a dashboard command or double-click (opening an editor, preloading a
-    /// list) on the calling thread's dispatcher, so the handler returns and the UI repaints first.
+    /// Starts a dashboard command. On its own thread, the command runs on a new STA thread whose
+    /// dispatcher then keeps the viewers it opened running; the last of them shuts that dispatcher
+    /// down when it closes (ViewerBase.IsOnOwnThread). Otherwise the command runs at once on the
+    /// calling thread.
     /// </summary>
     public static class DispatchLauncher
     {
-        /// <summary>
-        /// Queues the action when queued is true (the form every caller uses by default); otherwise
-        /// runs it at once.
-        /// </summary>
-        public static void Launch(Action action, bool queued = true)
+        public static void Launch(Action action, bool onOwnThread = true)
         {
-            if (queued)
-                Dispatcher.CurrentDispatcher.BeginInvoke(action, DispatcherPriority.Background);
-            else
+            if (!onOwnThread)
+            {
                 action();
+                return;
+            }
+
+            Thread thread = new Thread(() =>
+            {
+                action();
+
+                // A command that opened no viewer (a delete, or an editor that was already open)
+                // leaves nothing for a dispatcher to run.
+                if (ViewerBase.RegisteredViewers.Any(x => x.MainWindow != null && x.MainWindow.Dispatcher == Dispatcher.CurrentDispatcher))
+                    Dispatcher.Run();
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
         }
     }
 }
