@@ -6,9 +6,9 @@ using BRIVOVEX.Core.DataManager;
 namespace BRIVOVEX.Core.Validations
 {
     /// <summary>
-    /// The validation findings a service payload carries: each keyed by application, editor and
-    /// validation key, and placed on a table, row index and column of the payload's data set.
-    /// ValidationHelper turns them into the viewer's dsdValidation.
+    /// The validation findings of an editor or a service call, as they travel between client and
+    /// server. A finding names its message by application, editor and key; ValidationHelper turns
+    /// the list into the viewer's validation data.
     /// </summary>
     [DataContract]
     public class ValidationCollection
@@ -17,71 +17,35 @@ namespace BRIVOVEX.Core.Validations
         public List<ValidationPayload> ValidationItems = new List<ValidationPayload>();
 
         /// <summary>
-        /// Adds a finding; DefaultText is its message until the text is looked up. The three values
-        /// after it are kept as given; no caller shows what they mean.
+        /// rowIndex is the row's index in its table. defaultText is shown when the message
+        /// dictionary holds no text for the key.
         /// </summary>
-        public void AddValidation(string ApplicationKey, string EditorKey, string ValidationKey, string TableName, int RowIndex, string ColumnName, ValidationType ValidationLevel,
-            string DefaultText = "", bool Unnamed1 = false, bool Unnamed2 = false, string Unnamed3 = "", params ValidationToken[] Tokens)
+        public void AddValidation(string applicationKey, string editorKey, string validationKey, string tableName, int rowIndex, string columnName, ValidationType validationLevel, string defaultText = "", bool isServerValidation = false, bool showHelp = false, string controlName = "", params ValidationToken[] tokens)
         {
-            ValidationItems.Add(new ValidationPayload
+            ValidationItems.Add(new ValidationPayload()
             {
-                ApplicationKey = ApplicationKey,
-                EditorKey = EditorKey,
-                ValidationKey = ValidationKey,
-                TableName = TableName,
-                RowIndex = RowIndex,
-                ColumnName = ColumnName,
-                ValidationLevel = ValidationLevel,
-                ValidationText = DefaultText,
-                Unnamed1 = Unnamed1,
-                Unnamed2 = Unnamed2,
-                Unnamed3 = Unnamed3,
-                Tokens = Tokens
+                ApplicationKey = applicationKey,
+                EditorKey = editorKey,
+                ValidationKey = validationKey,
+                TableName = tableName,
+                RowIndex = rowIndex,
+                ColumnName = columnName,
+                ValidationLevel = validationLevel,
+                ValidationText = defaultText,
+                IsServerValidation = isServerValidation,
+                ShowHelp = showHelp,
+                ControlName = controlName
             });
         }
 
-        /// <summary>Removes every finding on the given row and column, as callers clear before they check again.</summary>
-        public void ClearValidation(DataRow Row, string ColumnName)
+        /// <summary>
+        /// Removes every finding on this row's column, so that a check can run again.
+        /// </summary>
+        public void ClearValidation(DataRow row, string columnName)
         {
-            string tableName = Row.Table.TableName;
-            int rowIndex = Row.Table.Rows.IndexOf(Row);
-            ValidationItems.RemoveAll(x => x.TableName == tableName && x.RowIndex == rowIndex && x.ColumnName == ColumnName);
+            string tableName = row.Table.TableName;
+            int rowIndex = row.Table.Rows.IndexOf(row);
+            ValidationItems.RemoveAll(x => x.TableName == tableName && x.RowIndex == rowIndex && x.ColumnName == columnName);
         }
-    }
-
-    /// <summary>One validation finding; services report a record locked elsewhere as the key "Locked".</summary>
-    [DataContract]
-    public class ValidationPayload
-    {
-        [DataMember]
-        public string ApplicationKey;
-        [DataMember]
-        public string EditorKey;
-        [DataMember]
-        public string ValidationKey;
-        [DataMember]
-        public string TableName;
-        [DataMember]
-        public int RowIndex;
-        [DataMember]
-        public string ColumnName;
-        [DataMember]
-        public ValidationType ValidationLevel;
-        [DataMember]
-        public string ValidationText;
-        [DataMember]
-        public bool Unnamed1;
-        [DataMember]
-        public bool Unnamed2;
-        [DataMember]
-        public string Unnamed3;
-        [DataMember]
-        public ValidationToken[] Tokens;
-    }
-
-    /// <summary>A value that goes with a finding; callers pass none so far.</summary>
-    [DataContract]
-    public class ValidationToken
-    {
     }
 }

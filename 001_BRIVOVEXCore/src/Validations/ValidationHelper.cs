@@ -9,19 +9,20 @@ namespace BRIVOVEX.Core.Validations
     public class ValidationHelper
     {
         /// <summary>
-        /// One Validation row per finding (its key as the name, its text as the description), with a
-        /// reference to the finding's table, column and row so the viewer can go to the field. Data,
-        /// the keys and the last value only name the caller's data and editor; each finding carries
-        /// its own.
+        /// One Validation row per finding (its key as the name, the text it carries as the
+        /// description), with a reference to the finding's table, column and row so the viewer can go
+        /// to the field. The data, keys and language only name the caller's editor; each finding
+        /// carries its own.
         /// </summary>
-        public dsdValidation FormatValidations(DataSet Data, ValidationCollection Validations, string ApplicationKey, string EditorKey, string Unnamed1 = "")
+        public dsdValidation FormatValidations(DataSet data, ValidationCollection list, string applicationKey, string editorKey, string language = "")
         {
             dsdValidation result = new dsdValidation();
-            foreach (ValidationPayload item in Validations.ValidationItems)
+            foreach (ValidationPayload item in list.ValidationItems)
             {
-                dsdValidation.ValidationRow validation = result.AddValidation(item.ValidationLevel, item.ValidationKey, item.ValidationText);
+                dsdValidation.ValidationRow row = result.AddValidation(item.ValidationLevel, item.ValidationKey, item.ValidationText);
+                // Findings such as "Locked" point at no cell.
                 if (!string.IsNullOrEmpty(item.TableName))
-                    result.ValidationRef.AddValidationRefRow(validation, item.TableName, item.ColumnName, item.RowIndex, null);
+                    result.ValidationRef.AddValidationRefRow(row, item.TableName, item.ColumnName, item.RowIndex, item.ControlName);
             }
             return result;
         }
