@@ -111,9 +111,45 @@ namespace Telerik.Windows.Controls
         }
     }
 
-    /// <summary>Declared in XAML with x:Name and Width only; no member is used in code.</summary>
-    public class RadTimePicker : TextBox
+    /// <summary>
+    /// A RadDateTimePicker in time mode. XAML binds SelectedTime (TimeSpan?); it stays equal to the
+    /// time of SelectedValue, and setting it keeps SelectedValue's date (today when empty).
+    /// </summary>
+    public class RadTimePicker : RadDateTimePicker
     {
+        public static readonly DependencyProperty SelectedTimeProperty =
+            DependencyProperty.Register("SelectedTime", typeof(TimeSpan?), typeof(RadTimePicker),
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedTimeChanged));
+
+        public RadTimePicker()
+        {
+            InputMode = InputMode.TimePicker;
+        }
+
+        public TimeSpan? SelectedTime
+        {
+            get { return (TimeSpan?)GetValue(SelectedTimeProperty); }
+            set { SetValue(SelectedTimeProperty, value); }
+        }
+
+        private static void OnSelectedTimeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var picker = (RadTimePicker)d;
+            var time = (TimeSpan?)e.NewValue;
+            DateTime? value = time == null ? (DateTime?)null : (picker.SelectedValue ?? DateTime.Today).Date + time.Value;
+            if (picker.SelectedValue != value)
+                picker.SetCurrentValue(SelectedValueProperty, value);
+        }
+
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (e.Property != SelectedValueProperty)
+                return;
+            TimeSpan? time = SelectedValue == null ? (TimeSpan?)null : SelectedValue.Value.TimeOfDay;
+            if (SelectedTime != time)
+                SetCurrentValue(SelectedTimeProperty, time);
+        }
     }
 
     /// <summary>Event data of RadNumericUpDown.ValueChanged; BRIVOVEX reads nothing from it.</summary>

@@ -80,7 +80,7 @@ namespace BRIVOVEX.Core.Notification
             {
                 if (HardFail)
                 {
-                    throw new ApplicationException(String.Format("Mail Attacment ID {0} for email was not included in the message ID {1}. Cannot send email.", AttachmentID, MessageID));
+                    throw new ApplicationException(String.Format("Attachment ID {0} for ftp send was not included in the message ID {1}. Cannot ftp file.", AttachmentID, MessageID));
                 }
                 return null;
             }

@@ -143,6 +143,8 @@ namespace BRIVOVEX.Core.Scheduling.Admin
             // Month On Occurrance
             scheduleRow.SetColumnError("EXM_OccurrenceNum", null);
             validationData.ClearValidation(scheduleRow, "EXM_OccurrenceNum");
+            scheduleRow.SetColumnError("ScheduleOccurrenceTargetID", null);
+            validationData.ClearValidation(scheduleRow, "ScheduleOccurrenceTargetID");
 
             // An unrecognised schedule type passes.
             switch (scheduleRow.ScheduleTypeID)
@@ -255,8 +257,8 @@ namespace BRIVOVEX.Core.Scheduling.Admin
             // Only the lower bound of the occurrence target is checked here.
             if (scheduleRow.IsScheduleOccurrenceTargetIDNull() || scheduleRow.ScheduleOccurrenceTargetID <= 0)
             {
-                validationData.AddValidation(DataManager.ValidationType.Error, "Month Number is Required", "Month Number cannot be blank or less than 1.", scheduleRow, "ExecutionInterval");
-                scheduleRow.SetColumnError("ExecutionInterval", "Month Number is Required");
+                validationData.AddValidation(DataManager.ValidationType.Error, "Occurrence Day is Required", "Occurrence Day cannot be blank or less than 1.", scheduleRow, "ScheduleOccurrenceTargetID");
+                scheduleRow.SetColumnError("ScheduleOccurrenceTargetID", "Occurrence Day is Required");
                 passed = false;
             }
             return passed;

@@ -4,7 +4,6 @@ using System.Windows;
 
 using BRIVOVEX.Core.Utility.MsgBox;
 
-using VistaDB.DDA;
 
 using BRIVOVEX.Core.Utility;
 using BRIVOVEX.Core.DataManager;
@@ -54,7 +53,7 @@ namespace BRIVOVEX.Core.Scheduling.Admin
             // at least one schedule row is loaded.
             if (_scheduleData != null && _scheduleData.Data != null && _scheduleData.Data.NFY_Schedule.Count > 0)
             {
-                ppScheduleEditor pp = new ppScheduleEditor();
+                ppScheduling pp = new ppScheduling();
                 pp.DataContext = _scheduleData.Data.NFY_Schedule[0];
                 pp.Manager = this;
                 // Open calls AcceptChanges, so loaded rows read as Unchanged here. Only a row from

@@ -57,6 +57,8 @@ namespace BRIVOVEX.Core.Scheduling.ScheduleProcessing
                 // interval 1 adds nothing and interval 2 jumps to the following Sunday.
                 if (NextRun.DayOfWeek == DayOfWeek.Sunday) NextRun = NextRun.AddDays(7 * (_runInterval - 1));
             }
+            // A run at or past the lifetime end returns 2999-01-01, meaning no further run.
+            if (NextRun.CompareTo(_scheduleEndDate) >= 0) return new DateTime(2999, 1, 1);
             return NextRun;
         }
     }

@@ -78,7 +78,7 @@ namespace BRIVOVEX.Core.Scheduling.Validations
                     ClearSpecificColumnError(e.Row, e.Column.ColumnName);
                     if (e.ProposedValue == null || e.ProposedValue.ToString().Length <= 0)
                     {
-                        dsdValidation.ValidationRow errorRow = _scheduleData.dsValidation.Validation.AddValidationRow("E", "FG Run Window Start", "The Schedule Lifetime Start must be earlier than the Schedule Lifetime End.");
+                        dsdValidation.ValidationRow errorRow = _scheduleData.dsValidation.Validation.AddValidationRow("E", "Schedule Name", "The Schedule Name cannot be blank.");
                         // Errors are keyed by table name, column name and the row's position in
                         // the table, which is how the clearing code finds them again.
                         _scheduleData.dsValidation.ValidationRef.AddValidationRefRow(errorRow, e.Row.Table.TableName, e.Column.ColumnName, e.Row.Table.Rows.IndexOf(e.Row), "NFY_" + e.Column.ColumnName + "_xxx");
