@@ -1,9 +1,6 @@
 using BRIVOVEX.Core.AdhocReport;
 using BRIVOVEX.Core.AdhocReport.DynamicGrid;
-using BRIVOVEX.Core.DataObject;
-using BRIVOVEX.Core.DataObject.Adhoc;
 using BRIVOVEX.Core.Portal;
-using BRIVOVEX.Core.Sourcing;
 using BRIVOVEX.Core.Utility;
 using BRIVOVEX.Core.Utility.MsgBox;
 using System;

@@ -531,7 +531,7 @@ namespace BRIVOVEX.Core.AutoReport
 
                     // v1.2.0 [18/3/2013]-------
                     // users may clean time partially by clicking up and down arrow
-                    if (rr.ActiveFrom.Date != this._savedActiveFrom)
+                    if (!rr.IsActiveFromNull() && rr.ActiveFrom.Date != this._savedActiveFrom)
                     {
                         // Assigning ActiveFrom below raises ColumnChanged again, so the handlers
                         // are detached first; without this the handler re-enters itself on its own
@@ -552,7 +552,7 @@ namespace BRIVOVEX.Core.AutoReport
 
                     // v1.2.0 [18/3/2013]-------
                     // users may clean time partially by clicking up and down arrow
-                    if (rr2.ActiveTo.Date != this._savedActiveTo)
+                    if (!rr2.IsActiveToNull() && rr2.ActiveTo.Date != this._savedActiveTo)
                     {
                         // Detached for the same reason as ActiveFrom, since the write below raises
                         // ColumnChanged again.

@@ -106,7 +106,7 @@ namespace BRIVOVEX.Core.AutoReport
       InitSqlEditors();
       UpdateRecordCounts();
 
-      PartTitle = "Adhoc Report";
+      PartTitle = "Automated Report Editor";
     }
 
     void ReportChildRowChanged(object sender, DataRowChangeEventArgs e)
