@@ -19,10 +19,10 @@ namespace BRIVOVEX.Core.BIE
 		private Boolean _isDisplayed = Utility.Roles.HasAccess("BIERead");
 
 		//Initialize with null, that way each new user with its new portal controller will get its own processor (and view) instances
-		private Portal.PortalController _controller = null;
+		private PortalController _controller = null;
 		private BIEDashboard _bieDashboard = null;
 
-		public BIELink(BRIVOVEX.Core.Portal.PortalController Controller)
+		public BIELink(BRIVOVEX.Core.PortalController Controller)
 		{
 			InitializeComponent();
 			this._controller = Controller;
