@@ -13,8 +13,6 @@ using GalaSoft.MvvmLight.Messaging;
 using BRIVOVEX.Core.Plugin;
 using BRIVOVEX.Core.Utility;
 using BRIVOVEX.Core.Utility.MsgBox;
-using BRIVOVEX.Core.UI;
-using BRIVOVEX.Core.Utility.MVVM;
 using System.Configuration;
 
 namespace BRIVOVEX.Core.DebugHelpers

@@ -1,4 +1,3 @@
-using BRIVOVEX.Core.Transmission.Types;
 using System;
 using System.Collections.Generic;
 using System.Linq;

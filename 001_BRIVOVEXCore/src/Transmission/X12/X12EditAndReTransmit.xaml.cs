@@ -230,7 +230,7 @@ namespace BRIVOVEX.Core.Transmission.X12
             {
                 if (line.StartsWith("ST"))
                 {
-                    String[] tmpElements = line.Split('*');
+                    String[] tmpElements = line.Split(_elementDelimiter);
                     _routingPrefix = tmpElements[2].Substring(0, _maxPrefixLength);
                     Title = _title + "     Routing Prefix: " + _routingPrefix;
                 }

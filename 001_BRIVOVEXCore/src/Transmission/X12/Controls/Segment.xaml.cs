@@ -9,7 +9,6 @@ using System.Windows.Shapes;
 using BRIVOVEX.Core.Transmission.X12;
 
 using System.Windows.Media.Animation;
-using BRIVOVEX.Core.Transmission.Types;
 
 namespace BRIVOVEX.Core.Transmission.X12.Controls
 {
