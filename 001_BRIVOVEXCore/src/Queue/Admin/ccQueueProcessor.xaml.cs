@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using BRIVOVEX.Core.DataManager.dsdValidation;
+using static BRIVOVEX.Core.DataManager.dsdValidation;
 using BRIVOVEX.Core.Part;
 using BRIVOVEX.Core.Utility;
 using BRIVOVEX.Core.Utility.MsgBox;

@@ -3,7 +3,7 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using BRIVOVEX.Core.DataManager.dsdValidation;
+using static BRIVOVEX.Core.DataManager.dsdValidation;
 using BRIVOVEX.Core.Part;
 using BRIVOVEX.Core.Utility;
 
