@@ -492,6 +492,7 @@ namespace BRIVOVEX.Core
                 if (_queueAdminDashboard == null)
                 {
                     _queueAdminDashboard = new QueueAdminDashboard();
+                    AddMenuItems(_queueAdminDashboard);
                     SetCurrentView(_queueAdminDashboard, true);
                 }
                 else
