@@ -114,7 +114,7 @@ namespace BRIVOVEX.Core.Queue.Admin
 			}
 
 			var qdef = QueueDefinition.GetQueueDefByServiceFile(txtServiceFile.Text);
-			var lstProps = qdef.PropertyDefinitions;
+			var lstProps = qdef == null ? new Property[0] : qdef.PropertyDefinitions;
 
 			if (lstProps.Length == 0)
 			{
