@@ -6,9 +6,9 @@ using BRIVOVEX.Core.DataManager;
 namespace BRIVOVEX.Core.Validations
 {
     /// <summary>
-    /// The validation findings that travel with a payload between client and server, each keyed by
-    /// application, editor and validation key and located by table, row ordinal and column. A lock
-    /// held elsewhere comes back as an item with the key "Locked".
+    /// The validation findings of an editor or a service call, as they travel between client and
+    /// server. A finding names its message by application, editor and key; ValidationHelper turns
+    /// the list into the viewer's validation data.
     /// </summary>
     [DataContract]
     public class ValidationCollection
@@ -16,31 +16,36 @@ namespace BRIVOVEX.Core.Validations
         [DataMember]
         public List<ValidationPayload> ValidationItems = new List<ValidationPayload>();
 
-        public ValidationPayload AddValidation(string ApplicationKey, string EditorKey, string ValidationKey, string TableName, int RowOrdinal, string ColumnName, ValidationType ValidationLevel, string ValidationText = "")
+        /// <summary>
+        /// rowIndex is the row's index in its table. defaultText is shown when the message
+        /// dictionary holds no text for the key.
+        /// </summary>
+        public void AddValidation(string applicationKey, string editorKey, string validationKey, string tableName, int rowIndex, string columnName, ValidationType validationLevel, string defaultText = "", bool isServerValidation = false, bool showHelp = false, string controlName = "", params ValidationToken[] tokens)
         {
-            var item = new ValidationPayload()
+            ValidationItems.Add(new ValidationPayload()
             {
-                ApplicationKey = ApplicationKey,
-                EditorKey = EditorKey,
-                ValidationKey = ValidationKey,
-                TableName = TableName,
-                RowOrdinal = RowOrdinal,
-                ColumnName = ColumnName,
-                ValidationLevel = ValidationLevel,
-                ValidationText = ValidationText
-            };
-            ValidationItems.Add(item);
-            return item;
+                ApplicationKey = applicationKey,
+                EditorKey = editorKey,
+                ValidationKey = validationKey,
+                TableName = tableName,
+                RowIndex = rowIndex,
+                ColumnName = columnName,
+                ValidationLevel = validationLevel,
+                ValidationText = defaultText,
+                IsServerValidation = isServerValidation,
+                ShowHelp = showHelp,
+                ControlName = controlName
+            });
         }
 
         /// <summary>
-        /// Removes every finding on this row's column, so that a check can run again from clean.
+        /// Removes every finding on this row's column, so that a check can run again.
         /// </summary>
-        public void ClearValidation(DataRow row, string ColumnName)
+        public void ClearValidation(DataRow row, string columnName)
         {
             string tableName = row.Table.TableName;
-            int rowOrdinal = row.Table.Rows.IndexOf(row);
-            ValidationItems.RemoveAll(x => x.TableName == tableName && x.RowOrdinal == rowOrdinal && x.ColumnName == ColumnName);
+            int rowIndex = row.Table.Rows.IndexOf(row);
+            ValidationItems.RemoveAll(x => x.TableName == tableName && x.RowIndex == rowIndex && x.ColumnName == columnName);
         }
     }
 }

@@ -4,34 +4,33 @@ using BRIVOVEX.Core.DataManager;
 namespace BRIVOVEX.Core.Validations
 {
     /// <summary>
-    /// One validation finding of a ValidationCollection: its keys, the data cell it points at, its
-    /// level and its text.
+    /// One validation finding: the message it names (application, editor and key), its level and
+    /// text, and the cell it points at (table, row index, column and the control showing it).
     /// </summary>
     [DataContract]
     public class ValidationPayload
     {
         [DataMember]
-        public string ApplicationKey { get; set; }
-
+        public string ApplicationKey;
         [DataMember]
-        public string EditorKey { get; set; }
-
+        public string EditorKey;
         [DataMember]
-        public string ValidationKey { get; set; }
-
+        public string ValidationKey;
         [DataMember]
-        public string TableName { get; set; }
-
+        public string TableName;
         [DataMember]
-        public int RowOrdinal { get; set; }
-
+        public int RowIndex;
         [DataMember]
-        public string ColumnName { get; set; }
-
+        public string ColumnName;
         [DataMember]
-        public ValidationType ValidationLevel { get; set; }
-
+        public ValidationType ValidationLevel;
         [DataMember]
-        public string ValidationText { get; set; }
+        public string ValidationText;
+        [DataMember]
+        public bool IsServerValidation;
+        [DataMember]
+        public bool ShowHelp;
+        [DataMember]
+        public string ControlName;
     }
 }
