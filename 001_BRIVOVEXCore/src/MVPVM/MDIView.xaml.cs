@@ -138,7 +138,7 @@ namespace BRIVOVEX.Core.MVPVM
             view.GotFocus -= View_SetFocusField;
             BindingHelper.SetFocusTo((UserControl)sender, _focusPropertyName);
             _focusPropertyName = "";
-            Debug.WriteLine("Focus to " + _focusPropertyName);
+            System.Diagnostics.Debug.WriteLine("Focus to " + _focusPropertyName);
         }
         private MDIViewPane FindOpenedView(object viewModel)
         {
@@ -159,7 +159,7 @@ namespace BRIVOVEX.Core.MVPVM
             if (mdiViewPan == null) return true;
             _discardNextClose = discardChanges;
             mdiViewPan.IsHidden = true;
-            if (!mdiViewPan.IsHidden)
+            if (mdiViewPan.IsHidden)
             {
                 mdiViewPan.Content = null;
                 mdiViewPan.DataContext = null;

@@ -9,7 +9,7 @@ namespace BRIVOVEX.Core.MVPVM
     /// Base for presenter view models. Validation errors come from ValidationController, and a view
     /// model can sync a list of child view models with a set of models.
     /// </summary>
-    public abstract class PresenterViewModelBase : GalaSoft.MvvmLight.ViewModelBase, IPresenterViewModel
+    public abstract class PresenterViewModelBase : GalaSoft.MvvmLight.ViewModelBase, IPresenterViewModel, INotifyDataErrorInfo
     {
         #region Interface Implementation (INotifyDataErrorInfo)
 

@@ -1,4 +1,3 @@
-using BRIVOVEX.Core.Entity.BRIVOVEX;
 using System;
 using System.CodeDom.Compiler;
 using System.ComponentModel;
@@ -10,16 +9,8 @@ using System.Windows.Markup;
 
 namespace BRIVOVEX.Core.User
 {
-	public class AccountLinkLink : UserControl, Portal.IHomeScreenLink, IComponentConnector
+	public partial class AccountLinkLink : UserControl, Portal.IHomeScreenLink
 	{
-		internal StackPanel HeaderListing;
-
-		internal Image HeaderIcon;
-
-		internal Label HeaderTitle;
-
-		private bool _contentLoaded;
-
 		private SettingsPortalController _controller = null;
 		private string _masterTableHeaderName = "Account Link";
 		private string _groupName = "System Management";
@@ -70,44 +61,6 @@ namespace BRIVOVEX.Core.User
 		{
 			get { return _isDisplayed; }
 			set { _isDisplayed = value; }
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (_contentLoaded)
-			{
-				return;
-			}
-			_contentLoaded = true;
-			Uri resourceLocater = new Uri("/BRIVOVEX.Core;component/user/accountlinklink.xaml", UriKind.Relative);
-			Application.LoadComponent(this, resourceLocater);
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			switch (connectionId)
-			{
-				case 1:
-					((Button)target).Click += new RoutedEventHandler(Button_Click);
-					break;
-				case 2:
-					this.HeaderListing = (StackPanel)target;
-					break;
-				case 3:
-					this.HeaderIcon = (Image)target;
-					break;
-				case 4:
-					this.HeaderTitle = (Label)target;
-					break;
-				default:
-					this._contentLoaded = true;
-					break;
-			}
 		}
 	}
 }

@@ -2,8 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Telerik.Windows.Controls.GridView;
-using LumenWorks.Framework.IO.Csv;
-using LumenWorks.Framework.IO;
 using Telerik.Windows.Controls;
 using GalaSoft.MvvmLight.CommandWpf;
 using System.Windows.Controls.Primitives;

@@ -53,12 +53,12 @@ namespace BRIVOVEX.Core.MVPVM.ViewModels
         {
             get
             {
-                return _validationM.Tooltip;
+                return _validationM.IconKey;
             }
             set
             {
-                _validationM.Tooltip = value;
-                RaisePropertyChanged(() => Tooltip);
+                _validationM.IconKey = value;
+                RaisePropertyChanged(() => IconKey);
             }
         }
     }
