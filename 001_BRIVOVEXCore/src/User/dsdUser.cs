@@ -37,6 +37,7 @@ namespace BRIVOVEX.Core.User
             Tables.Add(new UserProfilePropertyDataTable());
             Relations.Add("FK_User_UserProfile", User.Columns["UserID"], UserProfile.Columns["UserID"]);
             Relations.Add("FK_UserProfile_UserProfileSystemRole", UserProfile.Columns["UserProfileID"], UserProfileSystemRole.Columns["UserProfileID"]);
+            Relations.Add("FK_UserProfile_UserProfileProperty", UserProfile.Columns["UserProfileID"], UserProfileProperty.Columns["UserProfileID"]);
         }
 
         public UserDataTable User
@@ -127,8 +128,8 @@ namespace BRIVOVEX.Core.User
         {
             public UserProfileSystemRoleDataTable() : base("UserProfileSystemRole")
             {
-                AddColumn("UserProfileID", typeof(long));
-                AddColumn("SystemRoleKey", typeof(string));
+                AddColumn("UserProfileID", typeof(long), true);
+                AddColumn("SystemRoleKey", typeof(string), true);
             }
 
             public UserProfileSystemRoleRow AddUserProfileSystemRoleRow(UserProfileRow parentUserProfileRowByFK_UserProfile_UserProfileSystemRole, string SystemRoleKey)
@@ -142,6 +143,11 @@ namespace BRIVOVEX.Core.User
         {
             public UserProfilePropertyDataTable() : base("UserProfileProperty")
             {
+                AddIdentity("UserProfilePropertyID");
+                AddColumn("UserProfileID", typeof(long));
+                AddColumn("PropertyName", typeof(string));
+                AddColumn("PropertyValue", typeof(string));
+                AddColumn("Inherit", typeof(bool));
             }
         }
 
@@ -167,6 +173,12 @@ namespace BRIVOVEX.Core.User
             {
                 get { return Get<string>("Name"); }
                 set { Set("Name", value); }
+            }
+
+            public string Password
+            {
+                get { return Get<string>("Password"); }
+                set { Set("Password", value); }
             }
 
             public string ProfileID

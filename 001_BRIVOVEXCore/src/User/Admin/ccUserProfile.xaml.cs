@@ -58,6 +58,7 @@ namespace BRIVOVEX.Core.User.Admin
             // The view must be set before GetCurrentRow, which reads the current row from this
             // view source.
             DataSetHelper.SetPartView(this, this.FindResource("cvsUserProfile"));
+            _data = _manager.Data.UserProfile;
             _data.RowChanged += new System.Data.DataRowChangeEventHandler(UserProfile_RowChanged);
             if (_cancelTracker != null)
                 _cancelTracker.Dispose();
@@ -139,16 +140,16 @@ namespace BRIVOVEX.Core.User.Admin
         }
         private void EditUserProfileRole()
         {
-            DataRowView row = (DataRowView)((Telerik.Windows.Controls.GridViewDataControl)lstUserProfileRole).SelectedItem;
+            DataRowView row = (DataRowView)((Telerik.Windows.Controls.GridView.GridViewDataControl)lstUserProfileRole).SelectedItem;
             if (row == null)
                 return;
         }
 
         private void btnDeleteUserProfileRole_Click(object sender, RoutedEventArgs e)
         {
-            if (((Telerik.Windows.Controls.GridViewDataControl)lstUserProfileRole).SelectedItems.Count > 0)
+            if (((Telerik.Windows.Controls.GridView.GridViewDataControl)lstUserProfileRole).SelectedItems.Count > 0)
             {
-                DataRowView row = (DataRowView)((Telerik.Windows.Controls.GridViewDataControl)lstUserProfileRole).SelectedItems[0];
+                DataRowView row = (DataRowView)((Telerik.Windows.Controls.GridView.GridViewDataControl)lstUserProfileRole).SelectedItems[0];
                 if (row == null)
                     return;
             }
@@ -160,6 +161,7 @@ namespace BRIVOVEX.Core.User.Admin
 
         private void grdUserProfileProperty_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
+            EditUserProfileProperty();
         }
 
         private void btnEditUserProfileProperty_Click(object sender, RoutedEventArgs e)
@@ -168,17 +170,18 @@ namespace BRIVOVEX.Core.User.Admin
         }
         private void EditUserProfileProperty()
         {
-            DataRowView row = (DataRowView)((Telerik.Windows.Controls.GridViewDataControl)lstUserProfileProperty).SelectedItem;
+            DataRowView row = (DataRowView)((Telerik.Windows.Controls.GridView.GridViewDataControl)lstUserProfileProperty).SelectedItem;
             if (row == null)
                 return;
+            _manager.ShowPartByDataRow(row.Row, false);
         }
 
         private void btnDeleteUserProfileProperty_Click(object sender, RoutedEventArgs e)
         {
             // Only the first selected row is deleted, even when several are selected.
-            if (((Telerik.Windows.Controls.GridViewDataControl)lstUserProfileProperty).SelectedItems.Count > 0)
+            if (((Telerik.Windows.Controls.GridView.GridViewDataControl)lstUserProfileProperty).SelectedItems.Count > 0)
             {
-                DataRowView row = (DataRowView)((Telerik.Windows.Controls.GridViewDataControl)lstUserProfileProperty).SelectedItems[0];
+                DataRowView row = (DataRowView)((Telerik.Windows.Controls.GridView.GridViewDataControl)lstUserProfileProperty).SelectedItems[0];
                 if (row == null)
                     return;
 
@@ -202,7 +205,7 @@ namespace BRIVOVEX.Core.User.Admin
         }
         private void EditUserProfileRoleGroup()
         {
-            DataRowView row = (DataRowView)((Telerik.Windows.Controls.GridViewDataControl)lstUserProfileRoleGroup).SelectedItem;
+            DataRowView row = (DataRowView)((Telerik.Windows.Controls.GridView.GridViewDataControl)lstUserProfileRoleGroup).SelectedItem;
             if (row == null)
                 return;
         }
@@ -210,9 +213,9 @@ namespace BRIVOVEX.Core.User.Admin
         private void btnDeleteUserProfileRoleGroup_Click(object sender, RoutedEventArgs e)
         {
             // As with properties, only the first selected group row is deleted.
-            if (((Telerik.Windows.Controls.GridViewDataControl)lstUserProfileRoleGroup).SelectedItems.Count > 0)
+            if (((Telerik.Windows.Controls.GridView.GridViewDataControl)lstUserProfileRoleGroup).SelectedItems.Count > 0)
             {
-                DataRowView row = (DataRowView)((Telerik.Windows.Controls.GridViewDataControl)lstUserProfileRoleGroup).SelectedItems[0];
+                DataRowView row = (DataRowView)((Telerik.Windows.Controls.GridView.GridViewDataControl)lstUserProfileRoleGroup).SelectedItems[0];
                 if (row == null)
                     return;
 

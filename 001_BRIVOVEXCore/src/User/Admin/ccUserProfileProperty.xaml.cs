@@ -51,6 +51,7 @@ namespace BRIVOVEX.Core.User.Admin
             _isLoaded = true;
             // Must come before GetCurrentRow, which reads from this view source.
             DataSetHelper.SetPartView(this, this.FindResource("cvsUserProfileProperty"));
+            _data = _manager.Data.UserProfileProperty;
             _data.RowChanged += new System.Data.DataRowChangeEventHandler(UserProfileProperty_RowChanged);
             if (_cancelTracker != null)
                 _cancelTracker.Dispose();
