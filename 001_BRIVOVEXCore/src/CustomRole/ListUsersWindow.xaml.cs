@@ -64,7 +64,7 @@ namespace BRIVOVEX.Core.CustomRole
     {
       System.Data.DataRowView row = (System.Data.DataRowView)grdUser.SelectedItem;
       if (row != null)
-        new UserManager().Open(modal: false, args: ((User.dsdUser.UserRow)row.Row).UserID);
+        new UserManager().Open(false, ((User.dsdUser.UserRow)row.Row).UserID);
     }
 
     private void cmdDeleteCustRoleFromUsers_Click(object sender, RoutedEventArgs e)

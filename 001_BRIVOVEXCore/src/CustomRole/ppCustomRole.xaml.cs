@@ -250,13 +250,14 @@ namespace BRIVOVEX.Core.CustomRole
         /// <summary>
         /// IsChecked is bound one way, so the model changes only here. Mandatory permissions are
         /// skipped because AddCRSystemRoleRow already sets them. The checkbox is enabled only while
-        /// its system role is selected.
+        /// its system role is selected. The binding also raises Checked and Unchecked when the model
+        /// changed first (on load, or through the other panel's box): then nothing is left to do.
         /// </summary>
         private void chbCustomRolePermission_Checked(object sender, RoutedEventArgs e)
         {
             CheckBox cb = sender as CheckBox;
             Permission p = cb.Tag as Permission;
-            if (!p.Mandatory)
+            if (!p.Mandatory && !p.Selected)
                 p.AddCRSRPermissionRow(this._manager.AddCustomRoleSystemRolePermissionRow(this._payload.Data.CustomRoleSystemRolePermission, p.SystemRole.CRSystemRoleRow));
         }
 
@@ -264,7 +265,7 @@ namespace BRIVOVEX.Core.CustomRole
         {
             CheckBox cb = sender as CheckBox;
             Permission p = cb.Tag as Permission;
-            if (!p.Mandatory)
+            if (!p.Mandatory && p.Selected)
                 p.RemoveCRSRPermissionRow();
         }
 

@@ -11,6 +11,7 @@ using Telerik.Windows.Controls.GridView;
 
 using BRIVOVEX.Core.Utility;
 using System.Data;
+using MsgBox = BRIVOVEX.Core.Utility.MsgBox;
 
 namespace BRIVOVEX.Core.Permission
 {
@@ -203,9 +204,8 @@ namespace BRIVOVEX.Core.Permission
 
                     DataManager.dsdValidation dsv = _profileAPI.DeleteProfilePermission(Cache.SessionToken, profPerm.ProfilePermissionID);
 
-                    // DataSet.HasErrors is true only when some row carries an error. A returned
-                    // validation set without row errors counts as removed.
-                    if (dsv != null && dsv.HasErrors)
+                    // A returned validation row means the permission was not removed.
+                    if (dsv != null && dsv.Validation.Count > 0)
                         MsgBox.MsgBox.Show(this, dsv.Validation[0].Description + "\n\nPermission " + this._permissionKey + " has NOT been removed from Profile: " + prof.Name,
                             dsv.Validation[0].Name, MessageBoxButton.OK, MessageBoxImage.Error);
                     else

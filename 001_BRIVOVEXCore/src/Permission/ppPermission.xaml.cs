@@ -6,7 +6,6 @@ using System.Windows.Input;
 
 using BRIVOVEX.Core.Manager;
 
-using BRIVOVEX.WcfCopyDataService;
 using BRIVOVEX.Core.Part;
 using BRIVOVEX.Core.Utility.Undo;
 using BRIVOVEX.Core.Utility;
