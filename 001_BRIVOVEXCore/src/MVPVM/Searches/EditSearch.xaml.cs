@@ -80,7 +80,7 @@ namespace BRIVOVEX.Core.MVPVM.Searches
                 case "ApplyAdvancedFilters":
                     // Filtering is applied by the FilterControl found in this window's visual
                     // tree.
-                    var filterControl = this.FindVisualChild<FilterControl>();
+                    var filterControl = UIHelper.FindVisualChild<FilterControl>(this);
                     filterControl.ApplyFilter();
                     break;
             }

@@ -1,6 +1,5 @@
 using BRIVOVEX.Core.AdhocReport;
 using BRIVOVEX.Core.MVPVM.Searches.Utilities;
-using BRIVOVEX.Core.MVPVM.Searches.VMCustom;
 using BRIVOVEX.Core.Plugin;
 using BRIVOVEX.Core.Utility;
 using GalaSoft.MvvmLight;

@@ -8,7 +8,6 @@ using BRIVOVEX.Core.Utility;
 using BRIVOVEX.Core.AdhocReport;
 
 using BRIVOVEX.Core.MVPVM.Searches.Utilities;
-using Customers = BRIVOVEX.Core.Properties.ResourceLanguage;
 using System.Collections.ObjectModel;
 
 namespace BRIVOVEX.Core.MVPVM.Searches
