@@ -1,5 +1,4 @@
 using BRIVOVEX.Core.AdhocReport.DynamicGrid;
-using BRIVOVEX.Core.MemberRegistrationEditor;
 using BRIVOVEX.Core.Portal;
 using BRIVOVEX.Core.Prop;
 using BRIVOVEX.Core.Utility;

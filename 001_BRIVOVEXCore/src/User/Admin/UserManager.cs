@@ -24,9 +24,9 @@ namespace BRIVOVEX.Core.User.Admin
         }
 
         /// <summary>
-        /// The profile a user made by Create belongs to.
+        /// The profile a user made by Create belongs to (none when the grid lists every profile).
         /// </summary>
-        public long GridProfileID { get; set; }
+        public long? GridProfileID { get; set; }
 
         public dsdUser Data
         {

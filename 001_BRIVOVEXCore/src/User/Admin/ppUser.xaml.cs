@@ -119,9 +119,9 @@ namespace BRIVOVEX.Core.User.Admin
         }
 
         /// <summary>
-        /// The admin sets the user's password under the rules of the user's profile. An existing
-        /// user's password is changed on the server at once; a new user's travels with the user when
-        /// it is saved.
+        /// The admin sets the user's password under the rules of the user's profile (profile 0 while
+        /// the user has none). An existing user's password is changed on the server at once; a new
+        /// user's travels with the user when it is saved.
         /// </summary>
         private void cmdPassword_Click(object sender, RoutedEventArgs e)
         {
@@ -132,7 +132,9 @@ namespace BRIVOVEX.Core.User.Admin
             window.SetChangeRequestFrom = Cache.ChangeRequestFrom.Admin;
             window.Username = row.Username;
             window.SetFullName = row.Name ?? "";
-            window.SetProfileID = Convert.ToInt64(row.ProfileID);
+            long profileID;
+            long.TryParse(row.ProfileID, out profileID);
+            window.SetProfileID = profileID;
             window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 
             if (window.ShowDialog() == true && isNewUser)
