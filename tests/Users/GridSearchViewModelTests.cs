@@ -15,8 +15,31 @@ namespace BRIVOVEX.Tests.Users
     /// </summary>
     public class GridSearchViewModelTests
     {
+        /// <summary>
+        /// Under Mono a type that once failed to load stays failed in its app domain, and a test that
+        /// enumerates the program's types fails the WPF-bound tab view models that the menu items
+        /// name: the search runs in a fresh domain.
+        /// </summary>
         [Fact]
         public void ChoosingAGroupLoadsEachOfItsReportsSearchesOnce()
+        {
+            AppDomain domain = AppDomain.CreateDomain("search", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(() =>
+                {
+                    // The assertion exceptions do not cross domains; their text does.
+                    try { LoadGroup(); }
+                    catch (Exception ex) { throw new InvalidOperationException(ex.ToString()); }
+                });
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void LoadGroup()
         {
             var service = new FakeAdhocReport();
             var vm = new GridSearchViewModel(service);
