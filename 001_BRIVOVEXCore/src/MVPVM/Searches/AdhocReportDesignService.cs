@@ -9,9 +9,13 @@ namespace BRIVOVEX.Core.MVPVM.Searches
     {
         #region IAdhocReport Members
 
+        /// <summary>
+        /// The search screens read their design-time templates here: the same three as
+        /// GetAllTemplates.
+        /// </summary>
         public dsdAdhocReportTemplate GetAllSearchTemplates(string Token, string AdhocReportName)
         {
-            throw new NotImplementedException();
+            return GetAllTemplates(Token, AdhocReportName);
         }
 
         /// <summary>
