@@ -7,6 +7,7 @@
 //   SelectedItems ObservableCollection<object> (CollectionChanged, LINQ)     <-> DataGrid.SelectedItems
 //   SelectionMode System.Windows.Controls.SelectionMode                      -> DataGridSelectionMode
 //   SelectionChanged EventHandler<SelectionChangeEventArgs>                  <- Selector.SelectionChanged
+//   ItemsSource   object (a DataTable shows through its DefaultView)         -> DataGrid.ItemsSource
 
 using System;
 using System.Collections;
@@ -714,6 +715,25 @@ namespace Telerik.Windows.Controls.GridView
                 if (!string.IsNullOrEmpty(path))
                     Items.GroupDescriptions.Add(new PropertyGroupDescription(path));
             }
+        }
+
+        public static new readonly DependencyProperty ItemsSourceProperty =
+            DependencyProperty.Register("ItemsSource", typeof(object), typeof(GridViewDataControl), new PropertyMetadata(null, OnItemsSourcePropertyChanged));
+
+        /// <summary>
+        /// Any list, or an IListSource such as a DataTable, which the grid shows through its list
+        /// (the table's DefaultView), so its rows show their columns.
+        /// </summary>
+        public new object ItemsSource
+        {
+            get { return GetValue(ItemsSourceProperty); }
+            set { SetValue(ItemsSourceProperty, value); }
+        }
+
+        private static void OnItemsSourcePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var listSource = e.NewValue as IListSource;
+            ((DataGrid)d).ItemsSource = listSource != null ? listSource.GetList() : (IEnumerable)e.NewValue;
         }
     }
 }

@@ -668,12 +668,13 @@ namespace BRIVOVEX.Core.FFImport
         
 
         /// <summary>
-        /// Serial 1 is 1900-01-01, so serial 2 is 1900-01-02 and 1.5 is 1900-01-01 12:00. Values
-        /// outside the DateTime range throw.
+        /// Serial 1 is 1900-01-01, so serial 2 is 1900-01-02 and 1.5 is 1900-01-01 12:00. Excel
+        /// counts a 1900-02-29 that never was (serial 60), so from there on one day less is added:
+        /// serial 61 is 1900-03-01 and 45000 is 2023-03-15. Values outside the DateTime range throw.
         /// </summary>
         public DateTime ConvertFromExcelDate(double ExcelDate)
         {
-          return new DateTime(1900, 1, 1).AddDays(ExcelDate - 1);
+          return new DateTime(1900, 1, 1).AddDays(ExcelDate - (ExcelDate < 60 ? 1 : 2));
 
         }
 

@@ -5,7 +5,6 @@ using BRIVOVEX.Core.DataManager;
 using BRIVOVEX.Core.Utility;
 using BRIVOVEX.Core.Journal;
 //WPF
-using LumenWorks.Framework.IO.Csv;
 using Telerik.Windows.Controls.Diagrams;
 using System.Windows.Controls.Primitives;
 using Telerik.Windows.Controls.GridView;

@@ -39,6 +39,7 @@ namespace BRIVOVEX.Core.Journal
             DataSetHelper.SetPartView(this, _cvsJournal);
             // The part view set just above makes the current item this control's own note row.
             _jRow = (dsdJournal.Journal_JournalRow)((System.Data.DataRowView)_cvsJournal.View.CurrentItem).Row;
+            _journalID = _jRow.JournalID;
 
             // Each read returns a fresh copy of the cached reference data.
             dsdJournalReference refData = JournalCache.ReferenceData;

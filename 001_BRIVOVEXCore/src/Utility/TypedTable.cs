@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -128,6 +129,17 @@ namespace BRIVOVEX.Core.Utility
             var result = new T[rows.Length];
             rows.CopyTo(result, 0);
             return result;
+        }
+
+        private readonly Dictionary<string, bool> _focusFields = new Dictionary<string, bool>();
+
+        /// <summary>
+        /// The columns a validation asked to focus, by column name (set by the parts'
+        /// RefreshValidationFocus).
+        /// </summary>
+        public Dictionary<string, bool> FocusFields
+        {
+            get { return _focusFields; }
         }
     }
 }

@@ -63,7 +63,7 @@ namespace BRIVOVEX.Core.FFImport.WizardControls
             // The choices are rebuilt from the current source columns each time the control loads.
             cboComboBoxCol.ItemsSource = new ObservableCollection<string>(sl);
             
-            grdMappings.ItemsSource = _dsFFImport;
+            grdMappings.ItemsSource = _dsFFImport.DataDefinition;
             grdMappings.DataContext = _dsFFImport;
                        
             ShowBack = true;

@@ -50,7 +50,7 @@ namespace BRIVOVEX.Core.FFImport.WizardControls
       if (_settings.FFImport.Errors.Rows.Count > 0)
       {
         dsImportErrors.Errors.Merge(_settings.FFImport.Errors);
-        grdErrs.ItemsSource = dsImportErrors;
+        grdErrs.ItemsSource = dsImportErrors.Errors;
       }
 
 

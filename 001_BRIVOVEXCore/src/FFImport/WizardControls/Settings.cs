@@ -1,6 +1,5 @@
 using System.IO;
 using System.Windows;
-using BRIVOVEX.CommonObjects;
 using BRIVOVEX.Core.Viewer.WizardViewer;
 using System.Xml.Serialization;
 using System.Data;

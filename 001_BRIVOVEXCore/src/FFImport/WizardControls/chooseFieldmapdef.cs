@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using BRIVOVEX.Core.Viewer.WizardViewer;
 using BRIVOVEX.Core.Utility;
-using BRIVOVEX.Core.ApplicationManager;
 using System.Data;
 using System.Xml;
 using System.IO;
@@ -167,7 +166,7 @@ namespace BRIVOVEX.Core.FFImport.WizardControls
                 tbInfo.Visibility = Visibility.Visible;
                 tbInfo.Foreground = new SolidColorBrush(Colors.Crimson);
                 tbInfo.Text = t;
-                MsgBox.MsgBox.Show(t, "File ERROR", MessageBoxButton.OK, MessageBoxImage.Error);
+                Utility.MsgBox.MsgBox.Show(t, "File ERROR", MessageBoxButton.OK, MessageBoxImage.Error);
                 this.ShowNext = false;
             }
             finally
