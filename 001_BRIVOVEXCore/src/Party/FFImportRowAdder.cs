@@ -70,6 +70,14 @@ namespace BRIVOVEX.Core.Party
           }
         }
 
+        /// <summary>
+        /// A row of a child table, under drParent; parties have none, so no defaults are set.
+        /// </summary>
+        public DataRow AddImportRow(FFImport.FFImport Imp, DataRow drParent, DataTable dt, DataRow drSource)
+        {
+            return DataSetHelper.AddRow(dt, drParent, false);
+        }
+
         public void SaveData(FFImport.FFImport Imp)
         {
             // Clears the flags and text from an earlier run before starting.

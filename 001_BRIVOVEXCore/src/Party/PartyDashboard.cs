@@ -5,7 +5,6 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using CubicOrange.Windows.Forms.ActiveDirectory;
 using BRIVOVEX.Core.AdhocReport.DynamicGrid;
 using BRIVOVEX.Core.DataManager;
 using BRIVOVEX.Core.FFImport;

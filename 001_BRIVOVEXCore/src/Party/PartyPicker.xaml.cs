@@ -8,10 +8,9 @@ using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
-using BRIVOVEX.Core.Utility.SqlHelper.SqlQueryBuilder;
 using BRIVOVEX.Core.Utility;
 using BRIVOVEX.Core.Utility.MsgBox;
-using BRIVOVEX.Core.Utility.RadGridViewHelper;
+using static BRIVOVEX.Core.Utility.RadGridViewHelper;
 using BRIVOVEX.Core.Viewer;
 
 namespace BRIVOVEX.Core.Party

@@ -9,7 +9,6 @@ using BRIVOVEX.Core.Utility.MsgBox;
 using BRIVOVEX.Core.Viewer.WizardViewer;
 using BRIVOVEX.Core.Profile;
 using BRIVOVEX.Core.Utility;
-using BRIVOVEX.Core.Utility.Converters;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 
@@ -58,7 +57,7 @@ namespace BRIVOVEX.Core.FFImport.WizardControls
             }
 
             FFImport _ffImport = _settings.FFImport;
-            ProfileIDToName _pIDToName = new ProfileIDToName();
+            ProfileIDToNameConverter _pIDToName = new ProfileIDToNameConverter();
             // The company box shows the display name of RowAdder.EntityID, not the ID itself.
             this.txtCompany.Text = (string)_pIDToName.Convert(_ffImport.RowAdder.EntityID,typeof(string),null,null);
 
@@ -279,7 +278,7 @@ namespace BRIVOVEX.Core.FFImport.WizardControls
                             DataRow row = _dt.NewRow();
                             for (int cell = wsRow.FirstColIndex; cell <= wsRow.LastColIndex; cell++)
                             {
-                                row[cell] = wsRow.GetCell(cell).StringValue;
+                                row[cell - firstRowCell.FirstColIndex] = wsRow.GetCell(cell).StringValue;
                             }
                             _dt.Rows.Add(row);
                         }
@@ -318,7 +317,7 @@ namespace BRIVOVEX.Core.FFImport.WizardControls
                 FFImport _ffImport = _settings.FFImport;
                 // The picked profile becomes the entity that the import rows are added for.
                 _ffImport.RowAdder.EntityID = _pickerDialog.ProfileID.Value;
-                ProfileIDToName _pIDToName = new ProfileIDToName();
+                ProfileIDToNameConverter _pIDToName = new ProfileIDToNameConverter();
                 this.txtCompany.Text = (string)_pIDToName.Convert(_ffImport.RowAdder.EntityID, typeof(string), null, null);
             }
         }

@@ -32,9 +32,10 @@ namespace BRIVOVEX.Core.FFImport.WizardControls
             ShowCancel = false;  //user won't be able to interrupt the autopost in progress.
             grdErrors.Visibility = System.Windows.Visibility.Collapsed;
 
-            // A fresh error table on each run keeps errors from an earlier attempt out of the
-            // results.
+            // A fresh error table and count on each run keep the preview's errors, and those of an
+            // earlier attempt, out of the results.
             Settings.FFImport.Errors = new dsdImportErrors.ErrorsDataTable();
+            Settings.FFImport.TotalErrors = 0;
 
             // RowAdder must have its data, row count and reset progress before the popup starts
             // RunSaveData.

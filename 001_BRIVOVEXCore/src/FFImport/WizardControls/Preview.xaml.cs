@@ -45,6 +45,8 @@ namespace BRIVOVEX.Core.FFImport.WizardControls
     private void PreviewComplete()
     {
       _cancelPreview = false;
+      // The imported rows of the page's table, as they will be saved.
+      grdPreview.ItemsSource = _settings.FFImport.TestDataSet.Tables[_settings.TableName];
       // The error grid is bound only when there are error rows; otherwise it stays unbound and
       // hidden.
       if (_settings.FFImport.Errors.Rows.Count > 0)
