@@ -7,7 +7,6 @@
 //   SelectedItems ObservableCollection<object> (CollectionChanged, LINQ)     <-> DataGrid.SelectedItems
 //   SelectionMode System.Windows.Controls.SelectionMode                      -> DataGridSelectionMode
 //   SelectionChanged EventHandler<SelectionChangeEventArgs>                  <- Selector.SelectionChanged
-//   ItemsSource   object (a DataTable shows through its DefaultView)         -> DataGrid.ItemsSource
 
 using System;
 using System.Collections;
@@ -717,23 +716,14 @@ namespace Telerik.Windows.Controls.GridView
             }
         }
 
-        public static new readonly DependencyProperty ItemsSourceProperty =
-            DependencyProperty.Register("ItemsSource", typeof(object), typeof(GridViewDataControl), new PropertyMetadata(null, OnItemsSourcePropertyChanged));
-
         /// <summary>
-        /// Any list, or an IListSource such as a DataTable, which the grid shows through its list
-        /// (the table's DefaultView), so its rows show their columns.
+        /// Typed object, as code assigns a DataTable too: a list source (DataTable, DataSet) is
+        /// shown through its list (the table's DefaultView).
         /// </summary>
         public new object ItemsSource
         {
-            get { return GetValue(ItemsSourceProperty); }
-            set { SetValue(ItemsSourceProperty, value); }
-        }
-
-        private static void OnItemsSourcePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            var listSource = e.NewValue as IListSource;
-            ((DataGrid)d).ItemsSource = listSource != null ? listSource.GetList() : (IEnumerable)e.NewValue;
+            get { return base.ItemsSource; }
+            set { base.ItemsSource = value is IListSource ? ((IListSource)value).GetList() : (IEnumerable)value; }
         }
     }
 }
