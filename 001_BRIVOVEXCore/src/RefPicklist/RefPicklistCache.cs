@@ -1,35 +1,34 @@
-using System.Collections.Generic;
 using System.Linq;
 using BRIVOVEX.Core.Utility;
 
 namespace BRIVOVEX.Core.RefPicklist
 {
     /// <summary>
-    /// The reference pick-lists, fetched from IRefPicklist once per context and kept for the
-    /// process; the service takes the context's name.
+    /// The reference picklists of the session, each fetched once per context from IRefPicklist and
+    /// kept in the Cache.
     /// </summary>
     public static class RefPicklistCache
     {
-        private static readonly Dictionary<RefPickListContexts, dsdRefPicklist> _picklists = new Dictionary<RefPickListContexts, dsdRefPicklist>();
-
-        public static dsdRefPicklist GetRefPicklistData(RefPickListContexts context)
+        /// <summary>The entries of the context's picklist.</summary>
+        public static dsdRefPicklist GetRefPicklistData(RefPickListContexts Context)
         {
-            lock (_picklists)
+            string cacheName = string.Format("RefPicklist_{0}", Context);
+            dsdRefPicklist data = (dsdRefPicklist)Cache.GetObject(cacheName);
+
+            if (data == null)
             {
-                dsdRefPicklist data;
-                if (!_picklists.TryGetValue(context, out data))
-                {
-                    data = WCF.Create<IRefPicklist>().GetRefPicklistByContexts(Cache.SessionToken, context.ToString());
-                    _picklists.Add(context, data);
-                }
-                return data;
+                IRefPicklist proxy = WCF.Create<IRefPicklist>();
+                data = proxy.GetRefPicklistByContexts(Cache.SessionToken, Context.ToString());
+                Cache.SetObject(cacheName, data);
             }
+
+            return data;
         }
 
-        /// <summary>True when code is one of the context's codes (exact match).</summary>
-        public static bool ValidateRefPicklistData(string code, RefPickListContexts context)
+        /// <summary>True when the code is an entry of the context's picklist.</summary>
+        public static bool ValidateRefPicklistData(string Code, RefPickListContexts Context)
         {
-            return GetRefPicklistData(context).RefPicklistData.Any(x => x.Code == code);
+            return GetRefPicklistData(Context).RefPicklistData.Any(x => x.Code == Code);
         }
     }
 }

@@ -6,8 +6,7 @@ using BRIVOVEX.Core.Utility;
 namespace BRIVOVEX.Core.RefPicklist
 {
     /// <summary>
-    /// The entries of one or more reference pick-lists (countries, states, provinces...): a code and
-    /// its name.
+    /// The entries of reference picklists (IRefPicklist.GetRefPicklistByContexts): code and name.
     /// </summary>
     [Serializable]
     public class dsdRefPicklist : DataSet

@@ -1,12 +1,12 @@
 using System;
 using System.Data;
 using System.Runtime.Serialization;
+using BRIVOVEX.Core.Utility;
 
 namespace BRIVOVEX.Core.RefPicklist
 {
     /// <summary>
-    /// The pick-lists and contexts a code belongs to (IRefPicklist.GetAllContextsByCode); the client
-    /// reads none of its tables.
+    /// All the reference picklists and contexts of a code (IRefPicklist.GetAllContextsByCode).
     /// </summary>
     [Serializable]
     public class dsdRefPicklistLoad : DataSet
