@@ -183,7 +183,7 @@ namespace BRIVOVEX.Core.Profile
         {
             if (picker.GetSelectedRows().Length == 0)
             {
-                MsgBox.MsgBox.Show(this, "No profiles selected.");
+                Utility.MsgBox.MsgBox.Show(this, "No profiles selected.");
                 return;
             }
             // Only the first selected row is used, even when AllowMultiSelect is true;

@@ -245,7 +245,7 @@ namespace BRIVOVEX.Core.SystemMessages
             }
             catch
             {
-                System.Windows.MessageBox.Show("Delete on the Role failed.");
+                System.Windows.MessageBox.Show("Delete on the Event failed.");
             }
         }
         private void btnDeleteRole_Click(object sender, System.Windows.RoutedEventArgs e)

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using BRIVOVEX.Core.AdhocReport.DynamicGrid;
-using BRIVOVEX.Core.Manager.Dialogs;
 using BRIVOVEX.Core.Portal;
 using BRIVOVEX.Core.Utility;
 using BRIVOVEX.Core.Utility.MsgBox;
@@ -53,7 +52,9 @@ namespace BRIVOVEX.Core.Profile.Admin {
                 // leaves it stuck.
                 Mouse.OverrideCursor = Cursors.Wait;
                 foreach (var r in sel) {
+                    new ProfileManager().Delete(r["Profile_ProfileID"]);
                 }
+                this.grid.RefreshGrid(false);
             } finally {
                 Mouse.OverrideCursor = null;
             }

@@ -55,7 +55,7 @@ namespace BRIVOVEX.Core.Profile.Admin
 
         public long CurrentOpenedID
         {
-            get { return 0; }
+            get { return _profileData.Data == null || _profileData.Data.Profile.Count == 0 ? 0 : _profileData.Data.Profile[0].ProfileID; }
         }
 
         public override bool Close()
@@ -63,7 +63,7 @@ namespace BRIVOVEX.Core.Profile.Admin
             //to unlock at server
             if (!this.ReadOnly && _profileData.LockToken != null && _profileData.LockToken.Length > 0)
             {
-                Profile.IProfile ws = WCF.Create<Profile.IProfile>();
+                IProfile ws = WCF.Create<IProfile>();
 
                 ws.UnlockProfile(Cache.SessionToken, _profileData.LockToken);
 
@@ -117,8 +117,8 @@ namespace BRIVOVEX.Core.Profile.Admin
                 Mouse.OverrideCursor = Cursors.Wait;
                 this.Viewer.IsBusy = true;
 
-                Profile.IProfile ws = WCF.Create<Profile.IProfile>();
-                Profile.ProfileData tmp;
+                IProfile ws = WCF.Create<IProfile>();
+                ProfileData tmp;
 
                 //save data
                 tmp = ws.SaveProfile(Cache.SessionToken, this._profileData, false );
@@ -190,7 +190,7 @@ namespace BRIVOVEX.Core.Profile.Admin
                         }
                     }
                 }
-                IProfile ws = WCF.Create<Profile.IProfile>();
+                IProfile ws = WCF.Create<IProfile>();
 
                 try
                 {
@@ -199,11 +199,12 @@ namespace BRIVOVEX.Core.Profile.Admin
                     // someone else.
                     if (_profileData.Data == null)
                     {
-                        if (MsgBox.MsgBox.Show("The record requested is currently locked for editing. Do you wish to open a read-only copy of this document?", "Open as Read-Only", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                        if (Utility.MsgBox.MsgBox.Show("The record requested is currently locked for editing. Do you wish to open a read-only copy of this document?", "Open as Read-Only", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                         {
                             _profileData = ws.LoadProfile(Cache.SessionToken, true, (long)Args[0]);
-                            ReadOnly = true;
+                            this.ReadOnly = true;
                         }
+                        else return;
                     }
 
                     if(_profileData.Data != null && _profileData.Data.Profile.Count > 0)
@@ -216,7 +217,7 @@ namespace BRIVOVEX.Core.Profile.Admin
                 }
                 catch (Exception ex)
                 {
-                    MsgBox.MsgBox.Show("Error: " + ex.Message);
+                    Utility.MsgBox.MsgBox.Show("Error: " + ex.Message);
                     return;
                 }
 
@@ -224,13 +225,23 @@ namespace BRIVOVEX.Core.Profile.Admin
             }
             else if (Args.Length == 0)
             {
-                MsgBox.MsgBox.Show("Called from menu, args.length = 0, TODO: show open dialog");
+                Utility.MsgBox.MsgBox.Show("Called from menu, args.length = 0, TODO: show open dialog");
             }
         }
 
+        /// <summary>
+        /// Marks profile Args[0] (a boxed long) deleted and saves it, releasing its lock. Returns
+        /// nothing when the profile is locked elsewhere or the server rejects the save.
+        /// </summary>
         public void Delete(params object[] Args)
         {
-            Profile.IProfile ws = WCF.Create<Profile.IProfile>();
+            IProfile ws = WCF.Create<IProfile>();
+            ProfileData profile = ws.LoadProfile(Cache.SessionToken, false, (long)Args[0]);
+            if (profile.Data == null || profile.Data.Profile.Count == 0)
+                return;
+
+            profile.Data.Profile[0].IsDeleted = true;
+            ws.SaveProfile(Cache.SessionToken, profile, true);
         }
     }
 }

@@ -81,6 +81,7 @@ namespace BRIVOVEX.Core.Profile.Admin {
 
             DataSetHelper.SetDataSource(FindResource("cvsPropertyList"), _ref.Property);
             DataSetHelper.SetDataSource(FindResource("cvsPermissionList"), _ref.Permission);
+            DataSetHelper.SetDataSource(FindResource("cvsProfilePermission"), _data.ProfilePermission.Where(x => x.RowState != DataRowState.Deleted));
 
             if (_cancelTracker != null) _cancelTracker.Dispose();
 			// Created after cvsProfile is bound so it tracks the row being edited. Rollback in
@@ -198,7 +199,7 @@ namespace BRIVOVEX.Core.Profile.Admin {
                 // not added twice. New permissions hang off the first Profile row.
                 var rowItem = (from x in _data.ProfilePermission.Where(x => x.RowState != DataRowState.Deleted && x.PermissionKey == cboPermissionSelect.SelectedValue.ToString()) select x).FirstOrDefault();
                 if (rowItem == null) _data.ProfilePermission.AddProfilePermissionRow(_data.Profile.FirstOrDefault(), cboPermissionSelect.SelectedValue.ToString());
-                DataSetHelper.SetDataSource(FindResource("cvsProfilePermission"), _data.ProfilePermission.Select(x => x));
+                DataSetHelper.SetDataSource(FindResource("cvsProfilePermission"), _data.ProfilePermission.Where(x => x.RowState != DataRowState.Deleted));
             }
         }
 
@@ -206,7 +207,7 @@ namespace BRIVOVEX.Core.Profile.Admin {
             var rowItem= (from x in _data.ProfilePermission.Where(x => x.RowState != DataRowState.Deleted && x.PermissionKey == ((RadButton)sender).Tag.ToString()) select x).FirstOrDefault();
             // Delete marks existing rows as Deleted and removes rows that were only added.
             if (rowItem != null) rowItem.Delete();
-            DataSetHelper.SetDataSource(FindResource("cvsProfilePermission"), _data.ProfilePermission.Select(x => x));
+            DataSetHelper.SetDataSource(FindResource("cvsProfilePermission"), _data.ProfilePermission.Where(x => x.RowState != DataRowState.Deleted));
         }
     }
 }

@@ -2,10 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using BRIVOVEX.Core.DataManager;
-using BRIVOVEX.Core.Report.View;
 using BRIVOVEX.Core.Utility.MsgBox;
 using BRIVOVEX.Core.Utility;
-using BRIVOVEX.Core.Picker.View;
 using BRIVOVEX.Core.Session;
 using System.ServiceModel;
 using BRIVOVEX.Core.Portal;
@@ -92,7 +90,7 @@ namespace BRIVOVEX.Core.Profile.ChangeProfile
 
             //Set window title
             Application.Current.Resources["PortalWindowTitle"] = String.Format(Cache.WindowTitleFormat,
-                                                                    Cache.BuildDefinitionName, Cache.DeploymentVersion, Cache.DBName,
+                                                                    Cache.BuildDefinitionName, Cache.DBName, Cache.DeploymentVersion,
                                                                     Cache.GetActiveUsername(),
                                                                     Cache.GetProfileInfo(profileID, false).Profile[0].Name, Cache.GetValue("ReleaseName"));
         }

@@ -174,7 +174,7 @@ namespace BRIVOVEX.Core.Profile.ChangeProfile
 
         private void tvProfileTree_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
-            this.Loaded -= tvProfileTree_Loaded;
+            tvProfileTree.Loaded -= tvProfileTree_Loaded;
             var rootProfileTreeViewItem = tvProfileTree.GetItemByPath(_rootProfile.ProfileID.ToString());
             if (rootProfileTreeViewItem != null)
                 rootProfileTreeViewItem.IsExpanded = true;

@@ -6,7 +6,6 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Windows.Input;
 using BRIVOVEX.Core.Manager;
-using BRIVOVEX.Core.Utility.Attributes;
 using BRIVOVEX.Core.Viewer;
 using BRIVOVEX.Core.Viewer.PopupViewerLight;
 using BRIVOVEX.Core.Utility.MsgBox;
@@ -93,6 +92,8 @@ namespace BRIVOVEX.Core.Profile.Defaults
                 var svc = WCF.Create<IProp>();
                 // SelectedProfileID stays 0 unless something sets it after Open.
                 svc.SetProfilePropertyDefaults(Cache.SessionToken, _payload.SelectedProfileID, _fabData);
+                // The defaults cached for the profiles are read again after a save.
+                PropCache.ResetCache();
                 return true;
             }
             finally
