@@ -52,6 +52,12 @@ namespace BRIVOVEX.Core.SystemMessages
 
             foreach (dsdSystemMessageSimple.SystemMessageRow item in systemMessageTemp.SystemMessage)
             {
+                // A message that comes again because it changed replaces the copy not yet shown,
+                // whose ID would otherwise clash with it.
+                DataRow cached = SystemMessages.SystemMessage.Rows.Find(item.SystemMessageID);
+                if (cached != null && cached.RowState != DataRowState.Deleted)
+                    cached.Delete();
+
                 // Event and role child rows are imported too, so GetSystemMessageEventRows works
                 // on the cached copies.
                 SystemMessages.SystemMessage.ImportRow(item);
