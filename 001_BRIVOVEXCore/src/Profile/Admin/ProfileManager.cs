@@ -230,8 +230,8 @@ namespace BRIVOVEX.Core.Profile.Admin
         }
 
         /// <summary>
-        /// Marks profile Args[0] (a boxed long) deleted and saves it, releasing its lock. Returns
-        /// nothing when the profile is locked elsewhere or the server rejects the save.
+        /// Marks profile Args[0] (a boxed long) deleted and saves it, releasing its lock. A profile
+        /// locked elsewhere is left as it is.
         /// </summary>
         public void Delete(params object[] Args)
         {
