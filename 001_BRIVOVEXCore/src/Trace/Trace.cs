@@ -29,9 +29,25 @@ namespace BRIVOVEX.Core.Trace
 
       /// <summary>
       /// The first Record or Cleanup call builds the instance. The constructor then creates the
-      /// database, loads the server's type list and starts the worker.
+      /// database, loads the server's type list and starts the worker. A constructor that throws
+      /// leaves no instance, so the next call tries again.
       /// </summary>
-      private static readonly Lazy<Trace> _instance = new Lazy<Trace>(() => new Trace());
+      private static Trace _instance;
+      private static readonly object _instanceLock = new object();
+      private static readonly object _flushLock = new object();
+
+      private static Trace Instance
+      {
+         get
+         {
+            lock (_instanceLock)
+            {
+               if (_instance == null)
+                  _instance = new Trace();
+               return _instance;
+            }
+         }
+      }
 
       private string _rootPath = "";
       private int _flushDelay;
@@ -89,11 +105,11 @@ namespace BRIVOVEX.Core.Trace
 
       /// <summary>
       /// Only requests cancellation. A pass that is already sleeping notices the flag once its
-      /// delay ends.
+      /// delay ends. An instance whose constructor threw never started its worker.
       /// </summary>
       ~Trace()
       {
-         if (Initialized)
+         if (Initialized && _worker.WorkerSupportsCancellation)
             _worker.CancelAsync();
       }
 
@@ -102,12 +118,12 @@ namespace BRIVOVEX.Core.Trace
       /// </summary>
       public static void Record(string traceTypeKey, string moduleKey, string title, string description, byte[] data, params Tuple<string, string>[] lookups)
       {
-         _instance.Value.Record(traceTypeKey, moduleKey, title, description, null, data, lookups);
+         Instance.Record(traceTypeKey, moduleKey, title, description, null, data, lookups);
       }
 
       public static void Record(string traceTypeKey, string moduleKey, string title, string description, long profileID, byte[] data, params Tuple<string, string>[] lookups)
       {
-         _instance.Value.Record(traceTypeKey, moduleKey, title, description, profileID, data, lookups);
+         Instance.Record(traceTypeKey, moduleKey, title, description, profileID, data, lookups);
       }
 
       /// <summary>
@@ -123,7 +139,7 @@ namespace BRIVOVEX.Core.Trace
       /// </summary>
       public static void Cleanup()
       {
-         _instance.Value.Flush();
+         Instance.Flush();
       }
 
       private void Save(string traceTypeKey, string moduleKey, string title, string description, long profileID, byte[] data, params Tuple<string, string>[] lookups)
@@ -271,14 +287,16 @@ namespace BRIVOVEX.Core.Trace
       }
 
       /// <summary>
-      /// Reads every local row and sends them in one call. All local rows are deleted only when the
-      /// server reports success.
+      /// Reads every local row and sends them in one call. The rows sent are deleted only when the
+      /// server reports success; rows recorded during the call stay for the next pass. One flush
+      /// runs at a time, so Cleanup never sends the rows the worker is sending.
       /// </summary>
       private void Flush()
       {
          if (!Initialized)
             return;
 
+         lock (_flushLock)
          using (VistaDBConnection conn = new VistaDBConnection(string.Format("Data Source={0}{1}", RootPath, DB_NAME)))
          {
             conn.Open();
@@ -322,14 +340,14 @@ namespace BRIVOVEX.Core.Trace
                {
                   ITrace trace = BRIVOVEX.Core.Utility.WCF.Create<ITrace>();
                   if (trace.Save(Utility.Cache.SessionToken, sendTraces))
-                     Clear();
+                     Clear(sendTraces.Max(x => x.TraceID));
                }
             }
          }
 
       }
 
-      private void Clear()
+      private void Clear(long maxTraceID)
       {
          if (!Initialized)
             return;
@@ -342,7 +360,8 @@ namespace BRIVOVEX.Core.Trace
                using (VistaDBCommand comm = new VistaDBCommand())
                {
                   comm.Connection = conn;
-                  comm.CommandText = "DELETE FROM Trace; DELETE FROM TraceLookup;";
+                  comm.CommandText = "DELETE FROM Trace WHERE TraceID <= @TraceID; DELETE FROM TraceLookup WHERE TraceID <= @TraceID;";
+                  comm.Parameters.Add("@TraceID", maxTraceID);
                   comm.ExecuteNonQuery();
                }
             }
@@ -376,7 +395,7 @@ namespace BRIVOVEX.Core.Trace
                   frame.GetFileName(), frame.GetMethod().Name, frame.GetFileLineNumber());
                throw new BadTypeException(msg);
             }
-            _instance.Value.Save(traceTypeKey, moduleKey, title, description, profileID.Value, data, lookups);
+            Instance.Save(traceTypeKey, moduleKey, title, description, profileID.Value, data, lookups);
          }
          catch (BadTypeException bte)
          {

@@ -217,7 +217,7 @@ namespace BRIVOVEX.Core.Validations.Admin
       CurrentTextBoxHelper.UpdateCurrentTextBoxSource();
 
       // Save changes back to DB
-      _manager.Save();
+      _manager.Save(false);
 
       // Check to see if the record got a database-assigned key
       IsNewRow = _manager._payload.ValidationDataSet.Validation[0].RowState == DataRowState.Added;
