@@ -133,7 +133,7 @@ namespace BRIVOVEX.Core.DataDictionary.Admin
             IEnumerable<dsdDictionary.DictionaryTableFieldRoleRow> q = GetCurrentRow().GetDictionaryTableFieldRoleRows().Where(x => x.RoleName == roleName);
             if (q.Count() > 0)
             {
-                MsgBox.MsgBox.Show("This role has already been added.");
+                Utility.MsgBox.MsgBox.Show("This role has already been added.");
                 return;
             }
 
