@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
-using BRIVOVEX.Core.Profile.Defaults;
 using BRIVOVEX.Core.Prop;
 using BRIVOVEX.Core.Session;
 using BRIVOVEX.Core.Trace;
@@ -25,7 +24,8 @@ namespace BRIVOVEX.Tests.Dictionary
         public TraceFixture()
         {
             Fakes.Use(typeof(ISession), typeof(FakeSession));
-            Fakes.Use(typeof(IProp), typeof(FakeProp));
+            // Its answer is no number, so the worker flushes every second, as with the property missing.
+            Fakes.Use(typeof(IProp), typeof(BRIVOVEX.Tests.Frame.FakeProp));
             Fakes.Use(typeof(ITrace), typeof(FakeTrace));
             Cache.SessionToken = "trace-token";
             File.Delete(Path.Combine(Path.GetDirectoryName(typeof(CoreTrace).Assembly.Location), "TRACE.VDB4"));
@@ -45,7 +45,8 @@ namespace BRIVOVEX.Tests.Dictionary
 
     /// <summary>
     /// Trace against its local store (SQLite through the VistaDB stand-in) with the server side
-    /// swapped: recording, the type filter, flushing and what is deleted after a flush.
+    /// swapped: recording, the type filter, flushing and what is deleted after a flush. The worker
+    /// flushes too, so the tests look at everything sent, whoever sent it.
     /// </summary>
     public class TraceTests : IClassFixture<TraceFixture>
     {
@@ -58,7 +59,7 @@ namespace BRIVOVEX.Tests.Dictionary
             FakeTrace.SaveResult = true;
             FakeTrace.DuringSave = null;
             CoreTrace.Cleanup();
-            FakeTrace.Batches.Clear();
+            FakeTrace.Sent.Clear();
         }
 
         [Fact]
@@ -67,7 +68,7 @@ namespace BRIVOVEX.Tests.Dictionary
             Assert.NotNull(_fixture.FirstCallError);
             CoreTrace.Record("Feature", "TEST", "second", "");
             CoreTrace.Cleanup();
-            Assert.Equal("second", FakeTrace.Batches.Single().Single().Title);
+            Assert.Equal("second", FakeTrace.Titles());
         }
 
         [Fact]
@@ -77,8 +78,8 @@ namespace BRIVOVEX.Tests.Dictionary
             CoreTrace.Record("Feature", "TEST", "by profile", "", 42, null);
             CoreTrace.Cleanup();
 
-            List<TraceM> sent = FakeTrace.Batches.Single();
-            Assert.Equal(new[] { "by session", "by profile" }, sent.Select(x => x.Title));
+            Assert.Equal("by session,by profile", FakeTrace.Titles());
+            List<TraceM> sent = FakeTrace.Sent.ToList();
             Assert.Equal(3, sent[0].ProfileID);
             Assert.Equal(new byte[] { 1, 2 }, sent[0].Data);
             Assert.Equal("Key=Value", string.Join(",", sent[0].TraceLookups.Select(x => x.LookupKey + "=" + x.LookupValue)));
@@ -86,23 +87,24 @@ namespace BRIVOVEX.Tests.Dictionary
             Assert.Empty(sent[1].TraceLookups);
 
             CoreTrace.Cleanup();
-            Assert.Single(FakeTrace.Batches);
+            Assert.Equal("by session,by profile", FakeTrace.Titles());
         }
 
         [Fact]
         public void RowsStayWhenTheSaveFailsAndRowsRecordedDuringTheSaveAreKept()
         {
-            CoreTrace.Record("Feature", "TEST", "A", "");
             FakeTrace.SaveResult = false;
+            CoreTrace.Record("Feature", "TEST", "A", "");
             CoreTrace.Cleanup();
+            Assert.Equal("A", FakeTrace.Titles().Split(',').Distinct().Single());
 
-            FakeTrace.SaveResult = true;
             FakeTrace.DuringSave = () => CoreTrace.Record("Feature", "TEST", "B", "");
+            FakeTrace.SaveResult = true;
             CoreTrace.Cleanup();
-            FakeTrace.DuringSave = null;
             CoreTrace.Cleanup();
 
-            Assert.Equal(new[] { "A", "A", "B" }, FakeTrace.Batches.Select(x => string.Join(",", x.Select(t => t.Title))));
+            Assert.EndsWith("A,B", FakeTrace.Titles());
+            Assert.Single(FakeTrace.Sent.Where(x => x.Title == "B"));
         }
 
         [Fact]
@@ -112,7 +114,7 @@ namespace BRIVOVEX.Tests.Dictionary
             CoreTrace.Record("NoSuchType", "TEST", "unknown", "", new byte[] { 9 });
             CoreTrace.Cleanup();
 
-            TraceM handled = FakeTrace.Batches.Single().Single();
+            TraceM handled = FakeTrace.Sent.Single();
             Assert.Equal("HandledException", handled.TraceTypeKey);
             Assert.Equal("Trace::Save - Invalid Trace Type", handled.Title);
             TraceM rejected = (TraceM)new BinaryFormatter().Deserialize(new MemoryStream(handled.Data));
@@ -121,13 +123,19 @@ namespace BRIVOVEX.Tests.Dictionary
         }
     }
 
-    /// <summary>The trace service: the types it knows, and the batches it is sent.</summary>
+    /// <summary>The trace service: the types it knows, and every trace it is sent.</summary>
     public class FakeTrace : ITrace
     {
         public static bool LoadTypesFails;
         public static bool SaveResult = true;
         public static Action DuringSave;
-        public static List<List<TraceM>> Batches = new List<List<TraceM>>();
+        public static List<TraceM> Sent = new List<TraceM>();
+
+        public static string Titles()
+        {
+            lock (Sent)
+                return string.Join(",", Sent.Select(x => x.Title));
+        }
 
         public List<TraceTypeM> LoadTypes(string token)
         {
@@ -141,29 +149,21 @@ namespace BRIVOVEX.Tests.Dictionary
             };
         }
 
+        /// <summary>DuringSave runs in the first successful save only.</summary>
         public bool Save(string token, List<TraceM> data)
         {
-            Batches.Add(data);
-            if (DuringSave != null)
-                DuringSave();
+            lock (Sent)
+                Sent.AddRange(data);
+            Action during = SaveResult ? DuringSave : null;
+            if (during != null)
+            {
+                DuringSave = null;
+                during();
+            }
             return SaveResult;
         }
 
         public List<TraceM> Load(string token, long traceID) { throw new NotSupportedException(); }
         public List<TraceM> LoadMulti(string token, long[] traceIDs) { throw new NotSupportedException(); }
-    }
-
-    /// <summary>Profile properties: a flush delay long enough that the worker never flushes during the tests.</summary>
-    public class FakeProp : IProp
-    {
-        public string GetProfileProperty(string Token, string PropertyName) { return "3600000"; }
-
-        public string GetProfilePropertyByProfileID(string Token, long ProfileID, string PropertyName) { throw new NotSupportedException(); }
-        public List<DefaultProperty> GetProfilePropertyDefaults(string Token) { throw new NotSupportedException(); }
-        public List<DefaultProperty> GetProfilePropertyDefaultsByProfileID(string token, long profileID) { throw new NotSupportedException(); }
-        public void SetProfilePropertyDefaults(string Token, long ProfileID, dsdFabricatedData Props) { throw new NotSupportedException(); }
-        public void DeleteProfileProperty(string token, long profileID, string propertyName) { throw new NotSupportedException(); }
-        public bool PropertyExists(string token, string PropertyName) { throw new NotSupportedException(); }
-        public dsdProperty GetUserPropertyList(string token) { throw new NotSupportedException(); }
     }
 }
