@@ -6,8 +6,8 @@ using BRIVOVEX.Core.Utility;
 namespace BRIVOVEX.Core.RefPicklist
 {
     /// <summary>
-    /// The rows a dynamic reference pick list offers: a name, up to three more columns whose captions
-    /// head the picker, and their display order.
+    /// The rows a dynamic picker window offers (ISupportDynamicPickerWindow.Data): a name and up to
+    /// three more columns whose captions head the window's columns, in DisplayOrder.
     /// </summary>
     [Serializable]
     public class dsdDynamicRefPicklistPickerData : DataSet

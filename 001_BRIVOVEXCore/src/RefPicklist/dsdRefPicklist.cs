@@ -6,7 +6,7 @@ using BRIVOVEX.Core.Utility;
 namespace BRIVOVEX.Core.RefPicklist
 {
     /// <summary>
-    /// The code and name entries of one or more reference pick-list contexts.
+    /// The entries of reference picklists (IRefPicklist.GetRefPicklistByContexts): code and name.
     /// </summary>
     [Serializable]
     public class dsdRefPicklist : DataSet

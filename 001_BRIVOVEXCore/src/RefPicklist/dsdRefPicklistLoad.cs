@@ -1,12 +1,12 @@
 using System;
 using System.Data;
 using System.Runtime.Serialization;
+using BRIVOVEX.Core.Utility;
 
 namespace BRIVOVEX.Core.RefPicklist
 {
     /// <summary>
-    /// Every reference pick list and context holding a code (IRefPicklist.GetAllContextsByCode); no
-    /// caller reads its content.
+    /// All the reference picklists and contexts of a code (IRefPicklist.GetAllContextsByCode).
     /// </summary>
     [Serializable]
     public class dsdRefPicklistLoad : DataSet
