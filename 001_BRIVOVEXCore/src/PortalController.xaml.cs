@@ -228,6 +228,7 @@ namespace BRIVOVEX.Core
                 if (_userDashboard == null)
                 {
                     _userDashboard = new BRIVOVEX.Core.User.Admin.Dashboard();
+                    AddMenuItems(_userDashboard);
                     SetCurrentView(_userDashboard, true);
                 }
                 else
@@ -273,6 +274,7 @@ namespace BRIVOVEX.Core
                 if (_dicDashboard == null)
                 {
                     _dicDashboard = new BRIVOVEX.Core.DataDictionary.Admin.Dashboard();
+                    AddMenuItems(_dicDashboard);
                     SetCurrentView(_dicDashboard, true);
                 }
                 else
@@ -295,6 +297,7 @@ namespace BRIVOVEX.Core
                 if (_adhocReportDashboard == null)
                 {
                     _adhocReportDashboard = new BRIVOVEX.Core.AdhocReport.Report.Dashboard();
+                    AddMenuItems(_adhocReportDashboard);
                     SetCurrentView(_adhocReportDashboard, true);
                 }
                 else
@@ -470,6 +473,7 @@ namespace BRIVOVEX.Core
                 if (_schedulingDashboard == null)
                 {
                     _schedulingDashboard = new SchedulingDashboard();
+                    AddMenuItems(_schedulingDashboard);
                     SetCurrentView(_schedulingDashboard, true);
                 }
                 else
@@ -519,6 +523,7 @@ namespace BRIVOVEX.Core
                 if (_adhocDashboard == null)
                 {
                     _adhocDashboard = new BRIVOVEX.Core.AdhocReport.Admin.Dashboard();
+                    AddMenuItems(_adhocDashboard);
                     SetCurrentView(_adhocDashboard, true);
                 }
                 else
@@ -541,6 +546,7 @@ namespace BRIVOVEX.Core
                 if (_adhocPickerDashboard == null)
                 {
                     _adhocPickerDashboard = new DashBoardPickers();
+                    AddMenuItems(_adhocPickerDashboard);
                     SetCurrentView(_adhocPickerDashboard, true);
                 }
                 else
@@ -563,6 +569,7 @@ namespace BRIVOVEX.Core
                 if (_adhocGridDashboard == null)
                 {
                     _adhocGridDashboard = new DashBoardGrids();
+                    AddMenuItems(_adhocGridDashboard);
                     SetCurrentView(_adhocGridDashboard, true);
                 }
                 else
