@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using BRIVOVEX.Core.DataManager.dsdValidation;
+using static BRIVOVEX.Core.DataManager.dsdValidation;
 using BRIVOVEX.Core.Part;
 using BRIVOVEX.Core.Utility;
 using BRIVOVEX.Core.Utility.MsgBox;
@@ -114,7 +114,7 @@ namespace BRIVOVEX.Core.Queue.Admin
 			}
 
 			var qdef = QueueDefinition.GetQueueDefByServiceFile(txtServiceFile.Text);
-			var lstProps = qdef.PropertyDefinitions;
+			var lstProps = qdef == null ? new Property[0] : qdef.PropertyDefinitions;
 
 			if (lstProps.Length == 0)
 			{
