@@ -126,11 +126,10 @@ namespace BRIVOVEX.Core.AdhocReport.DynamicGrid
         private void LoadTemplates(bool ForceRefresh)
         {
             string reportName = ReportName;
+
+            _details = Helpers.GetReportDetails(reportName, ForceRefresh);
+
             IAdhocReport proxy = WCF.Create<IAdhocReport>();
-
-            if (_details == null || ForceRefresh)
-                _details = proxy.GetReportDetailsByName(Cache.SessionToken, reportName);
-
             _templates = proxy.GetAllTemplates(Cache.SessionToken, reportName);
 
             if (_templates.AdhocReportTemplate.Count == 0)
@@ -154,10 +153,10 @@ namespace BRIVOVEX.Core.AdhocReport.DynamicGrid
         /// </summary>
         private static dsdAdhocReportTemplate.AdhocReportTemplateRow GetDefaultTemplate(dsdAdhocReportTemplate templates)
         {
-            DataRow[] defaults = templates.AdhocReportTemplate.Select("IsDefault=1", "AdhocReportTemplateID DESC");
+            dsdAdhocReportTemplate.AdhocReportTemplateRow defaultTemplate = Helpers.GetDefaultTemplate(templates);
 
-            if (defaults.Length > 0)
-                return (dsdAdhocReportTemplate.AdhocReportTemplateRow)defaults[0];
+            if (defaultTemplate != null)
+                return defaultTemplate;
 
             return (from x in templates.AdhocReportTemplate
                     orderby Convert.ToString(x["UserID"]) descending,
@@ -322,7 +321,7 @@ namespace BRIVOVEX.Core.AdhocReport.DynamicGrid
         }
 
         /// <summary>
-        /// Answers the template's prompts on a copy of it, runs it with the row limit of option 1
+        /// Answers the template's prompts (Helpers.PopulateUserPromptFields) on a copy of it, runs it with the row limit of option 1
         /// (none when absent) and the watch-list option 11, and shows the flattened result. A
         /// cancelled prompt leaves the rows as they were.
         /// </summary>
@@ -333,7 +332,7 @@ namespace BRIVOVEX.Core.AdhocReport.DynamicGrid
 
             _isDataLoaded = true;
 
-            if (!PromptUserValues(runTemplate))
+            if (!Helpers.PopulateUserPromptFields(runTemplate))
                 return;
 
             int topCount;
@@ -356,21 +355,6 @@ namespace BRIVOVEX.Core.AdhocReport.DynamicGrid
 
             DataSetHelper.SetDataSource(_cvsData, table.DefaultView);
             tbRecordCount.Text = string.Format("{0} records", table.Rows.Count);
-        }
-
-        /// <summary>
-        /// Asks for the values of the smart filters marked IsPrompt. Returns false when the user
-        /// cancels.
-        /// </summary>
-        private static bool PromptUserValues(dsdAdhocReportTemplate runTemplate)
-        {
-            if (!runTemplate.AdhocReportTemplateSmartFilter.Any(x => x.IsPrompt))
-                return true;
-
-            PromptUser prompt = new PromptUser();
-            prompt.DataContext = runTemplate;
-
-            return prompt.ShowDialog() == true;
         }
 
         /// <summary>
