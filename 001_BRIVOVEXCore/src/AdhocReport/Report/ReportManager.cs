@@ -102,14 +102,16 @@ namespace BRIVOVEX.Core.AdhocReport.Report
 
             IAdhocReport service = WCF.Create<IAdhocReport>();
 
-            // The template is loaded read-only, so no lock token is kept. Only the first table of
-            // the loaded set is merged into a fresh dataset.
+            // The template is loaded read-only, so no lock token is kept. Every table of the
+            // loaded set is merged into a fresh dataset and its rows are marked new, so the copy
+            // keeps its columns, filters and options and is saved as a new template.
             AdhocTemplateData LoadedData = service.LoadTemplate(Cache.SessionToken, true, AdhocReportTemplateID);
 
             _adhocTemplateData = new AdhocTemplateData();
             _adhocTemplateData.Data = new dsdAdhocReportTemplate();
 
-            DataSetMerge.MergeTables(LoadedData.Data.Tables[0], _adhocTemplateData.Data.Tables[0]);
+            DataSetMerge.MergeDataSet(LoadedData.Data, _adhocTemplateData.Data);
+            DataSetHelper.SetAdded(_adhocTemplateData.Data);
 
             LaunchViewer();
         }
