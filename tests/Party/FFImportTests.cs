@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -7,15 +8,16 @@ using BRIVOVEX.Core.FFImport;
 using BRIVOVEX.Core.FFImport.WizardControls;
 using BRIVOVEX.Core.Party;
 using BRIVOVEX.Core.Utility;
+using BRIVOVEX.Core.Validations;
 using OfficeOpenXml;
 using Xunit;
 
 namespace BRIVOVEX.Tests.Party
 {
     /// <summary>
-    /// The import core on a small workbook made here: the party dictionary of the party dashboard,
-    /// the sheet's columns mapped onto it, rows converted and grouped into dsdParty, and the
-    /// conversion, server and failure findings.
+    /// The import core on a small workbook made here, as the party dashboard sets it up: the sheet's
+    /// columns mapped onto the party dictionary, rows converted and grouped into dsdParty through the
+    /// party row adder, the conversion and server findings, the per-row save, and the failures.
     /// </summary>
     public class FFImportTests
     {
@@ -28,6 +30,17 @@ namespace BRIVOVEX.Tests.Party
             new[] { "", "", "", "", "", "", "" },
             new[] { "Beta", "2 Side Rd", "Toronto", "on", "ca", "maybe", "M5V 2T6" },
         };
+
+        public FFImportTests()
+        {
+            Fakes.Use(typeof(IParty), typeof(FakeParty));
+            Cache.SessionToken = "import-token";
+            FakeParty.ValidateResult = new ValidationCollection();
+            FakeParty.FailValidate = false;
+            FakeParty.Validated = null;
+            FakeParty.Saved.Clear();
+            FakeParty.SaveFindings.Clear();
+        }
 
         /// <summary>The workbook as EPPlus writes it, read back as the wizard's first page reads an .xlsx.</summary>
         private static DataTable ReadWorkbook()
@@ -61,7 +74,7 @@ namespace BRIVOVEX.Tests.Party
         }
 
         /// <summary>The import as PartyDashboard.ImportItems sets it up, mapped as a user would.</summary>
-        private static FFImport NewImport(PartyRowAdder adder, bool mapFlag)
+        private static FFImport NewImport(bool mapFlag)
         {
             var imp = new FFImport();
             var ds = new dsdParty();
@@ -73,7 +86,7 @@ namespace BRIVOVEX.Tests.Party
             imp.AddDictionaryDefinition(t.ZipcodeColumn, "Postal Code", "The Postal Code of the party.");
             imp.AddDictionaryDefinition(t.CountryColumn, "Country", "The Country of the party.", true);
             imp.AddDictionaryDefinition(t.IsFTZColumn, "Is FTZ", "Is this an FTZ Party?", true);
-            imp.SetRowAdder(adder);
+            imp.SetRowAdder(new FFImportRowAdder { EntityID = 42 });
             imp.SetDestDataSet(ds);
             imp.SetSourceDataTable(ReadWorkbook());
             imp.Progress = new NullProgress();
@@ -81,15 +94,31 @@ namespace BRIVOVEX.Tests.Party
 
             var map = new[] { "Name=Company", "Address1=Street", "City=Town", "State=Prov", "Zipcode=Postal", "Country=Ctry", "IsFTZ=FTZ" };
             foreach (string m in map.Take(mapFlag ? 7 : 6))
-                imp.ImportDataDefinition.DataDefinition.Select("FieldName='" + m.Split('=')[0] + "'")
-                    .Cast<dsdFFImport.DataDefinitionRow>().Single().MappedField = m.Split('=')[1];
+                Definition(imp, m.Split('=')[0]).MappedField = m.Split('=')[1];
             return imp;
+        }
+
+        private static dsdFFImport.DataDefinitionRow Definition(FFImport imp, string field)
+        {
+            return imp.ImportDataDefinition.DataDefinition.Select("FieldName='" + field + "'").Cast<dsdFFImport.DataDefinitionRow>().Single();
+        }
+
+        private static string[] Found(FFImport imp)
+        {
+            return imp.Errors.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)).ToArray();
+        }
+
+        private static ValidationCollection Finding(string key, string column, ValidationType level, string text)
+        {
+            var list = new ValidationCollection();
+            list.AddValidation("BRIVOVEX", "Party", key, "DG35Party_Party", 0, column, level, text);
+            return list;
         }
 
         [Fact]
         public void MapsAndGroupsTheWorkbookRowsIntoParties()
         {
-            var imp = NewImport(new PartyRowAdder { EntityID = 42 }, false);
+            var imp = NewImport(false);
 
             var parties = ((dsdParty)imp.ImportData()).DG35Party_Party;
 
@@ -107,17 +136,16 @@ namespace BRIVOVEX.Tests.Party
         [Fact]
         public void MonitoredRunReportsConversionAndServerFindingsByRowAndSourceColumn()
         {
-            var adder = new PartyRowAdder { EntityID = 42 };
-            adder.ServerResult.AddValidation(ValidationType.Error, "PartyName_Required", "A name is required.", adder.ServerRow(0), "Name");
-            adder.ServerResult.AddValidation(ValidationType.Warning, "PartyState_Invalid", "Unknown state.", adder.ServerRow(0), "State");
-            var imp = NewImport(adder, true);
+            FakeParty.ValidateResult = Finding("PartyName_Required", "Name", ValidationType.Error, "A name is required.");
+            FakeParty.ValidateResult.AddValidation("BRIVOVEX", "Party", "PartyState_Invalid", "DG35Party_Party", 0, "State", ValidationType.Warning, "Unknown state.");
+            var imp = NewImport(true);
 
             imp.ImportDataMonitored();
 
             Assert.Equal("", imp.ErrorText);
             Assert.True(imp._isComplete);
-            Assert.Same(imp.TestDataSet, adder.Validated);
-            var found = imp.Errors.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)).ToArray();
+            Assert.Same(imp.TestDataSet, FakeParty.Validated.Data);
+            var found = Found(imp);
             Assert.Contains(found, x => x.StartsWith("4|Row [4]: Boolean Conversion ERROR! Unable to convert <maybe>") && x.EndsWith("|Error(s)|FTZ|IsFTZ"));
             Assert.Contains("1|A name is required.|Error|Company|Name", found);
             Assert.Contains("1|Unknown state.|Warning|Prov|State", found);
@@ -129,8 +157,8 @@ namespace BRIVOVEX.Tests.Party
         [Fact]
         public void MonitoredRunThatFailsLeavesTheMessageAndIsNotComplete()
         {
-            var adder = new PartyRowAdder { EntityID = 42, Fail = true };
-            var imp = NewImport(adder, false);
+            FakeParty.FailValidate = true;
+            var imp = NewImport(false);
             var progress = new NullProgress();
             imp.Progress = progress;
 
@@ -141,11 +169,47 @@ namespace BRIVOVEX.Tests.Party
             Assert.False(progress.Finished);
 
             // A mapping to a column the sheet lacks stops the import itself the same way.
-            var missing = NewImport(new PartyRowAdder(), false);
-            missing.ImportDataDefinition.DataDefinition.Select("FieldName='City'").Cast<dsdFFImport.DataDefinitionRow>().Single().MappedField = "Region";
+            FakeParty.FailValidate = false;
+            var missing = NewImport(false);
+            Definition(missing, "City").MappedField = "Region";
             missing.ImportDataMonitored();
             Assert.Contains("Region", missing.ErrorText);
             Assert.False(missing._isComplete);
+        }
+
+        [Fact]
+        public void SaveSendsEachPartyAloneAndLogsTheServersErrorsUnderTheSourceColumn()
+        {
+            var imp = NewImport(false);
+            imp.ImportDataMonitored();
+            FakeParty.SaveFindings["Beta"] = Finding("PartyZipcode_InvalidFormat", "Zipcode", ValidationType.Error, "Bad postal code.");
+            FakeParty.SaveFindings["Acme"] = Finding("PartyState_Invalid", "State", ValidationType.Warning, "Unknown state.");
+            var adder = imp.RowAdder;
+            var progress = new NullProgress();
+            // As the wizard's final screen starts the save.
+            imp.Errors = new dsdImportErrors.ErrorsDataTable();
+            imp.TotalErrors = 0;
+            adder.DataToImport = imp.TestDataSet;
+            adder.RowCountToImport = imp.RowCountToImport;
+            adder.RowCounterImportProgress = 0;
+            adder.Progress = progress;
+
+            adder.SaveData(imp);
+
+            Assert.True(adder.IsCompleteSave());
+            Assert.True(progress.Finished);
+            Assert.Equal(new[] { "Acme", "Beta" }, FakeParty.Saved.Select(x => x.DG35Party_Party.Single().Name));
+            Assert.All(FakeParty.Saved, x => Assert.Equal(42L, x.DG35Party_Party[0].ProfileID));
+            Assert.Equal(new[] { "0|PartyZipcode_InvalidFormat|Error|Postal|Zipcode" }, Found(imp));
+            Assert.Equal(1, imp.TotalErrors);
+            Assert.Equal(2, adder.RowCounterImportProgress);
+
+            // An error on a column the import does not map ends the save.
+            FakeParty.SaveFindings["Acme"] = Finding("PartyNum_Required", "PartyNum", ValidationType.Error, "A number is required.");
+            adder.SaveData(imp);
+            Assert.False(adder.IsCompleteSave());
+            Assert.NotEqual("", adder.GetErrorText());
+            Assert.Equal(adder.GetErrorText(), imp.ErrorText);
         }
 
         [Fact]
@@ -158,50 +222,41 @@ namespace BRIVOVEX.Tests.Party
             Assert.Equal(new DateTime(2023, 3, 15), imp.ConvertFromExcelDate(45000));
         }
 
-        /// <summary>Stands in for the party row adder: party rows from their defaults, stamped with EntityID.</summary>
-        private class PartyRowAdder : ISupportFFImport
+        /// <summary>
+        /// A party service: Validate answers with the findings the test sets, Save hands each party
+        /// back with the findings set for its name; both keep what they received.
+        /// </summary>
+        public class FakeParty : IParty
         {
-            public readonly dsdValidation ServerResult = new dsdValidation();
-            private readonly dsdParty _rowsForServer = new dsdParty();
-            public DataSet Validated;
-            public bool Fail;
+            public static ValidationCollection ValidateResult = new ValidationCollection();
+            public static bool FailValidate;
+            public static PARTY_PAYLOAD Validated;
+            public static readonly List<dsdParty> Saved = new List<dsdParty>();
+            public static readonly Dictionary<string, ValidationCollection> SaveFindings = new Dictionary<string, ValidationCollection>();
 
-            public DataRow ServerRow(int index)
+            public ValidationCollection Validate(string Token, PARTY_PAYLOAD Data)
             {
-                while (_rowsForServer.DG35Party_Party.Count <= index)
-                    DataSetHelper.AddRow(_rowsForServer.DG35Party_Party);
-                return _rowsForServer.DG35Party_Party[index];
-            }
-
-            public long EntityID { get; set; }
-            public IProgressContext Progress { get; set; }
-            public DataSet DataToImport { get; set; }
-            public int RowCountToImport { get; set; }
-            public int RowCounterImportProgress { get; set; }
-
-            public DataRow AddImportRow(FFImport Imp, DataTable dt, DataRow drSource)
-            {
-                var row = (dsdParty.DG35Party_PartyRow)DataSetHelper.DefaultRow(dt);
-                row.ProfileID = Imp.RowAdder.EntityID;
-                dt.Rows.Add(row);
-                return row;
-            }
-
-            public DataRow AddImportRow(FFImport Imp, DataRow drParent, DataTable dt, DataRow drSource) { throw new NotSupportedException(); }
-
-            public dsdValidation ValidateServerData(FFImport Imp, DataSet dsData)
-            {
-                if (Fail)
+                if (FailValidate)
                     throw new InvalidOperationException("The service is not available.");
-                Validated = dsData;
-                return ServerResult;
+                Validated = Data;
+                return ValidateResult;
             }
 
             public int ValidationProgress() { return 0; }
-            public void SaveData(FFImport Imp) { throw new NotSupportedException(); }
-            public bool IsCompletePostProcessing() { throw new NotSupportedException(); }
-            public bool IsCompleteSave() { throw new NotSupportedException(); }
-            public string GetErrorText() { throw new NotSupportedException(); }
+
+            public PARTY_PAYLOAD Save(string Token, PARTY_PAYLOAD Data, bool UnlockAfterSave)
+            {
+                Saved.Add(Data.Data);
+                ValidationCollection findings;
+                if (!SaveFindings.TryGetValue(Data.Data.DG35Party_Party[0].Name, out findings))
+                    findings = new ValidationCollection();
+                return new PARTY_PAYLOAD { Data = Data.Data, ValidationList = findings };
+            }
+
+            public PARTY_PAYLOAD Load(string Token, long PartyID, bool ReadOnly) { throw new NotSupportedException(); }
+            public PARTY_PAYLOAD LoadMulti(string Token, long[] PartyID, bool ReadOnly) { throw new NotSupportedException(); }
+            public dsdParty LoadPartyPickerData(string Token, string QueryFilters) { throw new NotSupportedException(); }
+            public void Unlock(string Token, string LockToken) { throw new NotSupportedException(); }
         }
 
         private class NullProgress : IProgressContext
