@@ -778,7 +778,7 @@ namespace BRIVOVEX.Core.Portal
 			if (String.IsNullOrEmpty(linkPromptDismissed))
 				linkPromptDismissed = PropCache.GetProfileProperty("SBNET_AccountLinkRequestDismissed");
 			// The comparison is case-insensitive, so "True" stored from bool.ToString() matches.
-			if (linkPromptDismissed.ToUpper() != "TRUE")//They have not selected Yes or No yet.
+			if ((linkPromptDismissed ?? "").ToUpper() != "TRUE")//They have not selected Yes or No yet.
 			{
 				bool dismissAlert;
 				// Prompt the user to choose to link accounts
