@@ -53,7 +53,7 @@ namespace BRIVOVEX.LaunchPad
             Cache.CacheStorage = new StaticCacheStorage();
             Cache.ProxyServer = this.GetSetting(SettingsData, "ProxyServer");
             Cache.ProxyAuthUser = this.GetSetting(SettingsData, "ProxyUsername");
-            Cache.ProxyAuthPassword = this.GetSetting(SettingsData, "ProxyPassword");
+            Cache.ProxyAuthPassword = Encoding.Unicode.GetString(Convert.FromBase64String(this.GetSetting(SettingsData, "ProxyPassword")));
             Cache.ProxyAuthType = this.GetSetting(SettingsData, "ProxyAuth");
             ForceSoftwareRendering = this.GetSetting(SettingsData, "ForceSoftwareRendering") == "1";
 
@@ -447,7 +447,7 @@ namespace BRIVOVEX.LaunchPad
 
             string password = Cache.ProxyAuthPassword;
             if (password != null && password != "")
-                sb.AppendFormat(" -proxyauthpassword \"{0}\"", System.Text.ASCIIEncoding.Unicode.GetString(Convert.FromBase64String(password)));
+                sb.AppendFormat(" -proxyauthpassword \"{0}\"", password);
 
             if (ForceSoftwareRendering)
                 sb.Append(" -ForceSoftwareRendering 1");

@@ -410,7 +410,7 @@ namespace BRIVOVEX.LaunchPad
             // Now set that up for use.
             Cache.ProxyServer = GetSetting("ProxyServer");
             Cache.ProxyAuthUser = GetSetting("ProxyUsername");
-            Cache.ProxyAuthPassword = GetSetting("ProxyPassword");
+            Cache.ProxyAuthPassword = Encoding.Unicode.GetString(Convert.FromBase64String(GetSetting("ProxyPassword")));
             Cache.ProxyAuthType = GetSetting("ProxyAuth");
             Cache.WCFRoot = _baseURI;
 
@@ -553,7 +553,7 @@ namespace BRIVOVEX.LaunchPad
 
             string proxyAuthPassword = Cache.ProxyAuthPassword;
             if (proxyAuthPassword != null && proxyAuthPassword != "")
-                arguments.AppendFormat(" -proxyauthpassword \"{0}\"", Encoding.Unicode.GetString(Convert.FromBase64String(proxyAuthPassword)));
+                arguments.AppendFormat(" -proxyauthpassword \"{0}\"", proxyAuthPassword);
 
             if (_forceSoftwareRender)
                 arguments.Append(" -ForceSoftwareRendering 1");
