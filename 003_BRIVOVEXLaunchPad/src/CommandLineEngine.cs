@@ -114,7 +114,11 @@ namespace BRIVOVEX.LaunchPad
             dsdSessionInfo.SessionPropertyRow SessionPropertyRow = SessionData.SessionProperty.Where(x =>
                 x.PropertyName == "Session_SelectedReleaseKey").FirstOrDefault();
 
-            if (SessionPropertyRow == null)
+            // A release key the user no longer has counts as none: the user chooses again.
+            if (SessionPropertyRow != null)
+                SelectedRelease = ReleaseData.Release.Where(x => x.ReleaseKey == SessionPropertyRow.PropertyValue).FirstOrDefault();
+
+            if (SelectedRelease == null)
             {
                 SelectedRelease = this.SelectRelease(ReleaseData);
                 if (SelectedRelease != null)
@@ -126,10 +130,6 @@ namespace BRIVOVEX.LaunchPad
                     SettingsData.Dispose();
                     return;
                 }
-            }
-            else
-            {
-                SelectedRelease = ReleaseData.Release.Where(x => x.ReleaseKey == SessionPropertyRow.PropertyValue).FirstOrDefault();
             }
 
             if (SessionProperty == null)
