@@ -240,6 +240,12 @@ namespace BRIVOVEX.Core.DataDictionary
             public DictionaryRoleRow(DataRowBuilder builder) : base(builder)
             {
             }
+
+            public string RoleName
+            {
+                get { return Get<string>("RoleName"); }
+                set { Set("RoleName", value); }
+            }
         }
 
         public class DictionaryTableRow : TypedRow
@@ -286,6 +292,12 @@ namespace BRIVOVEX.Core.DataDictionary
             {
                 get { return Get<long>("DictionaryTableID"); }
                 set { Set("DictionaryTableID", value); }
+            }
+
+            public string FieldName
+            {
+                get { return Get<string>("FieldName"); }
+                set { Set("FieldName", value); }
             }
 
             public DictionaryTableRow DictionaryTableRow
