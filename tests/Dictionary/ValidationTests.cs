@@ -1,7 +1,9 @@
+using System;
 using System.Data;
 using System.Linq;
 using BRIVOVEX.Core.DataManager;
 using BRIVOVEX.Core.Validations;
+using BRIVOVEX.Core.Validations.Admin;
 using Xunit;
 
 namespace BRIVOVEX.Tests.Dictionary
@@ -39,19 +41,50 @@ namespace BRIVOVEX.Tests.Dictionary
         }
 
         [Fact]
-        public void FindingsBecomeValidationRowsWithTheirTextAndTheCellTheyPointAt()
+        public void FindingsTakeTheEditorsMessageElseTheirOwnTextAndMarkTheirCells()
         {
+            Fakes.Use(typeof(IValidation), typeof(FakeValidation));
+            FakeValidation.Messages = new dsdValidationData();
+            FakeValidation.Messages.Validation.Rows.Add("SBNET", "ValidationAdmin", "ValidationKey_Required", "EN", "Enter a validation name.");
+            DataTable table = NewValidationTable();
+            table.Rows.Add("", "");
+            table.Rows.Add("", "");
             var list = new ValidationCollection();
             list.AddValidation("SBNET", "ValidationAdmin", "ValidationKey_Required", "Validation", 0, "ValidationKey", ValidationType.Error, "Validation Name is required.");
             list.AddValidation("SBNET", "ValidationAdmin", "ValidationText_Required", "Validation", 1, "ValidationText", ValidationType.Warning, "Text is required.", false, false, "txtValidationText");
             list.ValidationItems.Add(new ValidationPayload { ValidationKey = "Locked", ValidationText = "Locked by jdoe", ValidationLevel = ValidationType.Information });
 
-            dsdValidation result = new ValidationHelper().FormatValidations(NewValidationTable().DataSet, list, "SBNET", "ValidationAdmin", "");
+            dsdValidation result = new ValidationHelper().FormatValidations(table.DataSet, list, "SBNET", "ValidationAdmin", "");
 
-            Assert.Equal("E:Validation Name is required.|W:Text is required.|I:Locked by jdoe", string.Join("|", result.Validation.Select(x => x.Type + ":" + x.Description)));
+            Assert.Equal("SBNET|ValidationAdmin|False", FakeValidation.Asked);
+            Assert.Equal("E:Enter a validation name.|W:Text is required.|I:Locked by jdoe", string.Join("|", result.Validation.Select(x => x.Type + ":" + x.Description)));
             Assert.Equal("Validation.ValidationKey.0.|Validation.ValidationText.1.txtValidationText", string.Join("|", result.ValidationRef.Select(x => x.TableName + "." + x.ColumnName + "." + x.RowOrdinal + "." + x["ControlName"])));
-            Assert.Equal("ValidationKey_Required", result.ValidationRef[0].ValidationRow.Name);
+            Assert.Equal("Enter a validation name.", table.Rows[0].GetColumnError("ValidationKey"));
+            Assert.Equal("Text is required.", table.Rows[1].GetColumnError("ValidationText"));
             Assert.True(result.HasValidationErrors());
         }
+    }
+
+    /// <summary>A validation service that answers every editor with the messages the test sets and keeps what it was asked.</summary>
+    public class FakeValidation : IValidation
+    {
+        public static dsdValidationData Messages = new dsdValidationData();
+        public static string Asked;
+
+        public dsdValidationData GetValidationsByAppEditor(string Token, string ApplicationName, string EditorName, bool IsServerValidation = false)
+        {
+            Asked = ApplicationName + "|" + EditorName + "|" + IsServerValidation;
+            return Messages;
+        }
+
+        public dsdValidationData GetAllValidationsByApp(string Token, string ApplicationName) { throw new NotSupportedException(); }
+        public dsdValidationData GetValidationsByAppEditorKey(string Token, string ApplicationName, string EditorName, string ValidationKey) { throw new NotSupportedException(); }
+        public dsdValidationReference LoadReferenceData(string Token) { throw new NotSupportedException(); }
+        public ValidationEditorPayload Load(string Token, string ApplicationName, string EditorName, string ValidationKey, bool ReadOnly) { throw new NotSupportedException(); }
+        public ValidationEditorPayload Save(string Token, ValidationEditorPayload Data, bool UnlockAfterSave) { throw new NotSupportedException(); }
+        public bool Delete(string Token, string ApplicationName, string EditorName, string ValidationKey) { throw new NotSupportedException(); }
+        public void Unlock(string Token, string LockToken) { throw new NotSupportedException(); }
+        public bool SaveModuleRecord(string Token, dsdValidationReference Data) { throw new NotSupportedException(); }
+        public bool SaveEditorRecord(string Token, dsdValidationReference Data) { throw new NotSupportedException(); }
     }
 }

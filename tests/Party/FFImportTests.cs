@@ -34,6 +34,8 @@ namespace BRIVOVEX.Tests.Party
         public FFImportTests()
         {
             Fakes.Use(typeof(IParty), typeof(FakeParty));
+            Fakes.Use(typeof(IValidation), typeof(BRIVOVEX.Tests.Dictionary.FakeValidation));
+            BRIVOVEX.Tests.Dictionary.FakeValidation.Messages = new dsdValidationData();
             Cache.SessionToken = "import-token";
             FakeParty.ValidateResult = new ValidationCollection();
             FakeParty.FailValidate = false;
