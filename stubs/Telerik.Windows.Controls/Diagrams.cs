@@ -220,7 +220,10 @@ namespace Telerik.Windows.Controls
                 handler(this, new ShapeSerializationRoutedEventArgs(shape));
         }
 
-        /// <summary>A shape dragged from the toolbox: a new shape of the same type is placed at the drop point.</summary>
+        /// <summary>
+        /// A shape dragged from the toolbox: a new shape of the same type is placed at the drop point.
+        /// The drop is left unhandled, so the diagram's own Drop handlers run after this.
+        /// </summary>
         protected override void OnDrop(DragEventArgs e)
         {
             base.OnDrop(e);
@@ -233,7 +236,6 @@ namespace Telerik.Windows.Controls
             Canvas.SetTop(shape, point.Y);
             Items.Add(shape);
             RaiseShapeDeserialized(shape);
-            e.Handled = true;
         }
 
         private static string Number(double value)
