@@ -172,8 +172,8 @@ namespace BRIVOVEX.Core.Deployment.Admin
             }
 
             IRelease R = WCF.Create<IRelease>();
-            // Validation results come back with the saved data; only the lock token is taken from
-            // the result, and the local rows are then marked unchanged.
+            // The lock token and the server's findings are taken from the result, and the local
+            // rows are then marked unchanged.
             ReleaseData Result = R.Save(Cache.SessionToken, _releaseData, false);
 
             //Clear Cache
@@ -181,6 +181,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
 
             //Set LockToken
             this._releaseData.LockToken = Result.LockToken;
+            _releaseData.Validation = Result.Validation;
             // Accepting changes clears HasChanges, which DeployFiles requires before it will
             // deploy.
             _releaseData.Data.AcceptChanges();

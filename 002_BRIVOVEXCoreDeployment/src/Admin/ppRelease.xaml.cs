@@ -56,6 +56,8 @@ namespace BRIVOVEX.Core.Deployment.Admin
             DataSetHelper.SetPartView(this, (CollectionViewSource)FindResource("cvsRelease"));
 
             _data = DataSetHelper.GetDataTableFromViewSource<dsdRelease.ReleaseDataTable>((CollectionViewSource)FindResource("cvsRelease"));
+            // Only a new release's key may be entered; an existing release keeps its key.
+            txtKey.IsReadOnly = !IsNewRow;
 
             // All child views bind to tables of the same dataset as the release row. Edits to
             // lookups, permissions and links therefore stay with that row's dataset.
