@@ -322,6 +322,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
         /// <param name="e">The <see cref="MouseButtonEventArgs"/> instance containing the event data.</param>
         private void grdDeploymentProperty_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
+            EditDeploymentProperty();
         }
 
         /// <summary>
