@@ -14,11 +14,11 @@ namespace BRIVOVEX.Core.Deployment {
             // Cache-aside: fetch from the service on the first call and reuse the result after
             // that. If the service returns null, nothing is held, so the next call fetches again.
             // The key string must match ClearCache.
-            if ((BRIVOVEX.Core.Utility.Cache.GetObject ( "Deployment_Reference3" ) == null)) {
+            if ((BRIVOVEX.Core.Utility.Cache.GetObject ( "Deployment_Reference" ) == null)) {
                 BRIVOVEX.Core.Deployment.IDeployment3 c = BRIVOVEX.Core.Utility.WCF.Create<BRIVOVEX.Core.Deployment.IDeployment3>();
-                BRIVOVEX.Core.Utility.Cache.SetObject("Deployment_Reference3", c.GetReferenceData ( BRIVOVEX.Core.Utility.Cache.SessionToken ));
+                BRIVOVEX.Core.Utility.Cache.SetObject("Deployment_Reference", c.GetReferenceData ( BRIVOVEX.Core.Utility.Cache.SessionToken ));
             }
-            return ((BRIVOVEX.Core.Deployment.dsdDeploymentRef3)(BRIVOVEX.Core.Utility.Cache.GetObject ( "Deployment_Reference3" )));
+            return ((BRIVOVEX.Core.Deployment.dsdDeploymentRef3)(BRIVOVEX.Core.Utility.Cache.GetObject ( "Deployment_Reference" )));
         }
         
         /// <summary>
@@ -231,7 +231,7 @@ namespace BRIVOVEX.Core.Deployment {
         public static void ClearCache() {
             // After this, each Get method fetches from the service again on its next call. Keep
             // these keys in step with the Get methods.
-            BRIVOVEX.Core.Utility.Cache.ClearObject("Deployment_Reference3");
+            BRIVOVEX.Core.Utility.Cache.ClearObject("Deployment_Reference");
             BRIVOVEX.Core.Utility.Cache.ClearObject("Available_Deployments");
             BRIVOVEX.Core.Utility.Cache.ClearObject("All_Deployments");
             BRIVOVEX.Core.Utility.Cache.ClearObject("Available_Releases");

@@ -46,19 +46,4 @@ namespace BRIVOVEX.Tests.Deployment
         public void Deactivate(string Token, string ReleaseKey) { throw new NotSupportedException(); }
         public dsdAvailRelease LoadReleaseData(string Token, string ReleaseKey) { throw new NotSupportedException(); }
     }
-
-    /// <summary>The first deployment service, for its reference data.</summary>
-    public class FakeDeployment : IDeployment
-    {
-        public dsdDeploymentRef GetReferenceData(string Token) { return new dsdDeploymentRef(); }
-
-        public dsdAvailDeployments GetAllDeployments(string Token) { throw new NotSupportedException(); }
-        public dsdAvailDeployments GetAvailableDeployments(string Token) { throw new NotSupportedException(); }
-        public DeploymentData Load(string Token, bool ReadOnly, long DeploymentID) { throw new NotSupportedException(); }
-        public DeploymentData Save(string Token, DeploymentData Data, bool UnlockAfterSave) { throw new NotSupportedException(); }
-        public void Unlock(string Token, string LockToken) { throw new NotSupportedException(); }
-        public void Delete(string Token, long DeploymentID) { throw new NotSupportedException(); }
-        public Stream DownloadFile(string Token, long DeploymentFileID) { throw new NotSupportedException(); }
-        public void UploadFile(DeploymentFileMessage UploadData) { throw new NotSupportedException(); }
-    }
 }

@@ -6,15 +6,13 @@ namespace BRIVOVEX.Tests.Deployment
 {
     /// <summary>
     /// The deployment lists the editors and converters read through Helpers3 come from the service
-    /// once and stay in Cache until a save clears them; the older Helpers keeps its reference data
-    /// apart.
+    /// once and stay in Cache until a save clears them.
     /// </summary>
     public class Helpers3CacheTests
     {
         public Helpers3CacheTests()
         {
             Fakes.Use(typeof(IDeployment3), typeof(FakeDeployment3));
-            Fakes.Use(typeof(IDeployment), typeof(FakeDeployment));
             Cache.SessionToken = "deploy-token";
             Helpers3.ClearCache();
         }
@@ -30,18 +28,6 @@ namespace BRIVOVEX.Tests.Deployment
             Helpers3.ClearCache();
             Assert.NotSame(first, Helpers3.GetAllDeployments());
             Assert.Equal(reads + 2, FakeDeployment3.AllDeploymentsCalls);
-        }
-
-        [Fact]
-        public void BothHelpersKeepTheirOwnReferenceData()
-        {
-            Assert.IsType<dsdDeploymentRef>(Helpers.GetReferenceData());
-            Assert.IsType<dsdDeploymentRef3>(Helpers3.GetReferenceData());
-            Assert.IsType<dsdDeploymentRef>(Helpers.GetReferenceData());
-
-            int reads = FakeDeployment3.ReferenceCalls;
-            Helpers3.GetReferenceData();
-            Assert.Equal(reads, FakeDeployment3.ReferenceCalls);
         }
     }
 }

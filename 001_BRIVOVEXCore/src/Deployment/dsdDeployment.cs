@@ -6,7 +6,7 @@ using BRIVOVEX.Core.Utility;
 namespace BRIVOVEX.Core.Deployment
 {
     /// <summary>
-    /// One deployment of the first deployment service (DeploymentData.Data): header, files and the files' roles.
+    /// One deployment of the first deployment service, as DeploymentValidationClient checks it: header, files and the files' roles.
     /// </summary>
     [Serializable]
     public class dsdDeployment : DataSet
