@@ -256,7 +256,7 @@ namespace BRIVOVEX.Core.AdhocReport.DynamicGrid
                     ReportCol = reportCol
                 };
 
-            foreach (dsdAdhocReportTemplate.AdhocReportTemplateColumnRow adhocCol in _template.AdhocReportTemplateColumn.OrderBy(x => x.FieldOrder))
+            foreach (dsdAdhocReportTemplate.AdhocReportTemplateColumnRow adhocCol in _template.AdhocReportTemplateColumn.Where(x => x.RowState != DataRowState.Deleted).OrderBy(x => x.FieldOrder))
             {
                 var gridCol = join.Where(x => x.ReportCol.FieldName == adhocCol.FieldName && x.ReportCol.LogicalTableName == adhocCol.LogicalTableName).FirstOrDefault();
 
@@ -291,7 +291,7 @@ namespace BRIVOVEX.Core.AdhocReport.DynamicGrid
 
             foreach (var reportCol in join.Where(x => x.ReportCol.IsRequired))
             {
-                if (_template.AdhocReportTemplateColumn.Any(x => x.FieldName == reportCol.ReportCol.FieldName && x.LogicalTableName == reportCol.ReportCol.LogicalTableName))
+                if (_template.AdhocReportTemplateColumn.Any(x => x.RowState != DataRowState.Deleted && x.FieldName == reportCol.ReportCol.FieldName && x.LogicalTableName == reportCol.ReportCol.LogicalTableName))
                     continue;
 
                 GridViewDataColumn dataCol = new GridViewDataColumn();
@@ -302,7 +302,7 @@ namespace BRIVOVEX.Core.AdhocReport.DynamicGrid
             }
 
             // The sort keys are the template columns with a priority of 0 or more, lowest first.
-            foreach (dsdAdhocReportTemplate.AdhocReportTemplateColumnRow adhocCol in _template.AdhocReportTemplateColumn.Where(x => x.OrderByPriority > -1).OrderBy(x => x.OrderByPriority))
+            foreach (dsdAdhocReportTemplate.AdhocReportTemplateColumnRow adhocCol in _template.AdhocReportTemplateColumn.Where(x => x.RowState != DataRowState.Deleted && x.OrderByPriority > -1).OrderBy(x => x.OrderByPriority))
             {
                 Telerik.Windows.Controls.GridViewColumn column = grdData.Columns[adhocCol.LogicalTableName + "_" + adhocCol.FieldName];
 
@@ -328,6 +328,8 @@ namespace BRIVOVEX.Core.AdhocReport.DynamicGrid
         private void LoadData()
         {
             dsdAdhocReportTemplate runTemplate = (dsdAdhocReportTemplate)_template.Copy();
+            // As in ReportManager.GetPreviewData: the copy drops the deleted rows before it is run.
+            runTemplate.AcceptChanges();
             dsdAdhocReportTemplate.AdhocReportTemplateRow templRow = runTemplate.AdhocReportTemplate[0];
 
             _isDataLoaded = true;
@@ -564,7 +566,7 @@ namespace BRIVOVEX.Core.AdhocReport.DynamicGrid
 
             foreach (DataTable table in _template.Tables)
             {
-                foreach (DataRow row in table.Rows)
+                foreach (DataRow row in table.Rows.Cast<DataRow>().Where(x => x.RowState != DataRowState.Deleted))
                     copy.Tables[table.TableName].Rows.Add(row.ItemArray);
             }
 
