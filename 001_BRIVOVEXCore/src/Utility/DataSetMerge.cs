@@ -85,9 +85,10 @@ namespace BRIVOVEX.Core.Utility
         }
 
         /// <summary>
-        /// New target rows carry temporary auto-increment keys, the server's copies of them the keys
-        /// it gave them: the new target rows take those keys in order (their child rows follow), so
-        /// that the merge updates them in place instead of adding second rows.
+        /// New target rows carry temporary keys (or a copy's old ones), the server's copies of them the
+        /// keys it gave them: the target rows whose key the source lacks, changes accepted or not, take
+        /// those keys in order (their child rows follow), so that the merge updates them in place
+        /// instead of adding second rows.
         /// </summary>
         private static void TakeNewKeys(DataTable source, DataTable target)
         {
@@ -102,7 +103,7 @@ namespace BRIVOVEX.Core.Utility
             DataRow[] newSourceRows = source.Rows.Cast<DataRow>()
                 .Where(x => x.RowState != DataRowState.Deleted && !targetKeys.Contains(Convert.ToString(x[sourceKey]))).ToArray();
             DataRow[] newTargetRows = target.Rows.Cast<DataRow>()
-                .Where(x => x.RowState == DataRowState.Added && !sourceKeys.Contains(Convert.ToString(x[targetKey]))).ToArray();
+                .Where(x => x.RowState != DataRowState.Deleted && !sourceKeys.Contains(Convert.ToString(x[targetKey]))).ToArray();
             for (int i = 0; i < newSourceRows.Length && i < newTargetRows.Length; i++)
                 newTargetRows[i][targetKey] = newSourceRows[i][sourceKey];
         }
