@@ -305,12 +305,10 @@ namespace BRIVOVEX.Core.AutoReport
 
                     ValidationDataSet = new dsdValidation(),
                 };
-                // Only the Rpt_Report table is copied from the source. Queries, parameters and
-                // delivery rows are not carried over.
-                DataSetMerge.MergeTables(
-                    p.ReportDataSet.Rpt_Report,
-                    this._payload.ReportDataSet.Rpt_Report,
-                    MergeType.MergeExclusive);
+                // Every table of the source is copied and its rows are marked new, so the copy
+                // keeps its queries, parameters and deliveries and is saved as a new report.
+                DataSetMerge.MergeDataSet(p.ReportDataSet, this._payload.ReportDataSet);
+                DataSetHelper.SetAdded(this._payload.ReportDataSet);
                  
                 this.LaunchViewer();
             }
