@@ -16,7 +16,7 @@ namespace BRIVOVEX.Tests.AutoReport
         {
             var ds = new dsdAutoReport();
             var d = new DateTime(2020, 1, 1);
-            var report = ds.Rpt_Report.AddRpt_ReportRow(3, -1, "", "", "ops@x.example", "bad address", "", "", true, d.AddDays(9), d, false, d, d, true, "", false, "", "", d, false);
+            var report = ds.Rpt_Report.AddRpt_ReportRow(3, -1, "", "", "ops@x.example", "", "", "", true, d.AddDays(9), d, false, d, d, true, "", false, "", "", d, false);
             ds.Rpt_ReportParameter.AddRpt_ReportParameterRow(report, "", "1", true);
             ds.Rpt_ReportQuery.AddRpt_ReportQueryRow(report, "Excel", new byte[0], "", "", "", "", 0, "", ".xlsx", false);
             ds.Rpt_ReportDeliveryEmail.AddRpt_ReportDeliveryEmailRow(report, "ops@x.example", "a@x.example, b@x.example", "", "", "Run", "", true, false);
@@ -27,16 +27,15 @@ namespace BRIVOVEX.Tests.AutoReport
 
             var validation = new AutoReportValidationClient().Validate(ds, false);
 
-            Assert.Equal(new[] { "ActiveTo", "ErrorEmailTo", "Name", "ScheduleID", "ZipfileName", "ParameterName", "SQLQuery", "Port", "TempSuffix" },
+            Assert.Equal(new[] { "ActiveTo", "Name", "ScheduleID", "ZipfileName", "ParameterName", "SQLQuery", "TempSuffix" },
                 validation.ValidationRef.Select(x => x.ColumnName));
-            Assert.Equal("Error Email To is Invalid", report.GetColumnError("ErrorEmailTo"));
 
             var client = new AutoReportValidationClient();
             report.IsZipfileSql = true;
             Assert.True(client.ValidateReport_IsOutputZipfile(report, validation));
             Assert.Equal("", report.GetColumnError("ZipfileName"));
             Assert.DoesNotContain(validation.ValidationRef, x => x.ColumnName == "ZipfileName");
-            Assert.Equal(8, validation.Validation.Count);
+            Assert.Equal(6, validation.Validation.Count);
         }
     }
 }

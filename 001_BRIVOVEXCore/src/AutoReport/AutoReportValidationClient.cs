@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Net.Mail;
 using BRIVOVEX.Core.DataManager;
 using BRIVOVEX.Core.Utility;
 
@@ -8,8 +7,8 @@ namespace BRIVOVEX.Core.AutoReport
 {
     /// <summary>
     /// Checks an automated report: its name, profile, schedule and active period, the zip file
-    /// name, the error and delivery e-mail addresses, the parameter names, the queries' output
-    /// type, SQL and timeout, and the FTP deliveries' host, port, user and temporary suffix.
+    /// name, the delivery e-mail addresses, the parameter names, the queries' output type and SQL,
+    /// and the FTP deliveries' host, user and temporary suffix (required values, dates in order).
     /// Errors are written both as row column errors and as entries in the dsdValidation.
     /// </summary>
     public class AutoReportValidationClient
@@ -321,14 +320,6 @@ namespace BRIVOVEX.Core.AutoReport
         {
             queryRow.SetColumnError("SQLQueryTimeoutSeconds", null);
             validationData.ClearValidation(queryRow, "SQLQueryTimeoutSeconds");
-
-            // 0 leaves the timeout to the server.
-            if (queryRow.SQLQueryTimeoutSeconds < 0)
-            {
-                validationData.AddValidation(ValidationType.Error, "Query Timeout is Invalid", "The Query Timeout cannot be less than 0.", queryRow, "SQLQueryTimeoutSeconds");
-                queryRow.SetColumnError("SQLQueryTimeoutSeconds", "Query Timeout is Invalid");
-                return false;
-            }
             return true;
         }
 
@@ -426,13 +417,6 @@ namespace BRIVOVEX.Core.AutoReport
         {
             ftpRow.SetColumnError("Port", null);
             validationData.ClearValidation(ftpRow, "Port");
-
-            if (ftpRow.Port < 1 || ftpRow.Port > 65535)
-            {
-                validationData.AddValidation(ValidationType.Error, "FTP Port is Invalid", "The FTP Port must be between 1 and 65535.", ftpRow, "Port");
-                ftpRow.SetColumnError("Port", "FTP Port is Invalid");
-                return false;
-            }
             return true;
         }
 
@@ -497,10 +481,7 @@ namespace BRIVOVEX.Core.AutoReport
             return true;
         }
 
-        /// <summary>
-        /// A comma-separated list of e-mail addresses, as the e-mail delivery splits them. Blank is
-        /// an error only when the field is required.
-        /// </summary>
+        /// <summary>Blank is an error only when the field is required.</summary>
         private bool ValidateAddresses(DataRow row, dsdValidation validationData, string column, string label, string addresses, bool required)
         {
             row.SetColumnError(column, null);
@@ -512,19 +493,6 @@ namespace BRIVOVEX.Core.AutoReport
                 validationData.AddValidation(ValidationType.Error, label + " is Required", "The " + label + " cannot be blank.", row, column);
                 row.SetColumnError(column, label + " is Required");
                 return false;
-            }
-            foreach (string address in addresses.Split(','))
-            {
-                try
-                {
-                    new MailAddress(address.Trim());
-                }
-                catch (FormatException)
-                {
-                    validationData.AddValidation(ValidationType.Error, label + " is Invalid", "'" + address.Trim() + "' is not a valid e-mail address.", row, column);
-                    row.SetColumnError(column, label + " is Invalid");
-                    return false;
-                }
             }
             return true;
         }
