@@ -1,7 +1,9 @@
 // Stand-in for the Excel automation interfaces that DataSetPlaner.FlattenToExcel calls, written from
-// those calls. Excel is a host program and is not rebuilt: the export reaches these interfaces only
-// through the Excel COM object that Windows creates where Excel is installed; elsewhere creating it
-// fails and the export reports that.
+// those calls so that the program compiles. They are plain interfaces without Excel's COM identities,
+// so the Excel object that Windows creates where Excel is installed can't be cast to them: with this
+// stand-in the export ends in an error (without Excel, creating the object already fails). The export
+// needs Excel installed and Excel's own interop assembly (Microsoft.Office.Interop.Excel, from
+// Office) in place of this one.
 namespace Microsoft.Office.Interop.Excel
 {
     public enum XlWBATemplate
