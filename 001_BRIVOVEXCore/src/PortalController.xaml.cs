@@ -187,18 +187,34 @@ namespace BRIVOVEX.Core
 
         private void AdjustCommand(string command, bool isEnabled)
         {
-            // The listed commands are accepted and have no effect. Any other command name throws
-            // NotImplementedException.
+            // The matching button is enabled or disabled; "All" stands for all seven. Any other
+            // command name throws NotImplementedException.
             switch (command)
             {
                 case "New":
+                    cmdNew.IsEnabled = isEnabled;
+                    break;
                 case "Open":
+                    cmdOpen.IsEnabled = isEnabled;
+                    break;
                 case "Print":
+                    cmdPrint.IsEnabled = isEnabled;
+                    break;
                 case "Copy":
+                    cmdCopy.IsEnabled = isEnabled;
+                    break;
                 case "Merge":
+                    cmdMerge.IsEnabled = isEnabled;
+                    break;
                 case "Delete":
+                    cmdDelete.IsEnabled = isEnabled;
+                    break;
                 case "Unlock":
+                    cmdUnlock.IsEnabled = isEnabled;
+                    break;
                 case "All":
+                    cmdNew.IsEnabled = cmdOpen.IsEnabled = cmdPrint.IsEnabled = cmdCopy.IsEnabled = isEnabled;
+                    cmdMerge.IsEnabled = cmdDelete.IsEnabled = cmdUnlock.IsEnabled = isEnabled;
                     break;
                 default:
                     throw new NotImplementedException(command);
@@ -363,7 +379,8 @@ namespace BRIVOVEX.Core
                 ((IPortalView)_currentView).PortalViewInitialize(this);
 
             // _portalViewPort is used without a check, so SetPortalViewPort must run before any
-            // view is shown.
+            // view is shown. The commands are disabled first; an IPortalView shown enables its own.
+            DisableCommand("All");
             _portalViewPort.ChangeViewContent(this, _currentView);
             // An empty title or icon leaves the portal's current value in place.
             if (title != "")
@@ -584,8 +601,8 @@ namespace BRIVOVEX.Core
         }
 
         /// <summary>
-        /// The command buttons require the current view to implement IPortalView. Otherwise the
-        /// cast throws, and a null view gives a NullReferenceException.
+        /// The command buttons are enabled only by the IPortalView shown (PortalViewActivate), so
+        /// the current view implements IPortalView when one is clicked.
         /// </summary>
         private void cmdNew_Click(object sender, RoutedEventArgs e)
         {
