@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using BRIVOVEX.Core.Portal;
-using BRIVOVEX.Core.Utility;
 
 namespace BRIVOVEX.Core.AdhocReport.Report
 {
@@ -27,7 +26,7 @@ namespace BRIVOVEX.Core.AdhocReport.Report
         /// </summary>
         private int _displayOrder = 10;
         private int _groupDisplayOrder = 30;
-        private bool _isDisplayed = Roles.HasAccess("AdhocReportTemplateWrite");
+        private bool _isDisplayed = false;
 
         public GridLink(PortalController Controller)
         {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using BRIVOVEX.Core.Portal;
-using BRIVOVEX.Core.Utility;
 
 namespace BRIVOVEX.Core.AdhocReport.Report
 {
@@ -26,7 +25,7 @@ namespace BRIVOVEX.Core.AdhocReport.Report
         /// </summary>
         private int _displayOrder = 20;
         private int _groupDisplayOrder = 30;
-        private bool _isDisplayed = Roles.HasAccess("AdhocReportTemplateWrite");
+        private bool _isDisplayed = false;
 
 
         public PickerLink(PortalController Controller)

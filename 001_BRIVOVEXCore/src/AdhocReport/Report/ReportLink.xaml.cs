@@ -1,5 +1,4 @@
 using BRIVOVEX.Core.Portal;
-using BRIVOVEX.Core.Utility;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -17,7 +16,7 @@ namespace BRIVOVEX.Core.AdhocReport.Report
         private string _groupName = "Adhoc Reporting Management";
         private int _displayOrder = 30;
         private int _groupDisplayOrder = 30;
-        private bool _isDisplayed = Roles.HasAccess("AdhocReportTemplateWrite");
+        private bool _isDisplayed = false;
 
         /// <summary>
         /// Holds the portal controller so each click can add the dashboard's menu items and switch
