@@ -21,11 +21,14 @@ namespace BRIVOVEX.Core.Utility
 
         /// <summary>
         /// Shows the row in the part's DataContext through viewSource: the view runs over the row's
-        /// table and the row is made its current item.
+        /// table and the row is made its current item. A part whose DataContext is no row (a table,
+        /// or none) sets its own source.
         /// </summary>
         public static void SetPartView(FrameworkElement part, object viewSource)
         {
-            DataRow row = part.DataContext as DataRow ?? ((DataRowView)part.DataContext).Row;
+            DataRow row = part.DataContext as DataRow ?? (part.DataContext as DataRowView)?.Row;
+            if (row == null)
+                return;
             SetDataSource(viewSource, GetViewFromRow(row).DataView);
             SetCurrentRowOnViewSource(viewSource, row);
         }
