@@ -68,21 +68,17 @@ namespace BRIVOVEX.Core.Profile.Admin {
                 // below.
                 if (sel.Length == 0) return;
 
-                // One proxy serves every selected row. Each profile's lock is released with the
-                // lock token its load returns; a profile locked elsewhere comes back without data
-                // and is left as it is. If a call throws, rows already sent stay unlocked, the
-                // remaining rows are skipped and no message is shown.
-                var svc = WCF.Create<IProfile>();
+                // One proxy serves every selected row. If a call throws, rows already sent stay
+                // unlocked, the remaining rows are skipped and no message is shown.
+                var svc = WCF.Create<User.IUser>();
                 foreach (var r in sel) {
-                    ProfileData profile = svc.LoadProfile(Cache.SessionToken, false, Convert.ToInt64(r["Profile_ProfileID"]));
-                    if (profile.Data != null)
-                        svc.UnlockProfile(Cache.SessionToken, profile.LockToken);
+                    svc.UnlockAccount(Cache.SessionToken, Convert.ToInt64(r["User_UserID"]));
                 }
             } finally {
                 Mouse.OverrideCursor = null;
             }
 
-            MsgBox.Show("Profile(s) unlocked.");
+            MsgBox.Show("Account(s) unlocked.");
         }
 
         private void OpenProfile() {
