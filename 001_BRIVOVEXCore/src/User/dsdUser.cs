@@ -149,6 +149,11 @@ namespace BRIVOVEX.Core.User
                 AddColumn("PropertyValue", typeof(string));
                 AddColumn("Inherit", typeof(bool));
             }
+
+            public UserProfilePropertyRow AddUserProfilePropertyRow(UserProfileRow parentUserProfileRowByFK_UserProfile_UserProfileProperty, string PropertyName, string PropertyValue, bool Inherit)
+            {
+                return AddRow(null, parentUserProfileRowByFK_UserProfile_UserProfileProperty["UserProfileID"], PropertyName, PropertyValue, Inherit);
+            }
         }
 
         public class UserRow : TypedRow

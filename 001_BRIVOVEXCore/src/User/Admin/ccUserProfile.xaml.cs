@@ -152,11 +152,15 @@ namespace BRIVOVEX.Core.User.Admin
                 DataRowView row = (DataRowView)((Telerik.Windows.Controls.GridView.GridViewDataControl)lstUserProfileRole).SelectedItems[0];
                 if (row == null)
                     return;
+
+                row.Delete();
             }
         }
 
         private void btnAddUserProfileProperty_Click(object sender, RoutedEventArgs e)
         {
+            dsdUser.UserProfilePropertyRow property = _manager.Data.UserProfileProperty.AddUserProfilePropertyRow(GetCurrentRow(), "", "", false);
+            _manager.ShowPartByDataRow(property, true);
         }
 
         private void grdUserProfileProperty_MouseDoubleClick(object sender, MouseButtonEventArgs e)
