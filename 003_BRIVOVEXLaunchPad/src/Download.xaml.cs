@@ -28,6 +28,7 @@ namespace BRIVOVEX.LaunchPad
             Icon = LaunchpadHelper.WindowIcon;
             BaseFolder = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\') + @"\";
             Loaded += Window_Loaded;
+            Closed += (s, e) => _cancel = true;
         }
 
         public dsdAvailDeployments3 AvailDeploymentData { get; set; }
@@ -136,8 +137,7 @@ namespace BRIVOVEX.LaunchPad
             }
             finally
             {
-                if (!_cancel)
-                    Dispatcher.BeginInvoke(new Action(() => DialogResult = result));
+                Dispatcher.BeginInvoke(new Action(() => { if (!_cancel) DialogResult = result; }));
             }
         }
 
