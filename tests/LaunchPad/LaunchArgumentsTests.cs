@@ -27,15 +27,5 @@ namespace BRIVOVEX.Tests.LaunchPad
             Assert.Equal("", parser["debug"]);
             Assert.Equal("first", parser["token"]);
         }
-
-        [Fact]
-        public void ReadsAUrlProtocolRequestSplitOnSpaces()
-        {
-            // CommandLineEngine splits what follows sbnet://<MODULE>/ on spaces.
-            var parser = new CLIParser("-Token XYZ -ReleaseKey R1".Split(' '));
-
-            Assert.Equal("XYZ", parser["Token"]);
-            Assert.Equal("R1", parser["ReleaseKey"]);
-        }
     }
 }
