@@ -40,20 +40,6 @@ namespace VistaDB.Provider
             else
                UseSystemProvider();
 
-            int version;
-            try
-            {
-               version = raw.sqlite3_libversion_number();
-            }
-            catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException || ex is BadImageFormatException)
-            {
-               throw new VistaDBException(IsWindows
-                  ? "VistaDB stand-in: e_sqlite3.dll could not be loaded (expected in runtimes/win-<arch>/native beside VistaDB.dll)."
-                  : "VistaDB stand-in: the system SQLite library could not be loaded (install the Debian package libsqlite3-0).", ex);
-            }
-            if (version < 3007011)
-               throw new VistaDBException("VistaDB stand-in: SQLite " + raw.sqlite3_libversion().utf8_to_string() + " is too old (3.7.11 or newer is needed).");
-
             _ready = true;
          }
       }

@@ -1,7 +1,6 @@
 // Stand-in for VistaDB: hands the work to SQLite (Microsoft.Data.Sqlite over SQLitePCLRaw).
 // A command's SQL runs in SQLite after SqlTranslator's rewrites of VistaDB-only syntax.
 
-using System;
 using System.Data;
 using System.Data.Common;
 using Microsoft.Data.Sqlite;
@@ -16,93 +15,32 @@ namespace VistaDB.Provider
    /// </summary>
    public sealed class VistaDBCommand : DbCommand
    {
-      private readonly VistaDBParameterCollection _parameters = new VistaDBParameterCollection();
-      private VistaDBConnection _connection;
-      private string _commandText = "";
-      private int _commandTimeout = 30;
-      private bool _designTimeVisible = true;
-      private UpdateRowSource _updatedRowSource = UpdateRowSource.None;
+      public override string CommandText { get; set; }
 
-      public VistaDBCommand()
-      {
-      }
+      public override int CommandTimeout { get; set; }
 
-      public override string CommandText
-      {
-         get { return _commandText; }
-         set { _commandText = value ?? ""; }
-      }
+      public override CommandType CommandType { get; set; } = CommandType.Text;
 
-      /// <summary>Seconds to wait for a database file locked by another connection.</summary>
-      public override int CommandTimeout
-      {
-         get { return _commandTimeout; }
-         set
-         {
-            if (value < 0)
-               throw new ArgumentOutOfRangeException("value");
-            _commandTimeout = value;
-         }
-      }
+      public override bool DesignTimeVisible { get; set; }
 
-      public override CommandType CommandType
-      {
-         get { return CommandType.Text; }
-         set
-         {
-            if (value != CommandType.Text)
-               throw new NotSupportedException("VistaDB stand-in: only CommandType.Text is provided.");
-         }
-      }
+      public override UpdateRowSource UpdatedRowSource { get; set; }
 
-      public override bool DesignTimeVisible
-      {
-         get { return _designTimeVisible; }
-         set { _designTimeVisible = value; }
-      }
-
-      public override UpdateRowSource UpdatedRowSource
-      {
-         get { return _updatedRowSource; }
-         set { _updatedRowSource = value; }
-      }
-
-      public new VistaDBConnection Connection
-      {
-         get { return _connection; }
-         set { _connection = value; }
-      }
+      public new VistaDBConnection Connection { get; set; }
 
       protected override DbConnection DbConnection
       {
-         get { return _connection; }
-         set
-         {
-            if (value != null && !(value is VistaDBConnection))
-               throw new ArgumentException("VistaDB stand-in: a VistaDBCommand needs a VistaDBConnection.");
-            _connection = (VistaDBConnection)value;
-         }
+         get { return Connection; }
+         set { Connection = (VistaDBConnection)value; }
       }
 
-      public new VistaDBParameterCollection Parameters
-      {
-         get { return _parameters; }
-      }
+      public new VistaDBParameterCollection Parameters { get; } = new VistaDBParameterCollection();
 
       protected override DbParameterCollection DbParameterCollection
       {
-         get { return _parameters; }
+         get { return Parameters; }
       }
 
-      protected override DbTransaction DbTransaction
-      {
-         get { return null; }
-         set
-         {
-            if (value != null)
-               throw new NotSupportedException("VistaDB stand-in: transactions are not provided.");
-         }
-      }
+      protected override DbTransaction DbTransaction { get; set; }
 
       public override void Cancel()
       {
@@ -114,7 +52,7 @@ namespace VistaDB.Provider
 
       protected override DbParameter CreateDbParameter()
       {
-         return new VistaDBParameter();
+         return new SqliteParameter();
       }
 
       /// <summary>
@@ -123,85 +61,36 @@ namespace VistaDB.Provider
       /// </summary>
       public override int ExecuteNonQuery()
       {
-         SqlTranslator.CreateDatabaseStatement create = SqlTranslator.ParseCreateDatabase(_commandText);
-         if (create != null)
+         string file = SqlTranslator.CreateDatabaseFile(CommandText);
+         if (file != null)
          {
-            VistaDBConnection.CreateDatabase(create);
+            VistaDBConnection.CreateDatabase(file);
             return -1;
          }
-
-         string sql;
-         using (SqliteCommand inner = BuildInnerCommand(out sql))
-         {
-            try
-            {
-               return inner.ExecuteNonQuery();
-            }
-            catch (SqliteException ex)
-            {
-               throw VistaDBException.FromSqlite(ex, sql);
-            }
-         }
+         using (SqliteCommand inner = BuildInnerCommand())
+            return inner.ExecuteNonQuery();
       }
 
       /// <summary>
-      /// Runs every statement and returns the first column of the first row of the first result
-      /// set (null when there is none); "INSERT ...; SELECT @@IDENTITY;" gives the new identity as
-      /// an Int64.
+      /// "INSERT ...; SELECT @@IDENTITY;" gives the new identity as an Int64.
       /// </summary>
       public override object ExecuteScalar()
       {
-         using (DbDataReader reader = ExecuteDbDataReader(CommandBehavior.Default))
-         {
-            object value = reader.Read() ? reader.GetValue(0) : null;
-            // Runs any statements left after the first result set.
-            while (reader.NextResult())
-            {
-            }
-            return value;
-         }
+         using (SqliteCommand inner = BuildInnerCommand())
+            return inner.ExecuteScalar();
       }
 
       protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
       {
-         if (SqlTranslator.ParseCreateDatabase(_commandText) != null)
-            throw new VistaDBException("VistaDB stand-in: CREATE DATABASE returns no rows; run it with ExecuteNonQuery.");
-
-         string sql;
-         SqliteCommand inner = BuildInnerCommand(out sql);
-         SqliteDataReader reader;
-         try
-         {
-            // KeyInfo and SchemaOnly are hints Microsoft.Data.Sqlite refuses; CloseConnection is
-            // done by the stand-in's reader, since the inner connection is the stand-in's.
-            reader = inner.ExecuteReader(behavior & (CommandBehavior.SequentialAccess | CommandBehavior.SingleResult | CommandBehavior.SingleRow));
-         }
-         catch (SqliteException ex)
-         {
-            inner.Dispose();
-            throw VistaDBException.FromSqlite(ex, sql);
-         }
-         catch
-         {
-            inner.Dispose();
-            throw;
-         }
-         return new VistaDBDataReader(reader, inner, sql, (behavior & CommandBehavior.CloseConnection) != 0 ? _connection : null);
+         return new VistaDBDataReader(BuildInnerCommand().ExecuteReader(behavior));
       }
 
-      private SqliteCommand BuildInnerCommand(out string sql)
+      private SqliteCommand BuildInnerCommand()
       {
-         if (_connection == null)
-            throw new InvalidOperationException("VistaDB stand-in: the command has no connection.");
-         if (_connection.State != ConnectionState.Open || _connection.Inner == null)
-            throw new InvalidOperationException("VistaDB stand-in: the connection is not open.");
-
-         sql = SqlTranslator.Translate(_commandText, _connection.CaseInsensitiveText);
-         SqliteCommand inner = _connection.Inner.CreateCommand();
-         inner.CommandText = sql;
-         inner.CommandTimeout = _commandTimeout;
-         foreach (VistaDBParameter parameter in _parameters)
-            inner.Parameters.Add(parameter.ToSqlite());
+         SqliteCommand inner = Connection.CreateCommand();
+         inner.CommandText = SqlTranslator.Translate(CommandText);
+         foreach (SqliteParameter parameter in Parameters)
+            inner.Parameters.Add(parameter);
          return inner;
       }
    }

@@ -8,18 +8,9 @@ namespace VistaDB.Provider
    /// <summary>
    /// Fills a DataSet from a <see cref="VistaDBCommand"/>. A command with several SELECT statements
    /// gives the result sets "Table", "Table1", ... which TableMappings can route to named tables.
-   /// Column types are those of VistaDBDataReader. Only filling is provided.
+   /// Column types are those of VistaDBDataReader.
    /// </summary>
    public sealed class VistaDBDataAdapter : DbDataAdapter
    {
-      public VistaDBDataAdapter()
-      {
-      }
-
-      public new VistaDBCommand SelectCommand
-      {
-         get { return (VistaDBCommand)base.SelectCommand; }
-         set { base.SelectCommand = value; }
-      }
    }
 }

@@ -12,7 +12,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using VistaDB;
 using VistaDB.Provider;
 
 namespace BRIVOVEX.Core.Trace
