@@ -4,7 +4,6 @@
 // in a finally block, SendCustomCommand("QUIT"). Every call that talks to the server first passes
 // the licence check (Licenser), which refuses; past it, the work is handed on to FluentFTP
 // (FtpSession).
-using System;
 
 namespace Xceed.Ftp
 {
@@ -15,7 +14,7 @@ namespace Xceed.Ftp
         Binary
     }
 
-    public class FtpClient : IDisposable
+    public class FtpClient
     {
         private readonly FtpSession _session = new FtpSession();
 
@@ -74,11 +73,6 @@ namespace Xceed.Ftp
         {
             Licenser.Check(this);
             _session.Command(command);
-        }
-
-        public void Dispose()
-        {
-            _session.Dispose();
         }
     }
 }

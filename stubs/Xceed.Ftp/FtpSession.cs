@@ -9,7 +9,7 @@ using FluentFTP.Exceptions;
 
 namespace Xceed.Ftp
 {
-    internal sealed class FtpSession : IDisposable
+    internal sealed class FtpSession
     {
         private string _host;
         private int _port;
@@ -102,15 +102,6 @@ namespace Xceed.Ftp
             FtpReply reply = LoggedIn().Execute(command);
             if (!reply.Success)
                 throw new FtpCommandException(reply);
-        }
-
-        public void Dispose()
-        {
-            if (_client != null)
-            {
-                _client.Dispose();
-                _client = null;
-            }
         }
 
         private FluentFTP.FtpClient LoggedIn()
