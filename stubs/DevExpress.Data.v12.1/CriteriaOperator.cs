@@ -49,8 +49,7 @@ namespace DevExpress.Data.Filtering
         /// <summary>Operands made of several parts are put in parentheses inside another node.</summary>
         internal static void AppendNested(StringBuilder sb, CriteriaOperator op)
         {
-            bool wrap = op is GroupOperator || op is BinaryOperator || op is BetweenOperator || op is InOperator
-                        || (op is UnaryOperator && ((UnaryOperator)op).OperatorType == UnaryOperatorType.IsNull);
+            bool wrap = op is GroupOperator || op is BinaryOperator || op is BetweenOperator || op is InOperator;
             if (wrap) sb.Append('(');
             Append(sb, op);
             if (wrap) sb.Append(')');

@@ -20,47 +20,19 @@ namespace DevExpress.Data.Filtering
         Less,
         GreaterOrEqual,
         LessOrEqual,
-        Like,
-        BitwiseAnd,
-        BitwiseOr,
-        BitwiseXor,
-        Divide,
-        Minus,
-        Modulo,
-        Multiply,
-        Plus
+        Like
     }
 
-    /// <summary>
-    /// Not is the one the callers name; the others are the remaining one-operand forms a stored
-    /// filter may hold (callers treat every non-Not unary operator as "not negated").
-    /// </summary>
+    /// <summary>Not is the one the callers name.</summary>
     public enum UnaryOperatorType
     {
-        Not,
-        IsNull,
-        Minus,
-        Plus,
-        BitwiseNot
+        Not
     }
 
-    /// <summary>
-    /// Contains, StartsWith and EndsWith are named by the callers; Concat is the function that
-    /// builds '%' + value + '%' Like patterns (ccUserPromptValues.CreateBinaryPrompt). The rest are
-    /// the text functions a stored filter may use; the callers label unknown ones by name.
-    /// </summary>
+    /// <summary>Contains, StartsWith and EndsWith are named by the callers; None is a new operator's.</summary>
     public enum FunctionOperatorType
     {
         None,
-        Iif,
-        IsNull,
-        IsNullOrEmpty,
-        Trim,
-        Len,
-        Substring,
-        Upper,
-        Lower,
-        Concat,
         Contains,
         StartsWith,
         EndsWith
@@ -94,7 +66,7 @@ namespace DevExpress.Data.Filtering
         }
     }
 
-    /// <summary>Two operands and a comparison or arithmetic operator.</summary>
+    /// <summary>Two operands and a comparison operator.</summary>
     public class BinaryOperator : CriteriaOperator
     {
         public BinaryOperator()
@@ -115,15 +87,7 @@ namespace DevExpress.Data.Filtering
                 case BinaryOperatorType.Less: return "<";
                 case BinaryOperatorType.GreaterOrEqual: return ">=";
                 case BinaryOperatorType.LessOrEqual: return "<=";
-                case BinaryOperatorType.Like: return "Like";
-                case BinaryOperatorType.BitwiseAnd: return "&";
-                case BinaryOperatorType.BitwiseOr: return "|";
-                case BinaryOperatorType.BitwiseXor: return "^";
-                case BinaryOperatorType.Divide: return "/";
-                case BinaryOperatorType.Minus: return "-";
-                case BinaryOperatorType.Modulo: return "%";
-                case BinaryOperatorType.Multiply: return "*";
-                default: return "+";
+                default: return "Like";
             }
         }
 
@@ -135,7 +99,7 @@ namespace DevExpress.Data.Filtering
         }
     }
 
-    /// <summary>One operand and an operator such as Not.</summary>
+    /// <summary>One operand and the Not operator.</summary>
     public class UnaryOperator : CriteriaOperator
     {
         public UnaryOperator()
@@ -147,29 +111,8 @@ namespace DevExpress.Data.Filtering
 
         internal override void AppendText(StringBuilder sb)
         {
-            switch (OperatorType)
-            {
-                case UnaryOperatorType.Not:
-                    sb.Append("Not ");
-                    AppendNested(sb, Operand);
-                    break;
-                case UnaryOperatorType.IsNull:
-                    AppendNested(sb, Operand);
-                    sb.Append(" Is Null");
-                    break;
-                case UnaryOperatorType.Minus:
-                    sb.Append('-');
-                    AppendNested(sb, Operand);
-                    break;
-                case UnaryOperatorType.Plus:
-                    sb.Append('+');
-                    AppendNested(sb, Operand);
-                    break;
-                default:
-                    sb.Append('~');
-                    AppendNested(sb, Operand);
-                    break;
-            }
+            sb.Append("Not ");
+            AppendNested(sb, Operand);
         }
     }
 

@@ -70,11 +70,6 @@ namespace DevExpress.Xpf.Editors.Filtering
                     case BinaryOperatorType.Less: symbol = "<"; break;
                     case BinaryOperatorType.GreaterOrEqual: symbol = ">="; break;
                     case BinaryOperatorType.LessOrEqual: symbol = "<="; break;
-                    case BinaryOperatorType.Plus: symbol = "+"; break;
-                    case BinaryOperatorType.Minus: symbol = "-"; break;
-                    case BinaryOperatorType.Multiply: symbol = "*"; break;
-                    case BinaryOperatorType.Divide: symbol = "/"; break;
-                    case BinaryOperatorType.Modulo: symbol = "%"; break;
                     default:
                         throw Unsupported("the " + binary.OperatorType + " operator");
                 }
@@ -89,29 +84,10 @@ namespace DevExpress.Xpf.Editors.Filtering
             UnaryOperator unary = op as UnaryOperator;
             if (unary != null)
             {
-                switch (unary.OperatorType)
-                {
-                    case UnaryOperatorType.Not:
-                        sb.Append("(NOT ");
-                        Wrapped(sb, unary.Operand);
-                        sb.Append(')');
-                        return;
-                    case UnaryOperatorType.IsNull:
-                        sb.Append('(');
-                        Wrapped(sb, unary.Operand);
-                        sb.Append(" IS NULL)");
-                        return;
-                    case UnaryOperatorType.Minus:
-                        sb.Append("(-");
-                        Wrapped(sb, unary.Operand);
-                        sb.Append(')');
-                        return;
-                    case UnaryOperatorType.Plus:
-                        Wrapped(sb, unary.Operand);
-                        return;
-                    default:
-                        throw Unsupported("the " + unary.OperatorType + " operator");
-                }
+                sb.Append("(NOT ");
+                Wrapped(sb, unary.Operand);
+                sb.Append(')');
+                return;
             }
 
             BetweenOperator between = op as BetweenOperator;
@@ -193,88 +169,9 @@ namespace DevExpress.Xpf.Editors.Filtering
                         sb.Append(" LIKE ").Append(Literal(pattern)).Append(')');
                         return;
                     }
-                case FunctionOperatorType.Concat:
-                    {
-                        if (a.Count == 0)
-                        {
-                            sb.Append("''");
-                            return;
-                        }
-                        sb.Append('(');
-                        for (int i = 0; i < a.Count; i++)
-                        {
-                            if (i > 0) sb.Append(" + ");
-                            sb.Append("CONVERT(");
-                            Write(sb, a[i]);
-                            sb.Append(", 'System.String')");
-                        }
-                        sb.Append(')');
-                        return;
-                    }
-                case FunctionOperatorType.IsNull:
-                    if (a.Count == 1)
-                    {
-                        sb.Append('(');
-                        Wrapped(sb, a[0]);
-                        sb.Append(" IS NULL)");
-                        return;
-                    }
-                    Need(f, 2);
-                    Call(sb, "ISNULL", a[0], a[1]);
-                    return;
-                case FunctionOperatorType.IsNullOrEmpty:
-                    Need(f, 1);
-                    sb.Append("(ISNULL(");
-                    Write(sb, a[0]);
-                    sb.Append(", '') = '')");
-                    return;
-                case FunctionOperatorType.Iif:
-                    Need(f, 3);
-                    Call(sb, "IIF", a[0], a[1], a[2]);
-                    return;
-                case FunctionOperatorType.Trim:
-                    Need(f, 1);
-                    Call(sb, "TRIM", a[0]);
-                    return;
-                case FunctionOperatorType.Len:
-                    Need(f, 1);
-                    Call(sb, "LEN", a[0]);
-                    return;
-                case FunctionOperatorType.Substring:
-                    {
-                        // The criteria counts from 0, RowFilter's SUBSTRING from 1.
-                        Need(f, 2);
-                        sb.Append("SUBSTRING(");
-                        Write(sb, a[0]);
-                        sb.Append(", ");
-                        Wrapped(sb, a[1]);
-                        sb.Append(" + 1, ");
-                        if (a.Count > 2)
-                            Write(sb, a[2]);
-                        else
-                        {
-                            sb.Append("LEN(");
-                            Write(sb, a[0]);
-                            sb.Append(") - ");
-                            Wrapped(sb, a[1]);
-                        }
-                        sb.Append(')');
-                        return;
-                    }
                 default:
                     throw Unsupported("the function " + f.OperatorType);
             }
-        }
-
-        private static void Call(StringBuilder sb, string name, params CriteriaOperator[] args)
-        {
-            sb.Append(name).Append('(');
-            for (int i = 0; i < args.Length; i++)
-            {
-                if (i > 0) sb.Append(", ");
-                Write(sb, args[i]);
-            }
-            sb.Append(')');
         }
 
         private static void Wrapped(StringBuilder sb, CriteriaOperator op)
@@ -290,25 +187,13 @@ namespace DevExpress.Xpf.Editors.Filtering
         }
 
         /// <summary>
-        /// RowFilter takes a Like pattern only as a literal, so a pattern made of values (such as
-        /// Concat('%', 'abc', '%')) is joined into one string here. Anything else is refused.
+        /// RowFilter takes a Like pattern only as a literal, so anything but a value is refused.
         /// </summary>
         private static object Fold(CriteriaOperator op)
         {
             OperandValue value = op as OperandValue;
             if (value != null)
                 return value.Value;
-            FunctionOperator f = op as FunctionOperator;
-            if (f != null && f.OperatorType == FunctionOperatorType.Concat)
-            {
-                StringBuilder sb = new StringBuilder();
-                foreach (CriteriaOperator part in f.Operands)
-                {
-                    object v = Fold(part);
-                    if (v != null) sb.Append(System.Convert.ToString(v, CultureInfo.InvariantCulture));
-                }
-                return sb.ToString();
-            }
             throw Unsupported("a pattern or search text that is not a value (" + (op == null ? "null" : op.ToString()) + ")");
         }
 
