@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 namespace BRIVOVEX.Core.Session
 {
     /// <summary>
-    /// The modules available to a user or a release (ISession.GetAvailableModules); no caller reads its content yet.
+    /// The modules available to a user or a release (ISession.GetAvailableModules).
     /// </summary>
     [Serializable]
     public class dsdModuleInfo : DataSet

@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 namespace BRIVOVEX.Core.Session
 {
     /// <summary>
-    /// A set of session properties sent to the server in one call (ISession.SaveSessionProperties); no caller reads its content yet.
+    /// A set of session properties sent to the server in one call (ISession.SaveSessionProperties).
     /// </summary>
     [Serializable]
     public class dsdSessionProperty : DataSet

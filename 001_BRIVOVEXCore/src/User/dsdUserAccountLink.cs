@@ -6,7 +6,7 @@ using BRIVOVEX.Core.Utility;
 namespace BRIVOVEX.Core.User
 {
     /// <summary>
-    /// One user's links to accounts in other modules (IUser.LoadUserAccountLinks); no caller reads a column yet.
+    /// One user's links to accounts in other modules (IUser.LoadUserAccountLinks).
     /// </summary>
     [Serializable]
     public class dsdUserAccountLink : DataSet

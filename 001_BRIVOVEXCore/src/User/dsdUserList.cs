@@ -5,7 +5,7 @@ using System.Runtime.Serialization;
 namespace BRIVOVEX.Core.User
 {
     /// <summary>
-    /// The user list returned by IUser.GetUserList and GetActiveUserList; no caller reads its content yet.
+    /// The user list returned by IUser.GetUserList and GetActiveUserList.
     /// </summary>
     [Serializable]
     public class dsdUserList : DataSet
