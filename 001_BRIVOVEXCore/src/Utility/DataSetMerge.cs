@@ -105,7 +105,13 @@ namespace BRIVOVEX.Core.Utility
             DataRow[] newTargetRows = target.Rows.Cast<DataRow>()
                 .Where(x => x.RowState != DataRowState.Deleted && !sourceKeys.Contains(Convert.ToString(x[targetKey]))).ToArray();
             for (int i = 0; i < newSourceRows.Length && i < newTargetRows.Length; i++)
+            {
+                bool accepted = newTargetRows[i].RowState == DataRowState.Unchanged;
                 newTargetRows[i][targetKey] = newSourceRows[i][sourceKey];
+                // The merge finds a changed row by its original key: an accepted row keeps the new one as its own.
+                if (accepted)
+                    newTargetRows[i].AcceptChanges();
+            }
         }
 
         private static string GetKey(DataRow row, DataColumn[] columns, DataRowVersion version)
