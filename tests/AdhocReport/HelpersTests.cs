@@ -107,7 +107,8 @@ namespace BRIVOVEX.Tests.AdhocReport
     /// <summary>
     /// A report service with a system, a profile and a user template per report (the user's has a
     /// filter on the root table), report details for every ID but 404 ("Report" and the ID, root
-    /// table Party), and one fixed result for every run, which records what it was asked to run.
+    /// table Party), and one fixed result for every run, which records what it was asked to run; for the
+    /// search workspace, two saved searches per report and its details by name.
     /// </summary>
     public class FakeAdhocReport : IAdhocReport
     {
@@ -115,12 +116,14 @@ namespace BRIVOVEX.Tests.AdhocReport
         public static string LastCall;
         public static dsdAdhocReportTemplate LastTemplate;
         public static DataSet Result;
+        public static List<string> SearchRequests = new List<string>();
 
         public static void Reset()
         {
             TemplateCalls = DetailCalls = LastTopCount = 0;
             LastCall = null;
             LastTemplate = null;
+            SearchRequests.Clear();
             Result = new DataSet();
             Result.Tables.Add("Party").Columns.Add("Name");
         }
@@ -147,6 +150,22 @@ namespace BRIVOVEX.Tests.AdhocReport
             var data = new dsdAdhocReportDetails();
             if (AdhocReportID != 404)
                 data.AdhocReport.AddAdhocReportRow(AdhocReportID, "Report" + AdhocReportID, "", "Party");
+            return data;
+        }
+
+        public dsdAdhocReportTemplate GetAllSearchTemplates(string Token, string AdhocReportName)
+        {
+            SearchRequests.Add(AdhocReportName);
+            var data = new dsdAdhocReportTemplate();
+            data.AdhocReportTemplate.AddAdhocReportTemplateRow(1, 0, 0, AdhocReportName + " 1", "", true, 0);
+            data.AdhocReportTemplate.AddAdhocReportTemplateRow(1, 0, 0, AdhocReportName + " 2", "", false, 0);
+            return data;
+        }
+
+        public dsdAdhocReportDetails GetReportDetailsByName(string Token, string AdhocReportName)
+        {
+            var data = new dsdAdhocReportDetails();
+            data.AdhocReport.AddAdhocReportRow(1, AdhocReportName, "", "");
             return data;
         }
 
@@ -180,9 +199,7 @@ namespace BRIVOVEX.Tests.AdhocReport
         public ADHOCAVAILFIELDDATA GetAvailableFields(string Token, string AdhocReportName) { throw new NotSupportedException(); }
         public ADHOCAVAILFIELDDATA GetAllAvailableFields(string Token, string RootTableName) { throw new NotSupportedException(); }
         public dsdAdhocReportTemplateList GetTemplateList(string Token, string AdhocReportName) { throw new NotSupportedException(); }
-        public dsdAdhocReportTemplate GetAllSearchTemplates(string Token, string AdhocReportName) { throw new NotSupportedException(); }
         public dsdAdhocReportTemplateList GetTemplateListAll(string Token, long AdhocReportTypeID) { throw new NotSupportedException(); }
-        public dsdAdhocReportDetails GetReportDetailsByName(string Token, string AdhocReportName) { throw new NotSupportedException(); }
         public dsdAdhocReportTemplate GetReportTemplateByName(string Token, string AdhocReportTemplateName) { throw new NotSupportedException(); }
         public byte[] RunReportAsPDF(string Token, string AdhocReportTemplateName, string Filter, Dictionary<string, string> FilterParameters) { throw new NotSupportedException(); }
         public void AddToWatchList(string Token, string TableKeyName, long ID) { throw new NotSupportedException(); }
