@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
 
@@ -40,29 +39,12 @@ namespace BRIVOVEX.Core.AdhocReport.Picker
                 if (_filterValue == "")
                     return "";
 
-                string value = EscapeLikeValue(_filterValue);
+                string value = DynamicPicker.EscapeLikeValue(_filterValue);
 
                 return string.Join(" OR ", _columns
                     .Where(x => x.DataMemberBinding != null && x.DataMemberBinding.Path != null)
                     .Select(x => string.Format("(CONVERT([{0}], 'System.String') LIKE '%{1}%')", x.DataMemberBinding.Path.Path, value)));
             }
-        }
-
-        /// <summary>Quotes are doubled and the LIKE wildcards and brackets are bracketed.</summary>
-        private static string EscapeLikeValue(string value)
-        {
-            StringBuilder escaped = new StringBuilder();
-            foreach (char ch in value)
-            {
-                if (ch == '[' || ch == ']' || ch == '*' || ch == '%')
-                    escaped.Append('[').Append(ch).Append(']');
-                else if (ch == '\'')
-                    escaped.Append("''");
-                else
-                    escaped.Append(ch);
-            }
-
-            return escaped.ToString();
         }
     }
 }

@@ -647,7 +647,7 @@ namespace BRIVOVEX.Core.AdhocReport.Picker
         /// doubles single quotes for the string literal. For example, "50%" becomes "50[%]" and
         /// "O'Brien" becomes "O''Brien".
         /// </summary>
-        private static string EscapeLikeValue(string value)
+        internal static string EscapeLikeValue(string value)
         {
             StringBuilder escaped = new StringBuilder();
             foreach (char ch in value)
