@@ -63,6 +63,10 @@ namespace BRIVOVEX.Core.AdhocReport.Admin
 				#region Save Selected Columns
 				dsdAdhocReport.AdhocReportColumnRow currentRow = this.GetCurrentRow();
 				string currentLogicalTableName = currentRow.LogicalTableName;
+				// Unchecking the panel's own field deletes its row in the loop below, so the values
+				// the loop needs from it are read here.
+				dsdAdhocReport.AdhocReportRow currentReportRow = currentRow.AdhocReportRow;
+				string currentRelationPath = currentRow.RelationPath;
 				// A snapshot of the report's column rows taken before any edit. Rows added in the
 				// loop are not in it.
 				dsdAdhocReport.AdhocReportColumnRow[] adhocColumns = this.GetCurrentRow().AdhocReportRow.GetAdhocReportColumnRows();
@@ -78,14 +82,14 @@ namespace BRIVOVEX.Core.AdhocReport.Admin
 						dsdAdhocReport.AdhocReportColumnRow adhocColRow = adhocColumns.Where(x => x.RowState != DataRowState.Deleted && x.RowState != DataRowState.Detached && x.LogicalTableName == availRow.LogicalTableName && x.FieldName == availRow.FieldName).FirstOrDefault();
 						// Existing entries are matched on table and field, ignoring deleted and
 						// detached rows. A new entry goes after the highest live display order of
-						// the current table, so orders 1, 2 and 5 give 6.
+						// the current table, so orders 1, 2 and 5 give 6, and none left gives 1.
 						if (adhocColRow == null)
 						{
 							//No adhoc column exists, we need to create one
-							adhocColRow = adhocColTable.AddAdhocReportColumnRow(currentRow.AdhocReportRow,
+							adhocColRow = adhocColTable.AddAdhocReportColumnRow(currentReportRow,
 																								availRow.LogicalTableName,
 																								availRow.FieldName,
-																								adhocColumns.Where(x => x.RowState != DataRowState.Deleted && x.RowState != DataRowState.Detached && x.LogicalTableName == currentRow.LogicalTableName).Select(x => x.DisplayOrder).Max() + 1,
+																								adhocColumns.Where(x => x.RowState != DataRowState.Deleted && x.RowState != DataRowState.Detached && x.LogicalTableName == currentLogicalTableName).Select(x => x.DisplayOrder).DefaultIfEmpty().Max() + 1,
 																								availRow.IsRequired,
 																								availRow.IsSearchable,
 																								availRow.IsDisplayable,
@@ -93,7 +97,7 @@ namespace BRIVOVEX.Core.AdhocReport.Admin
 																								availRow.AlternateTitle,
 																								availRow.UseAlternateDescription,
 																								availRow.AlternateDescription,
-																								currentRow.RelationPath);
+																								currentRelationPath);
 						}
 						else
 						{
