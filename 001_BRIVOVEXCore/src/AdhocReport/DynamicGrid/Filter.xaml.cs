@@ -184,6 +184,8 @@ namespace BRIVOVEX.Core.AdhocReport.DynamicGrid
 
 			//Get the column type
 			var adhocCol = DataSetHelper.GetDataRowFromViewSource<dsdFabricatedData.AvailGridColumnsRow>(_cvsColumns);
+			if (adhocCol == null)
+				return;
 			operatorfor = adhocCol.Title;
 
 			//Check if we are using a filter or formula
