@@ -39,6 +39,9 @@ namespace BRIVOVEX.Core.AdhocReport.Picker
 
         private CollectionViewSource _cvsData;
 
+        private DependencyPropertyDescriptor _allowMultiSelectDescriptor;
+        private bool _allowMultiSelectHooked = false;
+
         public RadGridView RadGrid;
 
         public event EventHandler PickerDoubleClick;
@@ -72,9 +75,17 @@ namespace BRIVOVEX.Core.AdhocReport.Picker
             // CLR setter. A set through the setter triggers both paths.
             DependencyPropertyDescriptor descriptor = DependencyPropertyDescriptor.FromProperty(DynamicPicker.AllowMultiSelectProperty, typeof(DynamicPicker));
 
-            if (descriptor != null)
+            this._allowMultiSelectDescriptor = descriptor;
+            HookAllowMultiSelect(this, null);
+            this.Loaded += new RoutedEventHandler(HookAllowMultiSelect);
+        }
+
+        private void HookAllowMultiSelect(object sender, RoutedEventArgs e)
+        {
+            if (this._allowMultiSelectDescriptor != null && !this._allowMultiSelectHooked)
             {
-                descriptor.AddValueChanged(this, new EventHandler(OnAllowMultiSelectChanged));
+                this._allowMultiSelectDescriptor.AddValueChanged(this, new EventHandler(OnAllowMultiSelectChanged));
+                this._allowMultiSelectHooked = true;
             }
         }
 
@@ -287,6 +298,12 @@ namespace BRIVOVEX.Core.AdhocReport.Picker
             // shows the same results.
             if (PickerCacheMode == PickerCacheModeType.LastSearch)
                 Cache.SetObject(string.Format("{0}_LastPicklistSearch", this.PickerName), ((CollectionViewSource)this.FindResource("cvsData")).Source);
+
+            if (this._allowMultiSelectDescriptor != null && this._allowMultiSelectHooked)
+            {
+                this._allowMultiSelectDescriptor.RemoveValueChanged(this, new EventHandler(OnAllowMultiSelectChanged));
+                this._allowMultiSelectHooked = false;
+            }
         }
 
         /// <summary>
@@ -546,7 +563,7 @@ namespace BRIVOVEX.Core.AdhocReport.Picker
             }
             else
             {
-                if (this.PickerSearchString != "")
+                if (!string.IsNullOrEmpty(this.PickerSearchString))
                 {
                     // Commas count as separators. Quoted phrases are taken whole first, then the
                     // rest is split on spaces. For example, red "big box",blue gives the terms
