@@ -1,6 +1,7 @@
 // Stand-in for DevExpress.Data (DevExpress.Data.Filtering), written from this program's calls.
 // Node types and enums of a filter tree; every node has a parameterless constructor and
 // read/write properties so that XmlSerializer can store it (FilterData, FilterCriteriaXml).
+using System.Collections.Generic;
 using System.Text;
 
 namespace DevExpress.Data.Filtering
@@ -171,6 +172,12 @@ namespace DevExpress.Data.Filtering
 
         public FunctionOperator()
         {
+        }
+
+        public FunctionOperator(FunctionOperatorType operatorType, IEnumerable<CriteriaOperator> operands)
+        {
+            OperatorType = operatorType;
+            _operands.AddRange(operands);
         }
 
         public FunctionOperatorType OperatorType { get; set; }

@@ -854,6 +854,7 @@ namespace BRIVOVEX.Core.AdhocReport.Report
                     ((CheckBox)element).Content = "Check for True / Uncheck for false";
                     element.Margin = new Thickness(5, 2, 2, 2);
                     ((CheckBox)element).Checked += new RoutedEventHandler(OperandValue_Checked);
+                    ((CheckBox)element).Unchecked += new RoutedEventHandler(OperandValue_Checked);
                     ((CheckBox)element).IsChecked = false;
                     element.Tag = Data;
                     // Setting IsChecked to false raises no Checked event, so the handler is called
@@ -1345,13 +1346,14 @@ namespace BRIVOVEX.Core.AdhocReport.Report
                             // marker + '%' with "abc" typed becomes '%' + "abc" + '%'.
                             if (((BinaryOperator)Data.Parent).RightOperand is FunctionOperator)
                             {
-                                for (int i = 0; i < ((FunctionOperator)((BinaryOperator)Data.Parent).RightOperand).Operands.Count(); i++)
+                                FunctionOperator fop = new FunctionOperator(((FunctionOperator)Data.OriginalOperand).OperatorType, ((FunctionOperator)Data.OriginalOperand).Operands);
+                                for (int i = 0; i < fop.Operands.Count(); i++)
                                 {
-                                    CriteriaOperator cop = ((FunctionOperator)((BinaryOperator)Data.Parent).RightOperand).Operands[i];
+                                    CriteriaOperator cop = fop.Operands[i];
                                     if (cop.ToString().Contains("__PROMPTUSER__"))
                                     {
-                                        ((FunctionOperator)((BinaryOperator)Data.Parent).RightOperand).Operands.Remove(cop);
-                                        ((FunctionOperator)((BinaryOperator)Data.Parent).RightOperand).Operands.Insert(i, Op);
+                                        fop.Operands[i] = Op;
+                                        ((BinaryOperator)Data.Parent).RightOperand = fop;
                                         break;
                                     }
                                 }
@@ -1376,13 +1378,14 @@ namespace BRIVOVEX.Core.AdhocReport.Report
                             // function's second operand.
                             if (((FunctionOperator)Data.Parent).Operands[1] is FunctionOperator)
                             {
-                                for (int i = 0; i < ((FunctionOperator)((FunctionOperator)Data.Parent).Operands[1]).Operands.Count(); i++)
+                                FunctionOperator fop = new FunctionOperator(((FunctionOperator)Data.OriginalOperand).OperatorType, ((FunctionOperator)Data.OriginalOperand).Operands);
+                                for (int i = 0; i < fop.Operands.Count(); i++)
                                 {
-                                    CriteriaOperator cop = ((FunctionOperator)((FunctionOperator)Data.Parent).Operands[1]).Operands[i];
+                                    CriteriaOperator cop = fop.Operands[i];
                                     if (cop.ToString().Contains("__PROMPTUSER__"))
                                     {
-                                        ((FunctionOperator)((FunctionOperator)Data.Parent).Operands[1]).Operands.Remove(cop);
-                                        ((FunctionOperator)((FunctionOperator)Data.Parent).Operands[1]).Operands.Insert(i, Op);
+                                        fop.Operands[i] = Op;
+                                        ((FunctionOperator)Data.Parent).Operands[1] = fop;
                                         break;
                                     }
                                 }
