@@ -221,10 +221,10 @@ namespace BRIVOVEX.Core.AutoReport
 
             Process processExcel = Process.Start(si);
 
-            //when the user closes the excel file we'll delete the file.
-            processExcel.WaitForExit();
-
-            File.Delete(filename);
+            //when the user closes the excel file we'll delete the file. Exited is raised on a
+            //worker thread, so the delete runs on the UI thread, where a failure is reported.
+            processExcel.Exited += (s, args) => this.Dispatcher.BeginInvoke(new Action(() => File.Delete(filename)));
+            processExcel.EnableRaisingEvents = true;
         }
 
         private void txtTemplateFile_TextChanged(object sender, TextChangedEventArgs e)
