@@ -111,8 +111,8 @@ namespace BRIVOVEX.Core.BIE
 				//Unlock the record
 				IBIE proxy = WCF.Create<IBIE>();
 				proxy.Unlock(Cache.SessionToken, this._payload.LockToken);
-				this._payload = new BIE_PAYLOAD();
 			}
+			this._payload = null;
 
 			return true;
 		}
@@ -160,7 +160,7 @@ namespace BRIVOVEX.Core.BIE
 								this._readOnly = true;
 								this._payload = proxy.Load(Cache.SessionToken, Convert.ToString(Args[0]), true);
 							}
-							else return;
+							else { this._payload = null; return; }
 						}
 					}
 				}				
