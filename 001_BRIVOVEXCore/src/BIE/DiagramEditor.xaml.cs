@@ -187,7 +187,12 @@ namespace BRIVOVEX.Core.BIE
                         _manager.Save(true);
                     }
                 }
-            }catch { }
+            }
+            catch (Exception ex)
+            {
+                if (MsgBox.MsgBox.Show(this, "The diagram changes could not be saved: " + ex.Message + "\nDo you wish to close without saving?", "Save Changes", MessageBoxButton.YesNo) != MessageBoxResult.Yes)
+                    e.Cancel = true;
+            }
         }
 
         private void window_Closed_1(object sender, EventArgs e)
@@ -239,9 +244,9 @@ namespace BRIVOVEX.Core.BIE
                 if (_isDiagramDrop) ((IFlowchartStepUI)shape).CreateConnections(diagram, shape);
                 ((IFlowchartStepUI)shape).SetData(new dsdBIECase());
             }
-            else
+            else if (_isDiagramDrop)
             {
-                // Non-step shapes get a True and a False outgoing connection.
+                // Dropped non-step shapes get a True and a False outgoing connection.
                 BIEHelper.CreateTrueConnection(diagram, shape, "True");
                 BIEHelper.CreateFalseConnection(diagram, shape, "False");
             }
@@ -252,8 +257,7 @@ namespace BRIVOVEX.Core.BIE
             // Every deserialized shape waits in the tracker until its Loaded fires, so once the
             // tracker is empty the saved XML becomes the baseline that Closing compares against,
             // including connections made during load.
-            _shapeLoadTracker.Remove(shape);
-            if (_shapeLoadTracker.Count == 0)
+            if (_shapeLoadTracker.Remove(shape) && _shapeLoadTracker.Count == 0)
                 _originalXML = diagram.Save();
         }
 
@@ -339,6 +343,7 @@ namespace BRIVOVEX.Core.BIE
             if (dataViewer == null || !dataViewer.IsLoaded)
             {
                 dataViewer = new ReferenceDataViewer(BIECache.ReferenceData);
+                dataViewer.Closed += (s, args) => dataViewer = null;
                 dataViewer.Show();
             }
             else
