@@ -53,9 +53,10 @@ namespace BRIVOVEX.Core.CustomRole
     private void cmdEditUser_Click(object sender, MouseButtonEventArgs e)
     {
       var item = UIHelper.TryFindParent<Telerik.Windows.Controls.GridView.GridViewRow>(sender as DependencyObject);
-      // EditUser opens the grid's selected item, not necessarily the row that was clicked.
+      // The clicked row is selected first, so EditUser opens that row.
       if (item != null && item.Item is System.Data.DataRowView)
       {
+        grdUser.SelectedItem = item.Item;
         EditUser();
       }
     }
@@ -88,7 +89,7 @@ namespace BRIVOVEX.Core.CustomRole
                  MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
       {
         bool flag = false;
-        foreach (System.Data.DataRowView item in grdUser.SelectedItems)
+        foreach (System.Data.DataRowView item in grdUser.SelectedItems.OfType<System.Data.DataRowView>())
         {
           if (item == null)
             continue;
