@@ -116,9 +116,10 @@ namespace BRIVOVEX.Core.DataDictionary.Admin
         {
             // The new pair defaults to the first field of the table reached by
             // FK_DictionaryTableRelation_DictionaryTable and the second field of the table reached
-            // by FK_DictionaryTableRelation_DictionaryTable1. The first table needs at least one
-            // field and the second at least two, or the index throws.
-            dsdDictionary.DictionaryTableRelationFieldRow row = _manager.Data.DictionaryTableRelationField.AddDictionaryTableRelationFieldRow(GetCurrentRow(), GetCurrentRow().DictionaryTableRowByFK_DictionaryTableRelation_DictionaryTable.GetDictionaryTableFieldRows()[0], GetCurrentRow().DictionaryTableRowByFK_DictionaryTableRelation_DictionaryTable1.GetDictionaryTableFieldRows()[1], "", "");
+            // by FK_DictionaryTableRelation_DictionaryTable1, or its first when it has only one.
+            // Each table needs at least one field, or the index throws.
+            dsdDictionary.DictionaryTableFieldRow[] childFields = GetCurrentRow().DictionaryTableRowByFK_DictionaryTableRelation_DictionaryTable1.GetDictionaryTableFieldRows();
+            dsdDictionary.DictionaryTableRelationFieldRow row = _manager.Data.DictionaryTableRelationField.AddDictionaryTableRelationFieldRow(GetCurrentRow(), GetCurrentRow().DictionaryTableRowByFK_DictionaryTableRelation_DictionaryTable.GetDictionaryTableFieldRows()[0], childFields[childFields.Length > 1 ? 1 : 0], "", "");
 
             // This passes true for a freshly added pair, where Edit passes false for an existing
             // one.
