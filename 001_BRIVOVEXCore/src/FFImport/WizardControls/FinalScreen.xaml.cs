@@ -81,12 +81,12 @@ namespace BRIVOVEX.Core.FFImport.WizardControls
             }
             else
             {
-                // Once post-processing is done, either error text stops the run, but only
-                // RowAdder's text is shown.
+                // Once post-processing is done, either error text stops the run; RowAdder's text
+                // is shown when it has one, otherwise FFImport.ErrorText.
                 if (Settings.FFImport.ErrorText.Length > 0 || Settings.FFImport.RowAdder.GetErrorText().Length>0)
                 {
                     timer1.Enabled = false;
-                    MsgBox.Show(Settings.FFImport.RowAdder.GetErrorText(), "ERROR", MessageBoxButton.OK, MessageBoxImage.Error);
+                    MsgBox.Show(Settings.FFImport.RowAdder.GetErrorText().Length > 0 ? Settings.FFImport.RowAdder.GetErrorText() : Settings.FFImport.ErrorText, "ERROR", MessageBoxButton.OK, MessageBoxImage.Error);
                     _prg.AbortWork();
                     mainGrd.Children.Remove(_prg);
                     WizardDialog _wiz = UIHelper.TryFindParent<WizardDialog>(this);
