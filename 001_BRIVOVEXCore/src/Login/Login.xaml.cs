@@ -104,7 +104,16 @@ namespace BRIVOVEX.Core.Login
             else
             {
                 // A given token is checked against the server with Tick before it is accepted.
-                bool valid = session.Tick(LoginHelper.CommandLineArguments.Token);
+                bool valid;
+                try
+                {
+                    valid = session.Tick(LoginHelper.CommandLineArguments.Token);
+                }
+                catch (System.Exception exc)
+                {
+                    MessageBox.Show("Error validating session token: " + exc.Message);
+                    return;
+                }
                 if (!valid)
                 {
                     MessageBox.Show("The session token provided is invalid.");
