@@ -138,7 +138,16 @@ namespace BRIVOVEX.Core.Login
                     continue;
                 }
 
-                strtoken = session.Login(CommandLineArguments.Username, CommandLineArguments.Password);
+                try
+                {
+                    strtoken = session.Login(CommandLineArguments.Username, CommandLineArguments.Password);
+                }
+                catch (Exception exc)
+                {
+                    MessageBox.Show("Error logging in: " + exc.Message);
+                    CommandLineArguments.Debug = true;
+                    continue;
+                }
 
                 // A command-line login is accepted only if the returned token is exactly 45
                 // characters long. Otherwise the returned text is shown.
