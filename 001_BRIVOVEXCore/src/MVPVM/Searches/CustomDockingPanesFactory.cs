@@ -73,7 +73,8 @@ namespace BRIVOVEX.Core.MVPVM.Searches
             if (vm != null)
             {
                 var pane = radDocking.Panes.Where(p => p.Header.ToString() == vm.AdhocTemplateName).FirstOrDefault();
-                pane.IsSelected = vm.IsSelected;
+                if (pane != null)
+                    pane.IsSelected = vm.IsSelected;
                 return pane;
             }
             else
