@@ -52,7 +52,7 @@ namespace BRIVOVEX.Core.MVPVM.Searches
         /// </summary>
         private void NotificationMessageReceived(string notification, SmartFilterVM vm)
         {
-            var win = new EditSmartFilter();
+            EditSmartFilter win;
             switch (notification)
             {
                 case "CloseWindow":
@@ -61,12 +61,12 @@ namespace BRIVOVEX.Core.MVPVM.Searches
                 // Add and edit open the same modal dialog bound to the sent filter view model.
                 // ShowDialog blocks until it is closed.
                 case "ShowAddFilter":
-                    win.DataContext = vm;
+                    win = new EditSmartFilter { DataContext = vm };
                     win.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                     win.ShowDialog();
                     break;
                 case "ShowEditFilter":
-                    win.DataContext = vm;
+                    win = new EditSmartFilter { DataContext = vm };
                     win.WindowStartupLocation = WindowStartupLocation.CenterScreen;
                     win.ShowDialog();
                     break;
