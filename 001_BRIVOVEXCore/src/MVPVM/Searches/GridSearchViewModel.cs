@@ -137,7 +137,7 @@ namespace BRIVOVEX.Core.MVPVM.Searches
         private  async void LoadSearchView(MenuItemVM item)
         {
             // Set before the await so the getter returns the new item at once; the change
-            // notification follows the background work.
+            // notification follows the queued work.
             _selectedSectionItem = item;
 
 
@@ -146,26 +146,35 @@ namespace BRIVOVEX.Core.MVPVM.Searches
             // task, not after the templates are loaded.
             await
 
-                    System.Threading.Tasks.Task.Run(() =>
+                    System.Threading.Tasks.Task.Factory.StartNew(() =>
                         {
                             if (item != null)
                                 this.LoadView(item);
 
-                        });
+                        }, System.Threading.CancellationToken.None, System.Threading.Tasks.TaskCreationOptions.None, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
 
             RaisePropertyChanged(() => SelectedSectionItem);
         }
 
         private  async void LoadView(MenuItemVM item)
         {
+            try
+            {
             await
 
-                    System.Threading.Tasks.Task.Run(() =>
+                    System.Threading.Tasks.Task.Factory.StartNew(() =>
                         {
                      
                             GetAdhocTemplates(item);
 
-                        });
+                        }, System.Threading.CancellationToken.None, System.Threading.Tasks.TaskCreationOptions.None, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
+            }
+            catch (Exception)
+            {
+                // A first load that failed before its report node was added is retried on the next call.
+                if (item.Items != null && item.Items.Count == 0)
+                    item.Items = null;
+            }
         }
 
         private void GetAdhocTemplates(MenuItemVM menuItem)
