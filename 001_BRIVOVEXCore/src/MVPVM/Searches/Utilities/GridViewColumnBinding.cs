@@ -621,12 +621,16 @@ namespace BRIVOVEX.Core.MVPVM.Searches.Utilities
             gridView.SetValue(MethodNameProperty, value);
         }
 
+        private static readonly DependencyProperty IsHookedProperty =
+            DependencyProperty.RegisterAttached("IsHooked", typeof(bool), typeof(RadGridViewRowDoubleClickHandler), new PropertyMetadata(false));
+
         public static readonly DependencyProperty MethodNameProperty =
             DependencyProperty.RegisterAttached("MethodName", typeof(string), typeof(RadGridViewRowDoubleClickHandler), new PropertyMetadata(new PropertyChangedCallback((o, e) =>
             {
                 var gridView = o as RadGridView;
-                if (gridView != null)
+                if (gridView != null && !(bool)gridView.GetValue(IsHookedProperty))
                 {
+                    gridView.SetValue(IsHookedProperty, true);
                     // The instance is not kept. It stays in use through the handlers it attaches
                     // to the grid's events.
                     new RadGridViewRowDoubleClickHandler(gridView);
