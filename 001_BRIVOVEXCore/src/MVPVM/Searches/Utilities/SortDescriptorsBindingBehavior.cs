@@ -63,6 +63,7 @@ namespace BRIVOVEX.Core.MVPVM.Searches.Utilities
             if (_grid != null && _sortDescriptors != null)
             {
                 _grid.Unloaded += new RoutedEventHandler(OnGridUnloaded);
+                _grid.Loaded += new RoutedEventHandler(OnGridLoaded);
                 // The first sync runs from the view model into the grid, so the bound collection
                 // wins on attach.
                 Transfer(GetSortDescriptors(_grid) as IList, _grid.SortDescriptors);
@@ -70,11 +71,20 @@ namespace BRIVOVEX.Core.MVPVM.Searches.Utilities
                 // this instance.
                 _sortDescriptors.CollectionChanged -= new NotifyCollectionChangedEventHandler(ContextSortDescriptors_CollectionChanged);
                 _sortDescriptors.CollectionChanged += new NotifyCollectionChangedEventHandler(ContextSortDescriptors_CollectionChanged);
+                (_grid.SortDescriptors as INotifyCollectionChanged).CollectionChanged -= GridSortDescriptors_CollectionChanged;
+                (_grid.SortDescriptors as INotifyCollectionChanged).CollectionChanged += GridSortDescriptors_CollectionChanged;
             }
         }
         private void OnGridUnloaded(object sender, RoutedEventArgs e)
         {
             UnsubscribeFromEvents();
+        }
+
+        private void OnGridLoaded(object sender, RoutedEventArgs e)
+        {
+            UnsubscribeFromEvents();
+            Transfer(GetSortDescriptors(_grid) as IList, _grid.SortDescriptors);
+            SubscribeToEvents();
         }
 
         private void ContextSortDescriptors_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
