@@ -229,7 +229,7 @@ namespace BRIVOVEX.Core.Party
                             }
         
                     // A deleted party, or a user without write access, gets a read-only viewer.
-                    var blnReadOnly = !_writeAccess || Convert.ToBoolean(r["DG35Party_Party_IsDeleted"]);
+                    var blnReadOnly = !_writeAccess || (r["DG35Party_Party_IsDeleted"] != DBNull.Value && Convert.ToBoolean(r["DG35Party_Party_IsDeleted"]));
                     var pMgr = new PartyManager();
                     pMgr.Open(blnReadOnly, Convert.ToInt64(r["DG35Party_Party_PartyID"]));
                 }
@@ -250,7 +250,7 @@ namespace BRIVOVEX.Core.Party
             string strDelUndel;
             // The same flag decides the prompt wording here and the new value set after the
             // confirmation.
-            if (Convert.ToBoolean(grid.GetSelectedRows()[0]["DG35Party_Party_IsDeleted"]))
+            if (grid.GetSelectedRows()[0]["DG35Party_Party_IsDeleted"] != DBNull.Value && Convert.ToBoolean(grid.GetSelectedRows()[0]["DG35Party_Party_IsDeleted"]))
                 strDelUndel = "UnDelete";
             else
                 strDelUndel = "Delete";
@@ -288,7 +288,7 @@ namespace BRIVOVEX.Core.Party
 
                     // Toggles the flag, so the same command deletes a live party and restores a
                     // deleted one.
-                    retPayload.Data.DG35Party_Party[0].IsDeleted = !Convert.ToBoolean(grid.GetSelectedRows()[0]["DG35Party_Party_IsDeleted"]);
+                    retPayload.Data.DG35Party_Party[0].IsDeleted = !(grid.GetSelectedRows()[0]["DG35Party_Party_IsDeleted"] != DBNull.Value && Convert.ToBoolean(grid.GetSelectedRows()[0]["DG35Party_Party_IsDeleted"]));
                     var returnPayload = prt.Save(Cache.SessionToken, retPayload, true);
                     // Unlock this party
                     prt.Unlock(Cache.SessionToken, returnPayload.LockToken);
