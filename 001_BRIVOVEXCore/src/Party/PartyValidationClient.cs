@@ -112,7 +112,7 @@ namespace BRIVOVEX.Core.Party {
 					return false;
 				}
 			}
-			else if (partyRow.Zipcode.Length > 9) {
+			else if (partyRow.Zipcode != null && partyRow.Zipcode.Length > 9) {
 				validationData.AddValidation("BRIVOVEX", "Party", "PartyZipcode_InvalidLength", 
 					partyRow.Table.TableName, partyRow.Table.Rows.IndexOf(partyRow), "Zipcode", ValidationType.Error);
 			}
