@@ -163,7 +163,7 @@ namespace BRIVOVEX.Core.Portal
 			foreach (IPortalController item in _portalItems)
 			{
 				FrameworkElement itemCont = item.GetTabContent();
-				if (!double.IsInfinity(itemCont.MaxWidth) && itemCont.MaxWidth > maxControlWidth) maxControlWidth = itemCont.MaxWidth;
+				if (itemCont != null && !double.IsInfinity(itemCont.MaxWidth) && itemCont.MaxWidth > maxControlWidth) maxControlWidth = itemCont.MaxWidth;
 			}
 
 			foreach (IPortalController item in _portalItems.OrderBy(x => x.DisplayOrder))
