@@ -363,12 +363,12 @@ namespace BRIVOVEX.Core
 
             if (view is IDashboard)
             {
-                view.Unloaded += view_Unloaded;
-
                 // _currentView becomes the dashboard's GetContent() result, not the view passed
                 // in. That result must implement IDashboard for the casts below. It must also be
                 // the same object passed to AddMenuItems, because _menuGroups is keyed by it.
                 _lastDashboard = _currentView = ((IDashboard)view).GetContent();
+                _lastDashboard.Unloaded -= view_Unloaded;
+                _lastDashboard.Unloaded += view_Unloaded;
                 ShowMenuItems((IDashboard)_lastDashboard);
                 ((IDashboard)_lastDashboard).BindHotkeys((FrameworkElement)this._portalViewPort);
             }
@@ -392,13 +392,12 @@ namespace BRIVOVEX.Core
 
         void view_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Acts on _lastDashboard, not on the sender. It unbinds the hotkeys of whichever
-            // dashboard was shown last, then clears the reference so they are unbound only once.
-            if (_lastDashboard != null)
-            {
-                ((IDashboard)_lastDashboard).UnbindHotkeys();
+            // The unloaded dashboard's hotkeys are unbound once; SetCurrentView binds them and
+            // hooks this handler again when it is shown again.
+            ((FrameworkElement)sender).Unloaded -= view_Unloaded;
+            ((IDashboard)sender).UnbindHotkeys();
+            if (_lastDashboard == sender)
                 _lastDashboard = null;
-            }
         }
 
         public void AddMenuItems(IDashboard view)
