@@ -146,6 +146,7 @@ namespace BRIVOVEX.Core.Profile.Defaults
                 // Each selected row opens a viewer for its table ID, unless one is already open.
                 foreach (DataRow dr in selectedRows)
                 {
+                    bool alreadyOpen = false;
                     foreach (var viewer in ViewerBase.RegisteredViewers)
                     {
                         if (viewer.Manager is ProfileDefaultValuesManager)
@@ -159,12 +160,15 @@ namespace BRIVOVEX.Core.Profile.Defaults
                                 if (viewer.Manager.Viewer != null)
                                     viewer.Manager.Viewer.BringIntoView();
 
-                                // This return leaves the whole method, so selected rows after an
-                                // already open table are not processed.
-                                return;
+                                // Stop searching viewers; this row's table is already open.
+                                alreadyOpen = true;
+                                break;
                             }
                         }
                     }
+
+                    if (alreadyOpen)
+                        continue;
 
                     // Otherwise create a new view and open existing data
                     new ProfileDefaultValuesManager().Open(false, Convert.ToInt64(dr["DictionaryTable_DictionaryTableID"]));
