@@ -17,19 +17,19 @@ namespace BRIVOVEX.Core.Profile
 
         public bool AllowMultiSelect
         {
-            get { return _basePicker.AllowMultiSelect; }
-            set { _basePicker.AllowMultiSelect = value; }
+            get { return picker.AllowMultiSelect; }
+            set { picker.AllowMultiSelect = value; }
         }
 
         public PickerCacheModeType PickerCacheMode
         {
-            get { return _basePicker.PickerCacheMode; }
-            set { _basePicker.PickerCacheMode = value; }
+            get { return picker.PickerCacheMode; }
+            set { picker.PickerCacheMode = value; }
         }
 
         /// <summary>
-        /// Created in code and not shown; AllowMultiSelect and PickerCacheMode read and write this
-        /// instance, not the picker declared in XAML, which runs the searches.
+        /// Created in code and not shown; AllowMultiSelect and PickerCacheMode read and write the
+        /// picker declared in XAML, which runs the searches, not this instance.
         /// </summary>
         private DynamicPicker _basePicker = null;
 
@@ -68,7 +68,7 @@ namespace BRIVOVEX.Core.Profile
 
         private void cmdCancel_Click(object sender, RoutedEventArgs e)
         {
-            Close(this, new EventArgs());
+            OnClose();
         }
 
         private void cmdOk_Click(object sender, RoutedEventArgs e)
@@ -76,7 +76,7 @@ namespace BRIVOVEX.Core.Profile
             // Selection is raised before Close, so handlers can read it while the control is still
             // open.
             OnProfileSelected();
-            Close(this, new EventArgs());
+            OnClose();
         }
 
         /// <summary>
