@@ -288,9 +288,10 @@ namespace BRIVOVEX.Core.Queue.Admin
                                        Enable ? "Enable" : "Disable")
                         );
                 }
-                catch
+                catch (Exception ex)
                 {
-                    // do nothing
+                    MsgBox.Show(String.Format("The queues could not be {0}.\n\n{1}", Enable ? "enabled" : "disabled", ex.Message),
+                        "Queue Update Failed", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             finally
