@@ -152,9 +152,10 @@ namespace BRIVOVEX.Core.Queue.Admin
                         foreach (var def in reqProps)
                         {
                             // Deleted rows are excluded so a name that was removed can be added
-                            // again. Existing names are skipped, so clicking twice adds nothing
+                            // again. Names this listener already has are skipped, so clicking twice adds nothing
                             // more.
-                            if (_payload.QueueDataSet.Q_QueueListenerProperty.Where(x => x.RowState != System.Data.DataRowState.Deleted && x.Name == def.Name).Count() == 0)
+                            dsdQueueAdmin.Q_QueueListenerRow listenerRow = GetCurrentRow();
+                            if (_payload.QueueDataSet.Q_QueueListenerProperty.Where(x => x.RowState != System.Data.DataRowState.Deleted && x.Name == def.Name && x.Q_QueueListenerRow == listenerRow).Count() == 0)
                                 _payload.QueueDataSet.Q_QueueListenerProperty.AddQ_QueueListenerPropertyRow(GetCurrentRow(), def.Name, "");
                         }
                     }
