@@ -25,6 +25,11 @@ namespace BRIVOVEX.Core.Scheduling.ScheduleProcessing
             _DayOfTheMonthToRun = _scheduleRow.IsEXM_DayOfMonthNull() ? 1 : _scheduleRow.EXM_DayOfMonth;
         }
 
+        private static DateTime GetRunDate(DateTime RunMonth, int Day)
+        {
+            return new DateTime(RunMonth.Year, RunMonth.Month, Math.Min(Day, DateTime.DaysInMonth(RunMonth.Year, RunMonth.Month)), 0, 15, 0);
+        }
+
         public override bool ValidateScheduleJob()
         {
             return true;
@@ -36,8 +41,13 @@ namespace BRIVOVEX.Core.Scheduling.ScheduleProcessing
 
             // Example: last run 20 Mar, day 5, interval 3 → 5 Mar 00:15 is behind the last run, so
             // the result is 5 Jun 00:15.
-            DateTime NextRun = new DateTime(_lastSuccessfulRun.Year, _lastSuccessfulRun.Month, _DayOfTheMonthToRun, 0, 15, 0);
-            while (NextRun < _lastSuccessfulRun && NextRun < DateTime.Now) NextRun = NextRun.AddMonths(_runInterval);
+            DateTime RunMonth = new DateTime(_lastSuccessfulRun.Year, _lastSuccessfulRun.Month, 1);
+            DateTime NextRun = GetRunDate(RunMonth, _DayOfTheMonthToRun);
+            while (NextRun < _lastSuccessfulRun && NextRun < DateTime.Now)
+            {
+                RunMonth = RunMonth.AddMonths(_runInterval);
+                NextRun = GetRunDate(RunMonth, _DayOfTheMonthToRun);
+            }
             // A run at or past the lifetime end returns 2999-01-01, meaning no further run.
             if (NextRun.CompareTo(_scheduleEndDate) >= 0)
             {
