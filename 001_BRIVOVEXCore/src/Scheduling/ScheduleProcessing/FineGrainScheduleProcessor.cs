@@ -67,8 +67,8 @@ namespace BRIVOVEX.Core.Scheduling.ScheduleProcessing
             d1 = d1.AddMinutes(_runStartTime.Minute);
             d1 = d1.AddSeconds(_runStartTime.Second);
 
-            // The window end is measured on today's date.
-            d2 = DateTime.Now.Date;
+            // The window end is measured on the last run's day.
+            d2 = _lastSuccessfulRun.Date;
             d2 = d2.AddHours(_runEndTime.Hour);
             d2 = d2.AddMinutes(_runEndTime.Minute);
             d2 = d2.AddSeconds(_runEndTime.Second);
@@ -78,11 +78,11 @@ namespace BRIVOVEX.Core.Scheduling.ScheduleProcessing
 
             while (d1 < _lastSuccessfulRun) d1 = d1.AddMinutes(_runInterval);
 
-            // When the next slot falls past today's window end, it moves to the window start
-            // tomorrow.
+            // When the next slot falls past that day's window end, it moves to the window start
+            // on the following day.
             if (d1 > d2)
             {
-                d1 = DateTime.Now.Date;
+                d1 = _lastSuccessfulRun.Date;
                 d1 = d1.AddDays(1);
 
                 d1 = d1.AddHours(_runStartTime.Hour);
