@@ -188,7 +188,7 @@ namespace BRIVOVEX.Core.Scheduling.Validations
                     // Only the time of day is compared, and the date parts of the run window are
                     // ignored. For example, a start of 09:00 against an end of 08:00 is flagged
                     // whatever the dates.
-                    if (!ScheduleRow.IsFG_RunWindowEndNull() && ScheduleRow.FG_RunWindowEnd.TimeOfDay <= ((DateTime)e.ProposedValue).TimeOfDay)
+                    if (!ScheduleRow.IsFG_RunWindowEndNull() && e.ProposedValue is DateTime && ScheduleRow.FG_RunWindowEnd.TimeOfDay <= ((DateTime)e.ProposedValue).TimeOfDay)
                     {
                         dsdValidation.ValidationRow errorRow = _scheduleData.dsValidation.Validation.AddValidationRow("E", "Start Time", "The Start Time must be earlier than the End Time.");
                         _scheduleData.dsValidation.ValidationRef.AddValidationRefRow(errorRow, e.Row.Table.TableName, e.Column.ColumnName, e.Row.Table.Rows.IndexOf(e.Row), "NFY_" + e.Column.ColumnName + "_xxx");
@@ -198,7 +198,7 @@ namespace BRIVOVEX.Core.Scheduling.Validations
                 case "FG_RunWindowEnd":
                     ClearSpecificColumnError(e.Row, "FG_RunWindowStart");
                     ClearSpecificColumnError(e.Row, "FG_RunWindowEnd");
-                    if (!ScheduleRow.IsFG_RunWindowStartNull() && ScheduleRow.FG_RunWindowStart.TimeOfDay > ((DateTime)e.ProposedValue).TimeOfDay)
+                    if (!ScheduleRow.IsFG_RunWindowStartNull() && e.ProposedValue is DateTime && ScheduleRow.FG_RunWindowStart.TimeOfDay > ((DateTime)e.ProposedValue).TimeOfDay)
                     {
                         dsdValidation.ValidationRow errorRow = _scheduleData.dsValidation.Validation.AddValidationRow("E", "End Time", "The End Time must be Later than the Start Time.");
                         _scheduleData.dsValidation.ValidationRef.AddValidationRefRow(errorRow, e.Row.Table.TableName, e.Column.ColumnName, e.Row.Table.Rows.IndexOf(e.Row), "NFY_" + e.Column.ColumnName + "_xxx");
@@ -232,7 +232,7 @@ namespace BRIVOVEX.Core.Scheduling.Validations
                     ClearSpecificColumnError(e.Row, "ExclusionDateEnd");
                     // Exclusion and lifetime dates are compared as full DateTime values, time
                     // included.
-                    if (!ScheduleRow.IsExclusionDateEndNull() && ScheduleRow.ExclusionDateEnd <= (DateTime)e.ProposedValue)
+                    if (!ScheduleRow.IsExclusionDateEndNull() && e.ProposedValue is DateTime && ScheduleRow.ExclusionDateEnd <= (DateTime)e.ProposedValue)
                     {
                         dsdValidation.ValidationRow errorRow = _scheduleData.dsValidation.Validation.AddValidationRow("E", "Exclusion Start Date", "The Exclusion Start Date must be earlier than the Exclusion End Date.");
                         _scheduleData.dsValidation.ValidationRef.AddValidationRefRow(errorRow, e.Row.Table.TableName, e.Column.ColumnName, e.Row.Table.Rows.IndexOf(e.Row), "NFY_" + e.Column.ColumnName + "_xxx");
@@ -242,7 +242,7 @@ namespace BRIVOVEX.Core.Scheduling.Validations
                 case "ExclusionDateEnd":
                     ClearSpecificColumnError(e.Row, "ExclusionDateStart");
                     ClearSpecificColumnError(e.Row, "ExclusionDateEnd");
-                    if (!ScheduleRow.IsExclusionDateStartNull() && ScheduleRow.ExclusionDateStart > (DateTime)e.ProposedValue)
+                    if (!ScheduleRow.IsExclusionDateStartNull() && e.ProposedValue is DateTime && ScheduleRow.ExclusionDateStart > (DateTime)e.ProposedValue)
                     {
                         dsdValidation.ValidationRow errorRow = _scheduleData.dsValidation.Validation.AddValidationRow("E", "Exclusion End Date", "The Exclusion End Date must be later than the Exclusion Start Date.");
                         _scheduleData.dsValidation.ValidationRef.AddValidationRefRow(errorRow, e.Row.Table.TableName, e.Column.ColumnName, e.Row.Table.Rows.IndexOf(e.Row), "NFY_" + e.Column.ColumnName + "_xxx");
@@ -252,7 +252,7 @@ namespace BRIVOVEX.Core.Scheduling.Validations
                 case "ScheduleLifetimeStart":
                     ClearSpecificColumnError(e.Row, "ScheduleLifetimeStart");
                     ClearSpecificColumnError(e.Row, "ScheduleLifetimeEnd");
-                    if (!ScheduleRow.IsScheduleLifetimeEndNull() && ScheduleRow.ScheduleLifetimeEnd <= (DateTime)e.ProposedValue)
+                    if (!ScheduleRow.IsScheduleLifetimeEndNull() && e.ProposedValue is DateTime && ScheduleRow.ScheduleLifetimeEnd <= (DateTime)e.ProposedValue)
                     {
                         dsdValidation.ValidationRow errorRow = _scheduleData.dsValidation.Validation.AddValidationRow("E", "Schedule Lifetime Start", "The Schedule Lifetime Start must be earlier than the Schedule Lifetime End.");
                         _scheduleData.dsValidation.ValidationRef.AddValidationRefRow(errorRow, e.Row.Table.TableName, e.Column.ColumnName, e.Row.Table.Rows.IndexOf(e.Row), "NFY_" + e.Column.ColumnName + "_xxx");
@@ -262,7 +262,7 @@ namespace BRIVOVEX.Core.Scheduling.Validations
                 case "ScheduleLifetimeEnd":
                     ClearSpecificColumnError(e.Row, "ScheduleLifetimeStart");
                     ClearSpecificColumnError(e.Row, "ScheduleLifetimeEnd");
-                    if (!ScheduleRow.IsScheduleLifetimeStartNull() && ScheduleRow.ScheduleLifetimeStart > (DateTime)e.ProposedValue)
+                    if (!ScheduleRow.IsScheduleLifetimeStartNull() && e.ProposedValue is DateTime && ScheduleRow.ScheduleLifetimeStart > (DateTime)e.ProposedValue)
                     {
                         dsdValidation.ValidationRow errorRow = _scheduleData.dsValidation.Validation.AddValidationRow("E", "Schedule Lifetime End", "The Schedule Lifetime End must be later than the Schedule Lifetime Start.");
                         _scheduleData.dsValidation.ValidationRef.AddValidationRefRow(errorRow, e.Row.Table.TableName, e.Column.ColumnName, e.Row.Table.Rows.IndexOf(e.Row), "NFY_" + e.Column.ColumnName + "_xxx");
@@ -351,7 +351,7 @@ namespace BRIVOVEX.Core.Scheduling.Validations
                 case "ScheduleLifetimeStart":
                     ClearSpecificColumnError(e.Row, "ScheduleLifetimeStart");
                     ClearSpecificColumnError(e.Row, "ScheduleLifetimeEnd");
-                    if (!ScheduleRow.IsScheduleLifetimeEndNull() && ScheduleRow.ScheduleLifetimeEnd <= (DateTime)e.ProposedValue)
+                    if (!ScheduleRow.IsScheduleLifetimeEndNull() && e.ProposedValue is DateTime && ScheduleRow.ScheduleLifetimeEnd <= (DateTime)e.ProposedValue)
                     {
                         dsdValidation.ValidationRow errorRow = _scheduleData.dsValidation.Validation.AddValidationRow("E", "Schedule Lifetime Start", "The Schedule Lifetime Start must be earlier than the Schedule Lifetime End.");
                         _scheduleData.dsValidation.ValidationRef.AddValidationRefRow(errorRow, e.Row.Table.TableName, e.Column.ColumnName, e.Row.Table.Rows.IndexOf(e.Row), "NFY_" + e.Column.ColumnName + "_xxx");
@@ -361,7 +361,7 @@ namespace BRIVOVEX.Core.Scheduling.Validations
                 case "ScheduleLifetimeEnd":
                     ClearSpecificColumnError(e.Row, "ScheduleLifetimeStart");
                     ClearSpecificColumnError(e.Row, "ScheduleLifetimeEnd");
-                    if (!ScheduleRow.IsScheduleLifetimeStartNull() && ScheduleRow.ScheduleLifetimeStart > (DateTime)e.ProposedValue)
+                    if (!ScheduleRow.IsScheduleLifetimeStartNull() && e.ProposedValue is DateTime && ScheduleRow.ScheduleLifetimeStart > (DateTime)e.ProposedValue)
                     {
                         dsdValidation.ValidationRow errorRow = _scheduleData.dsValidation.Validation.AddValidationRow("E", "Schedule Lifetime End", "The Schedule Lifetime End must be later than the Schedule Lifetime Start.");
                         _scheduleData.dsValidation.ValidationRef.AddValidationRefRow(errorRow, e.Row.Table.TableName, e.Column.ColumnName, e.Row.Table.Rows.IndexOf(e.Row), "NFY_" + e.Column.ColumnName + "_xxx");
@@ -403,7 +403,7 @@ namespace BRIVOVEX.Core.Scheduling.Validations
                 case "ScheduleLifetimeStart":
                     ClearSpecificColumnError(e.Row, "ScheduleLifetimeStart");
                     ClearSpecificColumnError(e.Row, "ScheduleLifetimeEnd");
-                    if (!ScheduleRow.IsScheduleLifetimeEndNull() && ScheduleRow.ScheduleLifetimeEnd <= (DateTime)e.ProposedValue)
+                    if (!ScheduleRow.IsScheduleLifetimeEndNull() && e.ProposedValue is DateTime && ScheduleRow.ScheduleLifetimeEnd <= (DateTime)e.ProposedValue)
                     {
                         dsdValidation.ValidationRow errorRow = _scheduleData.dsValidation.Validation.AddValidationRow("E", "Schedule Lifetime Start", "The Schedule Lifetime Start must be earlier than the Schedule Lifetime End.");
                         _scheduleData.dsValidation.ValidationRef.AddValidationRefRow(errorRow, e.Row.Table.TableName, e.Column.ColumnName, e.Row.Table.Rows.IndexOf(e.Row), "NFY_" + e.Column.ColumnName + "_xxx");
@@ -413,7 +413,7 @@ namespace BRIVOVEX.Core.Scheduling.Validations
                 case "ScheduleLifetimeEnd":
                     ClearSpecificColumnError(e.Row, "ScheduleLifetimeStart");
                     ClearSpecificColumnError(e.Row, "ScheduleLifetimeEnd");
-                    if (!ScheduleRow.IsScheduleLifetimeStartNull() && ScheduleRow.ScheduleLifetimeStart > (DateTime)e.ProposedValue)
+                    if (!ScheduleRow.IsScheduleLifetimeStartNull() && e.ProposedValue is DateTime && ScheduleRow.ScheduleLifetimeStart > (DateTime)e.ProposedValue)
                     {
                         dsdValidation.ValidationRow errorRow = _scheduleData.dsValidation.Validation.AddValidationRow("E", "Schedule Lifetime End", "The Schedule Lifetime End must be later than the Schedule Lifetime Start.");
                         _scheduleData.dsValidation.ValidationRef.AddValidationRefRow(errorRow, e.Row.Table.TableName, e.Column.ColumnName, e.Row.Table.Rows.IndexOf(e.Row), "NFY_" + e.Column.ColumnName + "_xxx");
