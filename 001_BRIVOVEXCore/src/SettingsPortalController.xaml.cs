@@ -155,10 +155,11 @@ namespace BRIVOVEX.Core
 
 			if (view is IDashboard)
 			{
-				view.Unloaded += view_Unloaded;
 				// What is shown is the dashboard's GetContent result, which is cast back to
 				// IDashboard, so it must implement IDashboard itself.
 				_lastDashboard = _currentView = ((IDashboard)view).GetContent();
+				_lastDashboard.Unloaded -= view_Unloaded;
+				_lastDashboard.Unloaded += view_Unloaded;
 				ShowMenuItems((IDashboard)_lastDashboard);
 				((IDashboard)_lastDashboard).BindHotkeys((FrameworkElement)_portalViewPort);				
 			}
@@ -172,12 +173,10 @@ namespace BRIVOVEX.Core
 
 		void view_Unloaded(object sender, RoutedEventArgs e)
 		{
-			// Hotkeys are unbound on the first Unloaded; later ones find nothing to unbind.
-			if (_lastDashboard != null)
-			{
-				((IDashboard)_lastDashboard).UnbindHotkeys();
-				_lastDashboard = null;
-			}
+			// The unloaded dashboard's hotkeys are unbound once; it is hooked again when shown again.
+			((FrameworkElement)sender).Unloaded -= view_Unloaded;
+			((IDashboard)sender).UnbindHotkeys();
+			if (_lastDashboard == sender) _lastDashboard = null;
 		}
 
 		public void AddMenuItems(IDashboard view)
