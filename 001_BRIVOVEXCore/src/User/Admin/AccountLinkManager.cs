@@ -49,17 +49,20 @@ namespace BRIVOVEX.Core.User.Admin
             userClient.DeleteUserAccountLink(Cache.SessionToken, (long)Args[0]);
             // ToArray so that deleting rows does not alter the sequence being enumerated.
             foreach (var row in _userAccountLinkData.FabUserAccountLink.Where(x => x.UserAccountLinkID == (long)Args[0]).ToArray())
+            {
                 row.Delete();
-            // Accepting removes the Deleted rows from the table, so HasChanges no longer reports
-            // them.
-            _userAccountLinkData.AcceptChanges();
+                // Accepting removes the Deleted row from the table, so HasChanges no longer reports
+                // it.
+                if (row.RowState == DataRowState.Deleted)
+                    row.AcceptChanges();
+            }
         }
 
         public void Open(bool OpenForReadOnly, params object[] Args)
         {
             if (_userAccountLinkData != null && _userAccountLinkData.FabUserAccountLink.Rows.Count > 0)
                 throw new ApplicationException("You must close the current document prior to creating a new one.");
-            ReadOnly = true;
+            ReadOnly = OpenForReadOnly;
             // LaunchViewer clears this cursor after the load.
             Mouse.OverrideCursor = Cursors.Wait;
             var userClient = WCF.Create<IUser>();
