@@ -105,7 +105,7 @@ namespace BRIVOVEX.Core.User.Admin
 
                 // For ABIVB6, a link counts as the same account only when both user name and filer
                 // match; other modules match on user name alone.
-                bool accountExists = ModuleKey == "ABIVB6" ? Manager.Payload.FabUserAccountLink.Where(x => x.UserName == this.txtUserName.Text && x.ModuleKey == ModuleKey && x.Filer == this.txtFilerCode.Text).Count() > 0 : Manager.Payload.FabUserAccountLink.Where(x => x.UserName == this.txtUserName.Text && x.ModuleKey == ModuleKey).Count() > 0;
+                bool accountExists = ModuleKey == "ABIVB6" ? Manager.Payload.FabUserAccountLink.Where(x => x.UserName == this.txtUserName.Text && x.ModuleKey == ModuleKey && x.Filer == this.txtFilerCode.Text.ToUpper()).Count() > 0 : Manager.Payload.FabUserAccountLink.Where(x => x.UserName == this.txtUserName.Text && x.ModuleKey == ModuleKey).Count() > 0;
                 if (accountExists)
                 {
                     Core.Utility.MsgBox.MsgBox.Show("You've already linked to the " + this.AccountType + " module with this account.", "Account Link Error", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -115,7 +115,7 @@ namespace BRIVOVEX.Core.User.Admin
                 // An ABIVB6 filer code may be linked only once, whatever the user name.
                 if (ModuleKey == "ABIVB6")
                 {
-                    if (Manager.Payload.FabUserAccountLink.Where(x => x.ModuleKey == ModuleKey && x.Filer == this.txtFilerCode.Text).Count() > 0)
+                    if (Manager.Payload.FabUserAccountLink.Where(x => x.ModuleKey == ModuleKey && x.Filer == this.txtFilerCode.Text.ToUpper()).Count() > 0)
                     {
                         Core.Utility.MsgBox.MsgBox.Show("You already have a link to the " + this.AccountType + " module with Filer Code " + this.txtFilerCode.Text + ".", "Account Link Error", MessageBoxButton.OK, MessageBoxImage.Warning);
                         return;
