@@ -107,7 +107,7 @@ namespace BRIVOVEX.Core.User.Admin
 
                 row.Background = UserHelper.UserBackground(isEnabled, failedLoginCount);
                 
-                bool isDeleted = Convert.ToBoolean(((System.Data.DataRowView)((Telerik.Windows.Controls.RadRowItem)row).Item).Row["viewUser_IsDeleted"]);
+                bool isDeleted = ((System.Data.DataRowView)((Telerik.Windows.Controls.RadRowItem)row).Item).Row["viewUser_IsDeleted"] != DBNull.Value && Convert.ToBoolean(((System.Data.DataRowView)((Telerik.Windows.Controls.RadRowItem)row).Item).Row["viewUser_IsDeleted"]);
 
                 row.Foreground = UserHelper.UserForeground(isDeleted);
                 
@@ -127,7 +127,7 @@ namespace BRIVOVEX.Core.User.Admin
             // too.
             if (!_deleteAccess || _numSelRows != 1) return;
 
-            string operation = (Convert.ToBoolean(grid.GetSelectedRows()[0]["viewUser_IsDeleted"])) ? "UnDelete" : "Delete"; ;
+            string operation = (grid.GetSelectedRows()[0]["viewUser_IsDeleted"] != DBNull.Value && Convert.ToBoolean(grid.GetSelectedRows()[0]["viewUser_IsDeleted"])) ? "UnDelete" : "Delete"; ;
 
             if (Utility.MsgBox.MsgBox.Show("Are you sure you want to " + operation + " this User?", "Confirm " + operation, System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question) == System.Windows.MessageBoxResult.Yes)
             {
@@ -160,7 +160,7 @@ namespace BRIVOVEX.Core.User.Admin
                     }
 
                     // The new state is the inverse of the grid's flag, not of the loaded record.
-                    ud.Data.User[0].IsDeleted = !Convert.ToBoolean(grid.GetSelectedRows()[0]["viewUser_IsDeleted"]);
+                    ud.Data.User[0].IsDeleted = !(grid.GetSelectedRows()[0]["viewUser_IsDeleted"] != DBNull.Value && Convert.ToBoolean(grid.GetSelectedRows()[0]["viewUser_IsDeleted"]));
 
                     ud2 = svc.Save(Utility.Cache.SessionToken, ud, true);
                     // Unlock is given the LockToken from the record loaded above, after the save
@@ -187,7 +187,7 @@ namespace BRIVOVEX.Core.User.Admin
 
         private void UnlockUser()
         {
-            if (!_writeAccess) return;
+            if (!_writeAccess || _readOnlyDashboard == "true") return;
 
             try
             {
@@ -215,7 +215,7 @@ namespace BRIVOVEX.Core.User.Admin
 
         private void OpenUser()
         {
-            if (!_readAccess) return;
+            if (!_readAccess || _readOnlyDashboard == "true") return;
 
             try
             {
@@ -228,7 +228,7 @@ namespace BRIVOVEX.Core.User.Admin
                 foreach (System.Data.DataRow row in rows)
                 {
                     // Deleted users always open read-only, even for staff with write access.
-                    bool readonlyMode = !_writeAccess || Convert.ToBoolean(row["viewUser_IsDeleted"]);
+                    bool readonlyMode = !_writeAccess || (row["viewUser_IsDeleted"] != DBNull.Value && Convert.ToBoolean(row["viewUser_IsDeleted"]));
                     new UserManager().Open(readonlyMode, Convert.ToInt64(row["viewUser_UserID"]));
                 }
             }
@@ -263,7 +263,7 @@ namespace BRIVOVEX.Core.User.Admin
 
         private void CreateUser()
         {
-            if (!_writeAccess) return;
+            if (!_writeAccess || _readOnlyDashboard == "true") return;
 
             try
             {
