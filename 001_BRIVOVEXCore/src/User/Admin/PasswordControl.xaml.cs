@@ -445,8 +445,13 @@ namespace BRIVOVEX.Core.User.Admin
                 else
                 {
                     this.txtSystemMessage.Text = "";
-                    // A match between the two entries marks the password valid.
-                    _validPassword = true;
+                    // A match between the two entries marks the password valid when it meets the
+                    // rules or the bypass is on.
+                    _validPassword = _bypassPasswordRestrictions || CheckPasswordCriteria(this.pbNewPassword1.Password);
+                    if (_validPassword)
+                    {
+                        _newPassword = this.pbNewPassword1.Password;
+                    }
                 }
             }
             else
@@ -468,7 +473,11 @@ namespace BRIVOVEX.Core.User.Admin
                 else
                 {
                     this.txtSystemMessage.Text = "";
-                    _validPassword = true;
+                    _validPassword = _bypassPasswordRestrictions || CheckPasswordCriteria(this.pbNewPassword1.Password);
+                    if (_validPassword)
+                    {
+                        _newPassword = this.pbNewPassword1.Password;
+                    }
                 }
             }
             else
