@@ -46,6 +46,10 @@ namespace BRIVOVEX.Core.Utility
             }
 
             public int StartCol;
+
+            // Set once an empty entry has pushed this table's children and cleared until the next
+            // row is written, so relations that form a cycle push empty entries only once.
+            public bool Cleared;
         }
 
         #endregion Private Structures
@@ -254,7 +258,7 @@ namespace BRIVOVEX.Core.Utility
                     if (dr[i] == DBNull.Value)
                         items[i] = "";
                     else
-                        items[i] = Convert.ToString(dr[i]).Replace("\t", "    ");
+                        items[i] = Convert.ToString(dr[i]).Replace("\t", "    ").Replace("\r\n", " ").Replace("\r", " ").Replace("\n", " ");
                 }
 
                 sb.AppendLine(string.Join("\t", items));
@@ -390,10 +394,10 @@ namespace BRIVOVEX.Core.Utility
         {
 
             // Walks the relation tree depth-first with an explicit stack. Every child relation of
-            // the current table is pushed, then one is popped and handled by a recursive call. The
-            // pop order decides the column order, so the last relation pushed for a table gets its
-            // columns first.
-            if (ParentRelationMap.ContainsKey(CurrentTable))
+            // the current table is pushed on its first visit, then one is popped and handled by a
+            // recursive call. The pop order decides the column order, so the last relation pushed
+            // for a table gets its columns first.
+            if (ParentRelationMap.ContainsKey(CurrentTable) && !TableInfo.ContainsKey(CurrentTable))
             {
                 //Stack down and get parent tables
                 foreach (DataRelation Rel in ParentRelationMap[CurrentTable])
@@ -445,7 +449,7 @@ namespace BRIVOVEX.Core.Utility
                     if (!DestTable.Columns.Contains(ClmnName))
                     {
                         // if we are here ok no problem
-                        using (DataColumn newClmn = new DataColumn(ClmnName, ClmnOrg.DataType, ClmnOrg.Expression))
+                        using (DataColumn newClmn = new DataColumn(ClmnName, ClmnOrg.DataType))
                         {
                             // Nulls are allowed because a row whose child table has no matching
                             // rows leaves that child's columns empty.
@@ -515,8 +519,9 @@ namespace BRIVOVEX.Core.Utility
                 // With no rows, the last destination row may still hold values copied from an
                 // earlier sibling. This table's block was cleared above, and its child tables get
                 // empty entries so their blocks are cleared too.
-                if (ParentRelationMap.ContainsKey(ProcItem.SourceTable))
+                if (ParentRelationMap.ContainsKey(ProcItem.SourceTable) && !TableInfo[ProcItem.SourceTable].Cleared)
                 {
+                    TableInfo[ProcItem.SourceTable].Cleared = true;
                     //Stack down on the children tables
                     foreach (DataRelation Rel in ParentRelationMap[ProcItem.SourceTable])
                         ToProcess.Push(new PROCDATA(Rel.ChildTable, new DataRow[0]));
@@ -572,6 +577,8 @@ namespace BRIVOVEX.Core.Utility
 
                     //now add all the data from source to detination
                     CopyRowFields(SrcData, DestTable.Rows[DestTable.Rows.Count - 1], TableInfo[ProcItem.SourceTable].StartCol);
+                    foreach (INFO Info in TableInfo.Values)
+                        Info.Cleared = false;
 
 
                     // Now continue to recurse so that the data can be filled in
