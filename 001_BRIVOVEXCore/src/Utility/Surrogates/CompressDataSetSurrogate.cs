@@ -92,6 +92,7 @@ namespace BRIVOVEX.Core.Utility.Surrogates
 
                     // Decompress the incoming data
                     BinaryFormatter binaryFormatter = new BinaryFormatter();
+                    binaryFormatter.Binder = new DataSetBinder();
                     using (MemoryStream ms = new MemoryStream(compressed.Data))
                     {
                         using (GZipStream zipStream = new GZipStream(ms, CompressionMode.Decompress))
@@ -166,6 +167,29 @@ namespace BRIVOVEX.Core.Utility.Surrogates
 
         public void GetKnownCustomDataTypes(Collection<Type> customDataTypes)
         {
+        }
+
+        // Restricts the types that may be created while reading a compressed DataSet. A DataSet
+        // writes its remoting version as a Version, and each Hashtable it holds (extended
+        // properties, row and column errors) names the IComparer and IHashCodeProvider types of
+        // its members, which .NET Framework binds too.
+        private sealed class DataSetBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                Type t = type;
+                while (t != null && t.IsArray)
+                    t = t.GetElementType();
+                if (t == null || !(t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal)
+                    || t == typeof(DateTime) || t == typeof(TimeSpan) || t == typeof(DateTimeOffset) || t == typeof(Guid)
+                    || t == typeof(DBNull) || t.FullName == "System.UnitySerializationHolder" || t == typeof(Version)
+                    || t == typeof(System.Collections.IComparer) || t.FullName == "System.Collections.IHashCodeProvider"
+                    || t.Assembly == typeof(DataSet).Assembly || typeof(DataSet).IsAssignableFrom(t) || typeof(DataTable).IsAssignableFrom(t)
+                    || t == typeof(System.Collections.BitArray) || t == typeof(System.Collections.ArrayList) || t == typeof(System.Collections.Hashtable)))
+                    throw new SerializationException("Type not allowed: " + typeName);
+                return type;
+            }
         }
     }
 
