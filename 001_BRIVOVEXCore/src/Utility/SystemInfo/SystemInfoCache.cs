@@ -148,12 +148,13 @@ namespace BRIVOVEX.Core.Utility.SystemInfo
 
         private SystemInfoCache()
         {
-            // The parse below reads netinfo.xml from the same current directory this executable is
-            // started from.
+            // The parse below reads netinfo.xml from the application folder, which this executable
+            // is started from and runs in.
             ProcessStartInfo startInfo = new ProcessStartInfo();
             startInfo.CreateNoWindow = false;
             startInfo.UseShellExecute = false;
-            startInfo.FileName = Environment.CurrentDirectory + "\\dotnet.exe";
+            startInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "dotnet.exe");
+            startInfo.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
             startInfo.WindowStyle = ProcessWindowStyle.Hidden;
             startInfo.Arguments = "netinfo /extended";
 
@@ -282,7 +283,7 @@ namespace BRIVOVEX.Core.Utility.SystemInfo
                 // With no resolver, external DTDs and entities referenced in netinfo.xml are not
                 // fetched.
                 netInfoContentXml.XmlResolver = null;
-                netInfoContentXml.Load(Environment.CurrentDirectory + "\\netinfo.xml");
+                netInfoContentXml.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "netinfo.xml"));
 
                 var frameworks = netInfoContentXml.DocumentElement.SelectSingleNode("/report/frameworks");
                 if (frameworks != null)
