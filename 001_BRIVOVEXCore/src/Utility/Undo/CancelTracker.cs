@@ -165,6 +165,7 @@ namespace BRIVOVEX.Core.Utility.Undo {
             // beside them.
             ClearAllRelatedRows(_curRowView);
             ImportOriginalRows();
+            SetCurrentRowView();
             BindRowEvents();
             if (_undoChain != null) _undoChain.EndBatch();
         }
@@ -213,7 +214,10 @@ namespace BRIVOVEX.Core.Utility.Undo {
                 foreach (DataRowView rowView in dataView) {
                     // ImportRow keeps each row's state and original values as they were when the
                     // snapshot was taken.
-                    dataSet.Tables[table.TableName].ImportRow(rowView.Row);
+                    var liveTable = dataSet.Tables[table.TableName];
+                    liveTable.ImportRow(rowView.Row);
+                    // The first snapshot row of the current table is the current row; its imported copy takes its place.
+                    if (liveTable == _curDataTable && rowView.Row == table.Rows[0]) _curRow = liveTable.Rows[liveTable.Rows.Count - 1];
                 }
             }
             // Restoring true makes the DataSet validate all constraints, which throws if imported
