@@ -37,11 +37,14 @@ namespace BRIVOVEX.Core.Utility
                 var list = new List<Window>();
                 Thread.Sleep(DelayMS);
 
-                foreach (Window window in Application.Current.Windows) { try { if (!window.IsVisible) list.Add(window); } catch { } }
-                if (list.Count == Application.Current.Windows.Count)
+                Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    foreach (Window window in list) { try { window.Close(); } catch { } }
-                }
+                    foreach (Window window in Application.Current.Windows) { try { if (!window.IsVisible) list.Add(window); } catch { } }
+                    if (list.Count == Application.Current.Windows.Count)
+                    {
+                        foreach (Window window in list) { try { window.Close(); } catch { } }
+                    }
+                }));
             }
         }
     }
