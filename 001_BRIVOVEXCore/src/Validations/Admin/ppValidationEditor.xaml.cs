@@ -217,13 +217,23 @@ namespace BRIVOVEX.Core.Validations.Admin
       CurrentTextBoxHelper.UpdateCurrentTextBoxSource();
 
       // Save changes back to DB
-      _manager.Save(false);
+      bool saved = _manager.Save(false);
 
       // Check to see if the record got a database-assigned key
       IsNewRow = _manager._payload.ValidationDataSet.Validation[0].RowState == DataRowState.Added;
 
       // Reset the viewsource to refresh it's rules and settings
       DataSetHelper.ResetViewSource(_cvsValidation);
+
+      // Capture a fresh 'snapshot' so a later cancel returns to the saved values. A save refused
+      // for errors keeps the old one, so cancel still drops the unsaved edits.
+      if (saved)
+      {
+        if (_cancelTracker != null)
+          _cancelTracker.Dispose();
+        _cancelTracker = new CancelTracker(GetCurrentRow());
+        _cancelTracker.StartTracking();
+      }
 
       // Restore selection in current text box
       CurrentTextBoxHelper.RestoreCurrentTextBoxSelection();
