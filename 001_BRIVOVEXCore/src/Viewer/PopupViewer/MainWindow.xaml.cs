@@ -551,11 +551,13 @@ namespace BRIVOVEX.Core.Viewer.PopupViewer
         private void barItem_ItemClick(object sender, RoutedEventArgs e)
         {
             ((ISupportToolbar)this.Viewer.Manager).ToolbarItemClicked((ToolBarItem)((RadButton)e.Source).Tag);
+            e.Handled = true;
         }
 
         private void menuItem_Click(object sender, RadRoutedEventArgs e)
         {
             ((ISupportToolbar)this.Viewer.Manager).ToolbarItemClicked((ToolBarItem)((RadMenuItem)e.Source).Tag);
+            e.Handled = true;
         }
 
         private void mnuExit_Click(object sender, RadRoutedEventArgs e)
