@@ -165,6 +165,9 @@ namespace BRIVOVEX.Core.Viewer.PopupViewer
         /// </summary>
         private void Part_TitleChanged(object sender, EventArgs e)
         {
+            if (sender == (object)_initialPart)
+                ((MainWindow)_mainWindow).Title = ((IPart)sender).PartTitle;
+
             foreach (UIElement element in ((MainWindow)_mainWindow).controlContainer.Children)
             {
                 if (element is PopupContainer && ((PopupContainer)element).content.Content == sender)
@@ -317,6 +320,7 @@ namespace BRIVOVEX.Core.Viewer.PopupViewer
 
             //move controls back
             ((MainWindow)_mainWindow).controlContainer.Children.Clear();
+            ((MainWindow)_mainWindow).initialControlContainer.Children.Clear();
 
             if (_initialPart != null)
                 _initialPart.PartTitleChanged -= Part_TitleChanged;
