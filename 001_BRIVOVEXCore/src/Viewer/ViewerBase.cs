@@ -114,7 +114,7 @@ namespace BRIVOVEX.Core.Viewer
         /// </summary>
         protected void _mainWindow_Closing(object sender, CancelEventArgs e)
         {
-            if (_logKey != "")
+            if (_logKey != "" && !e.Cancel)
             {
                 DataSetLogger.StopRecordingChanges(_logKey);
                 _logKey = "";
