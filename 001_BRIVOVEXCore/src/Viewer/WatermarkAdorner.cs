@@ -26,12 +26,8 @@ namespace BRIVOVEX.Core.Viewer
             Rect r = new Rect(this.AdornedElement.RenderSize);
             Point rCenter = new Point(r.TopRight.X/2, r.BottomLeft.Y/2);
 
-            // The rotation is set on the whole adorner layer, not on this adorner, so every
-            // adorner in that layer turns with it about the layer's centre. The element must
-            // already have an adorner layer, or this line throws.
-            AdornerLayer layer = AdornerLayer.GetAdornerLayer(AdornedElement);
-            layer.RenderTransform = new RotateTransform(_watermarkFormatting.RotationAngle);
-            layer.RenderTransformOrigin = new Point(0.5, 0.5);
+            // The rotation is applied to this adorner's own drawing in OnRender, about the
+            // centre of the adorned element, so other adorners in the layer are not turned.
         }
 
         protected override void OnRender(DrawingContext drawingContext)
@@ -50,7 +46,9 @@ namespace BRIVOVEX.Core.Viewer
             //center text
             Point origin = new Point(r.TopRight.X/2 - formattedText.Width/2, r.BottomLeft.Y/2 - formattedText.Height/2);
 
+            drawingContext.PushTransform(new RotateTransform(_watermarkFormatting.RotationAngle, r.TopRight.X/2, r.BottomLeft.Y/2));
             drawingContext.DrawText(formattedText, origin);
+            drawingContext.Pop();
 
             base.OnRender(drawingContext);
         }
