@@ -130,6 +130,7 @@ namespace BRIVOVEX.Core.Viewer.WizardViewer
                 if (_loadedCtl.ImageLocation == WizControl.Location.Left)
                 {
                     imgLeftLogo.Visibility = System.Windows.Visibility.Visible;
+                    imgTopLogo.Visibility = System.Windows.Visibility.Collapsed;
                     imgLeftLogo.Source = _loadedCtl.Image.Source;
                     if (_loadedCtl.ImageSize != null)
                     {
@@ -149,6 +150,7 @@ namespace BRIVOVEX.Core.Viewer.WizardViewer
                 else
                 {
                     imgTopLogo.Visibility = System.Windows.Visibility.Visible;
+                    imgLeftLogo.Visibility = System.Windows.Visibility.Collapsed;
 
                     imgTopLogo.Source = _loadedCtl.Image.Source;
                     // With a size given, the logo is stretched to exactly that width and height,
