@@ -31,6 +31,7 @@ namespace BRIVOVEX.Core.Deployment.Admin {
             // Setting DialogResult closes a window opened with ShowDialog; WPF throws if the
             // window was not opened that way. The assignment below still runs before control
             // returns to the caller.
+            if (grdBuildList.SelectedItem == null) return;
             DialogResult = true;
             SelectedBuild = (BuildInfo)grdBuildList.SelectedItem;
             // The wait cursor is not cleared here. It stays after the dialog closes until other
@@ -39,8 +40,8 @@ namespace BRIVOVEX.Core.Deployment.Admin {
         }
         
         private void Select_Click(object sender, System.Windows.RoutedEventArgs e) {
-            // The Select button requires a row to be selected; the double-click handler has no
-            // such check.
+            // The Select button requires a row to be selected; the double-click handler ignores
+            // the click when no row is selected.
             if ((grdBuildList.SelectedItems.Count > 0) == false) {
                 BRIVOVEX.Core.Utility.MsgBox.MsgBox.Show("You must select one item from the list of available builds to continue.", "Missing Build Selection", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
                 return;
