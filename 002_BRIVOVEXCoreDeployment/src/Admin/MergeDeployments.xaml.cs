@@ -73,6 +73,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
         {
             // Get selected dest row
             DataRowView drv = (DataRowView)mergeToGrid.SelectedItem;
+            if (drv == null || relDatePicker.SelectedValue == null) return;
 
             // Only No and Cancel abort; Yes goes ahead with the merge.
             MessageBoxResult mbr = Utility.MsgBox.MsgBox.Show(this, "Are you sure you want to merge the following deployments?\r\n\n" +
