@@ -206,8 +206,8 @@ namespace BRIVOVEX.Core.Deployment.Admin
 
                 if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    // The prefix test ignores case, but the strip below is case sensitive. If only
-                    // the case differs, the filename keeps the full absolute path.
+                    // The prefix test ignores case, and so does the strip of a leading build root
+                    // below.
                     if (!dialog.FileName.ToLower().StartsWith(dialog.InitialDirectory.ToLower()))
                     {
                         MessageBoxResult result = Utility.MsgBox.MsgBox.Show("The file selected is not a child of the root path: "
@@ -218,7 +218,9 @@ namespace BRIVOVEX.Core.Deployment.Admin
 
                     // Strips the build root, so a file at root\bin\a.dll is stored as \bin\a.dll
                     // with its leading separator kept.
-                    dr.RelativeSourceFilename = dialog.FileName.Replace(dialog.InitialDirectory, "");
+                    dr.RelativeSourceFilename = dialog.FileName.ToLower().StartsWith(dialog.InitialDirectory.ToLower())
+                        ? dialog.FileName.Substring(dialog.InitialDirectory.Length)
+                        : dialog.FileName.Replace(dialog.InitialDirectory, "");
                     // An existing destination that differs from the new source is only overwritten
                     // if the user agrees. An empty destination is filled in without asking. Title
                     // and Description follow the destination in both cases.
