@@ -202,7 +202,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
 
             // An empty selection disables the application box and clears the stored application,
             // since an application needs a site.
-            if (((Telerik.Windows.Controls.RadComboBox)sender).SelectedValue.ToString().Length == 0)
+            if (((Telerik.Windows.Controls.RadComboBox)sender).SelectedValue == null || ((Telerik.Windows.Controls.RadComboBox)sender).SelectedValue.ToString().Length == 0)
             {
                 currentRow.SetIISApplicationNameNull();
                 cbApplicationName.IsEnabled = false;
@@ -220,6 +220,8 @@ namespace BRIVOVEX.Core.Deployment.Admin
         {
             BRIVOVEX.Core.Deployment.Admin.ccNewItem cc = new BRIVOVEX.Core.Deployment.Admin.ccNewItem();
             dsdDeployment3.DeploymentServerSpecRow currentRow = GetCurrentRow();
+
+            if (currentRow.IsIISSiteNameNull()) return;
 
             cc.ItemLabel = "Enter the new IIS Application Name and click OK:";
 
@@ -297,9 +299,17 @@ namespace BRIVOVEX.Core.Deployment.Admin
             // null.
             Mouse.OverrideCursor = Cursors.Wait;
 
-            //Call service to promote code
-            IDeployment3 svc = WCF.Create<IDeployment3>();
-            String ErrorMessage = svc.PromoteCode(Cache.SessionToken, BuildToPromote, cc.SelectedBuild.BuildId, GetCurrentRow().DeploymentServerSpecID);
+            String ErrorMessage;
+            try
+            {
+                //Call service to promote code
+                IDeployment3 svc = WCF.Create<IDeployment3>();
+                ErrorMessage = svc.PromoteCode(Cache.SessionToken, BuildToPromote, cc.SelectedBuild.BuildId, GetCurrentRow().DeploymentServerSpecID);
+            }
+            finally
+            {
+                Mouse.OverrideCursor = null;
+            }
 
             // An empty or null reply means the request was queued. Any other text is shown as the
             // error.
