@@ -181,7 +181,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
         {
             // The next PushOrder is one above the highest among rows that are not deleted or
             // detached. For example, orders 1, 2 and 5 give 6. An empty table gives 1.
-            int count = (_manager.Data.ReleaseDeploymentLink.Count > 0) ? ( from x in _manager.Data.ReleaseDeploymentLink where !(x.RowState == DataRowState.Deleted || x.RowState == DataRowState.Detached) select x.PushOrder).Max() + 1 : 1;
+            int count = (_manager.Data.ReleaseDeploymentLink.Count > 0) ? ( from x in _manager.Data.ReleaseDeploymentLink where !(x.RowState == DataRowState.Deleted || x.RowState == DataRowState.Detached) select x.PushOrder).DefaultIfEmpty(0).Max() + 1 : 1;
             ((dsdRelease)_data.DataSet).ReleaseDeploymentLink.AddReleaseDeploymentLinkRow(GetCurrentRow(), -1, count);
         }
 
