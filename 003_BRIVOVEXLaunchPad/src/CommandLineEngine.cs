@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Web;
@@ -213,7 +214,7 @@ namespace BRIVOVEX.LaunchPad
             {
                 try
                 {
-                    afterDate = Convert.ToDateTime(this.GetSetting(SettingsData, settingName));
+                    afterDate = Convert.ToDateTime(this.GetSetting(SettingsData, settingName), CultureInfo.InvariantCulture);
                 }
                 catch
                 {
@@ -259,7 +260,7 @@ namespace BRIVOVEX.LaunchPad
                     if (Downloader.ShowDialog() != true)
                         return false;
 
-                    this.SetSetting(SettingsData, settingName, Downloader.MaxFileUpdateDate.AddSeconds(1).ToString("MM/dd/yyyy HH:mm:ss"));
+                    this.SetSetting(SettingsData, settingName, Downloader.MaxFileUpdateDate.AddSeconds(1).ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
                 }
                 finally
                 {
@@ -336,7 +337,7 @@ namespace BRIVOVEX.LaunchPad
                     string fileName = file.Substring(file.LastIndexOf('\\')).TrimStart('\\');
                     string newFileName = newFolder + fileName;
 
-                    if (IsChecked)
+                    if (!IsChecked)
                     {
                         if (!System.IO.File.Exists(newFileName))
                         {
