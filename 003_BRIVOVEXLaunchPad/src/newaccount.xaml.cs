@@ -94,21 +94,29 @@ namespace BRIVOVEX.LaunchPad
             }
 
             // Make sure email isn't being used already
-            IUser ix = WCF.Create<IUser>(this.baseURI);
-            // The email and username checks run before account creation, so the service could
-            // still reject a value that was free at check time; that shows up as the generic
-            // creation error.
-            if (!(ix.IsEmailAddressUnused(this.txtEmail.Text)))
+            try
             {
-                MessageBox.Show("Email Address - " + this.txtEmail.Text + " - has already been registered. Please enter a different Email Address.", "Email Address Already Registered", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                return;
+                IUser ix = WCF.Create<IUser>(this.baseURI);
+                // The email and username checks run before account creation, so the service could
+                // still reject a value that was free at check time; that shows up as the generic
+                // creation error.
+                if (!(ix.IsEmailAddressUnused(this.txtEmail.Text)))
+                {
+                    MessageBox.Show("Email Address - " + this.txtEmail.Text + " - has already been registered. Please enter a different Email Address.", "Email Address Already Registered", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    return;
+                }
+
+
+                // Make sure username isn't being used already
+                if (!(ix.IsUsernameUnused(this.txtUsername.Text)))
+                {
+                    MessageBox.Show("Username - " + this.txtUsername.Text + " - has already been registered. Please enter a different Username.", "Username Already Registered", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    return;
+                }
             }
-
-
-            // Make sure username isn't being used already
-            if (!(ix.IsUsernameUnused(this.txtUsername.Text)))
+            catch
             {
-                MessageBox.Show("Username - " + this.txtUsername.Text + " - has already been registered. Please enter a different Username.", "Username Already Registered", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                MessageBox.Show("Unable to contact the server. Please try again later.", "Connection Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;
             }
 
