@@ -72,11 +72,12 @@ namespace BRIVOVEX.Core.SystemRole
 
         private void cmdEditCustomRole_Click(object sender, MouseButtonEventArgs e)
         {
-            // The icon acts only when it sits inside a grid row bound to a DataRowView. The editor
-            // then opens the grid's SelectedItem.
+            // The icon acts only when it sits inside a grid row bound to a DataRowView. That row is
+            // selected first, so the editor opens it.
             var row = UIHelper.TryFindParent<GridViewRow>(sender as DependencyObject);
             if (null != row && row.Item is DataRowView)
             {
+                grdCustomRole.SelectedItem = row.Item;
                 EditCustomRole();
             }
         }
@@ -124,7 +125,7 @@ namespace BRIVOVEX.Core.SystemRole
                 bool saved = false;
                 // Each selected row gets its own service call. A failure is reported and the loop
                 // goes on, so one rejected row never stops the others.
-                foreach (var selectedItem in grdCustomRole.SelectedItems)
+                foreach (var selectedItem in grdCustomRole.SelectedItems.OfType<DataRowView>())
                 {
                     if (selectedItem == null)
                         continue;
@@ -167,6 +168,7 @@ namespace BRIVOVEX.Core.SystemRole
             var row = UIHelper.TryFindParent<GridViewRow>(sender as DependencyObject);
             if (null != row && row.Item is DataRowView)
             {
+                grdUser.SelectedItem = row.Item;
                 EditUser();
             }
         }
@@ -209,7 +211,7 @@ namespace BRIVOVEX.Core.SystemRole
                 bool saved = false;
                 // Works the same way as the custom role removal: one call per user, each failure
                 // reported, and the loop goes on.
-                foreach (var selectedItem in grdUser.SelectedItems)
+                foreach (var selectedItem in grdUser.SelectedItems.OfType<DataRowView>())
                 {
                     if (selectedItem == null)
                         continue;
