@@ -208,14 +208,15 @@ namespace BRIVOVEX.Core.Party
 
             try
             {
-                // The finally block restores the cursor on every exit, including the early return
-                // when a party is already open and any exception from Open.
+                // The finally block restores the cursor on every exit, including any exception
+                // from Open.
                 Mouse.OverrideCursor = Cursors.Wait;
 
                 
                 foreach (DataRow r in grid.GetSelectedRows())
                 {
                     // First check if this party is already open
+                    bool alreadyOpen = false;
                     foreach (var v in ViewerBase.RegisteredViewers)
                         if (v.Manager is PartyManager)
                             if (((PartyManager)v.Manager).CurrentOpenedID == Convert.ToInt64(r["DG35Party_Party_PartyID"]))
@@ -225,8 +226,12 @@ namespace BRIVOVEX.Core.Party
                                 if (v.Manager.Viewer != null)
                                     v.Manager.Viewer.BringIntoView();
 
-                                return;
+                                alreadyOpen = true;
+                                break;
                             }
+
+                    if (alreadyOpen)
+                        continue;
         
                     // A deleted party, or a user without write access, gets a read-only viewer.
                     var blnReadOnly = !_writeAccess || (r["DG35Party_Party_IsDeleted"] != DBNull.Value && Convert.ToBoolean(r["DG35Party_Party_IsDeleted"]));
