@@ -271,7 +271,7 @@ namespace BRIVOVEX.LaunchPad
                                     Visibility = System.Windows.Visibility.Visible;
                                     return;
                                 }
-                                SetSetting(lastUpdatedOnKey, download.MaxFileUpdateDate.AddSeconds(1).ToString("MM/dd/yyyy HH:mm:ss"));
+                                SetSetting(lastUpdatedOnKey, download.MaxFileUpdateDate.AddSeconds(1).ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
                                 Visibility = System.Windows.Visibility.Visible;
                             }
                             else
@@ -433,7 +433,7 @@ namespace BRIVOVEX.LaunchPad
             var settingList = GetSettingList("LastUpdatedOn_");
             foreach (var setting in settingList)
             {
-                try { _lastUpdatedOnList[setting.Key] = Convert.ToDateTime(setting.Value); }
+                try { _lastUpdatedOnList[setting.Key] = Convert.ToDateTime(setting.Value, System.Globalization.CultureInfo.InvariantCulture); }
                 catch { }
             }
         }
