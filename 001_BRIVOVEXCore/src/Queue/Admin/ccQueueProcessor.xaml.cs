@@ -133,13 +133,13 @@ namespace BRIVOVEX.Core.Queue.Admin
 			}
 
 			// RowState is tested first, and && short-circuits, so Name is never read from a
-			// deleted row; that read would throw. The name check spans every row in the property
-			// table, not only this processor's rows. New rows get an empty value.
+			// deleted row; that read would throw. Only this processor's rows are checked for the
+			// name. New rows get an empty value.
 			foreach (var def in reqProps)
 			{
 				// If the row doesn't exist, then add it to the set.
 				if (_payload.QueueDataSet.Q_QueueProcessorProperty
-					.Where(x => x.RowState != DataRowState.Deleted && x.Name == def.Name).Count() == 0)
+					.Where(x => x.RowState != DataRowState.Deleted && x.Name == def.Name && x.Q_QueueProcessorRow == GetCurrentRow()).Count() == 0)
 					_payload.QueueDataSet.Q_QueueProcessorProperty
 						.AddQ_QueueProcessorPropertyRow(GetCurrentRow(), def.Name, "");
 			}
