@@ -85,6 +85,14 @@ namespace BRIVOVEX.Tests.Party
             Assert.True(client.ValidateParty_Zipcode(row, list));
             Assert.Empty(Keys(list, 0));
         }
+
+        [Fact]
+        public void APartyWithoutPostalCodeHasNoZipcodeFinding()
+        {
+            var ds = new dsdParty();
+            AddParty(ds, "Acme", "DE", "", null);
+            Assert.Empty(Keys(new PartyValidationClient().Validate(ds, false), 0));
+        }
     }
 
     /// <summary>A pick-list service that knows a few countries, US states and Canadian provinces.</summary>
