@@ -42,6 +42,20 @@ namespace BRIVOVEX.Tests.AutoReport
         }
 
         [Fact]
+        public void ClearingALifetimeDateRecordsNoError()
+        {
+            var data = new ScheduleData { Data = ScheduleProcessorTests.Schedule(3, 1), dsValidation = new dsdValidation() };
+            var row = data.Data.NFY_Schedule[0];
+            row.ScheduleLifetimeStart = new DateTime(2020, 1, 1);
+            row.ScheduleLifetimeEnd = new DateTime(2021, 1, 1);
+            using (new ScheduleValidation(data))
+            {
+                row.SetScheduleLifetimeStartNull();
+                Assert.Equal(0, data.dsValidation.Validation.Count);
+            }
+        }
+
+        [Fact]
         public void ClientChecksThePatternOfTheScheduleType()
         {
             var ds = ScheduleProcessorTests.Schedule((long)ScheduleType.MonthOnOccurrence, 1);
