@@ -46,6 +46,14 @@ namespace BRIVOVEX.Tests.AutoReport
         }
 
         [Fact]
+        public void EveryXMonthsOnDayRunsOnTheLastDayOfAShorterMonth()
+        {
+            var ds = Schedule(3, 1);
+            ds.NFY_Schedule[0].EXM_DayOfMonth = 31;
+            Assert.Equal(new DateTime(2020, 2, 29, 0, 15, 0), new EveryXMonthsOnDayScheduleProcessor(ds, new DateTime(2020, 2, 10)).CalculateNextRun());
+        }
+
+        [Fact]
         public void EveryXMonthsOnOccurrenceFindsTheNthMatchingDayOrThrows()
         {
             // February 2020 starts on a Saturday: its Mondays are the 3rd, 10th, 17th and 24th.
@@ -97,5 +105,6 @@ namespace BRIVOVEX.Tests.AutoReport
             Assert.Throws<ApplicationException>(() => processor.CalculateNextRun());
             Assert.Equal("Run Interval is invalid.", processor.LastErrorDesc);
         }
+
     }
 }
