@@ -6,7 +6,7 @@ using Xunit;
 namespace BRIVOVEX.Tests.AutoReport
 {
     /// <summary>
-    /// The next-run calculation of each schedule processor, with dates well before today (three of
+    /// The next-run calculation of each schedule processor, with dates well before today (two of
     /// them also step against DateTime.Now).
     /// </summary>
     public class ScheduleProcessorTests
@@ -106,5 +106,14 @@ namespace BRIVOVEX.Tests.AutoReport
             Assert.Equal("Run Interval is invalid.", processor.LastErrorDesc);
         }
 
+        [Fact]
+        public void FineGrainPastTheWindowEndOfTheLastRunDayTakesTheNextDaysWindowStart()
+        {
+            var ds = Schedule(1, 15);
+            var row = ds.NFY_Schedule[0];
+            row.FG_RunWindowStart = new DateTime(1900, 1, 1, 8, 0, 0);
+            row.FG_RunWindowEnd = new DateTime(1900, 1, 1, 17, 0, 0);
+            Assert.Equal(new DateTime(2020, 3, 11, 8, 0, 0), new FineGrainScheduleProcessor(ds, new DateTime(2020, 3, 10, 17, 5, 0)).CalculateNextRun());
+        }
     }
 }
