@@ -35,5 +35,42 @@ namespace BRIVOVEX.Tests.Frame
             Assert.Equal(DBNull.Value, flat.Rows[2]["Address_City"]);
             Assert.Contains("Rome", DataSetPlaner.FlattenToCSV(data, false));
         }
+
+        [Fact]
+        public void FlattensATableWithAComputedColumn()
+        {
+            var data = new DataSet();
+            var line = data.Tables.Add("Line");
+            line.Columns.Add("Quantity", typeof(int));
+            line.Columns.Add("Price", typeof(decimal));
+            line.Columns.Add("Total", typeof(decimal), "Quantity * Price");
+            line.Rows.Add(2, 1.5m);
+
+            var flat = DataSetPlaner.FlattenData(data).Tables[0];
+
+            Assert.Equal(3.0m, flat.Rows[0]["Line_Total"]);
+        }
+
+        [Fact]
+        public void FlattensATableThatRefersToItself()
+        {
+            var data = new DataSet();
+            var department = data.Tables.Add("Department");
+            department.Columns.Add("DepartmentID", typeof(long));
+            department.Columns.Add("Name", typeof(string));
+            var employee = data.Tables.Add("Employee");
+            employee.Columns.Add("EmployeeID", typeof(long));
+            employee.Columns.Add("DepartmentID", typeof(long));
+            employee.Columns.Add("ManagerID", typeof(long));
+            data.Relations.Add("FK_Department_Employee", department.Columns["DepartmentID"], employee.Columns["DepartmentID"]);
+            data.Relations.Add("FK_Employee_Manager", employee.Columns["EmployeeID"], employee.Columns["ManagerID"]);
+            department.Rows.Add(1L, "Sales");
+            employee.Rows.Add(1L, 1L, DBNull.Value);
+            employee.Rows.Add(2L, 1L, 1L);
+
+            var flat = DataSetPlaner.FlattenData(data).Tables[0];
+
+            Assert.Equal("Sales", flat.Rows[0]["Department_Name"]);
+        }
     }
 }
