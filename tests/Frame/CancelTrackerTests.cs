@@ -31,5 +31,24 @@ namespace BRIVOVEX.Tests.Frame
             Assert.Equal("Name is required.", restored.Description);
             Assert.Equal(new[] { "Name" }, restored.GetValidationRefRows().Select(r => r.ColumnName).ToArray());
         }
+
+        [Fact]
+        public void SecondRollbackRestoresTheRowOnce()
+        {
+            var data = new dsdValidation();
+            var row = data.Validation.AddValidationRow("E", "Name", "Name is required.");
+            data.AcceptChanges();
+
+            using (var tracker = new CancelTracker(row))
+            {
+                tracker.StartTracking();
+                row.Description = "Changed.";
+                tracker.Rollback();
+                data.Validation.Single().Description = "Changed again.";
+                tracker.Rollback();
+            }
+
+            Assert.Equal("Name is required.", data.Validation.Single().Description);
+        }
     }
 }
