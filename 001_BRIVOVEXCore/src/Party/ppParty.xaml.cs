@@ -166,7 +166,13 @@ namespace BRIVOVEX.Core.Party {
 			// The focused text box's value is pushed to the row before saving, and its selection
 			// is restored afterwards.
 			CurrentTextBoxHelper.UpdateCurrentTextBoxSource(true);
-			_manager.Save(true);
+			// A saved record gets a fresh snapshot, so a later cancel returns to the saved values.
+			if (_manager.Save(true)) {
+				if (_cancelTracker != null)
+					_cancelTracker.Dispose();
+				_cancelTracker = new CancelTracker(GetCurrentRow());
+				_cancelTracker.StartTracking();
+			}
 			CurrentTextBoxHelper.RestoreCurrentTextBoxSelection();
 		}
 
