@@ -138,7 +138,13 @@ namespace BRIVOVEX.Core.BIE
       // Pushes the focused text box's pending text into its binding before saving, then restores
       // its selection.
       CurrentTextBoxHelper.UpdateCurrentTextBoxSource();
-      _manager.Save(false);
+      // A saved record gets a fresh snapshot, so a later cancel returns to the saved values.
+      if (_manager.Save(false))
+      {
+        if (_cancelTracker != null) _cancelTracker.Dispose();
+        _cancelTracker = new CancelTracker(GetCurrentRow());
+        _cancelTracker.StartTracking();
+      }
       CurrentTextBoxHelper.RestoreCurrentTextBoxSelection();
     }
   }
