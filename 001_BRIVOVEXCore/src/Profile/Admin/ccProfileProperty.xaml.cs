@@ -130,10 +130,10 @@ namespace BRIVOVEX.Core.Profile.Admin
         private void btnDeleteProperty_Click(object sender, RoutedEventArgs e)
         {
             //Remove will be achieve through setting the reference to Null as the rows cannot be removed directly due selecting the set
-            dsdProfilePropertyHeirarchy.ProfilePropertyHierarchyRow RowToLove = _data.Where(x => x.PropertyName == ((RadButton)sender).Tag.ToString()).FirstOrDefault();
+            dsdProfilePropertyHeirarchy.ProfilePropertyHierarchyRow rowToRemove = _data.Where(x => x.PropertyName == ((RadButton)sender).Tag.ToString()).FirstOrDefault();
 
-            if (RowToLove != null)
-                RowToLove.SetProfilePropertyIDNull();
+            if (rowToRemove != null)
+                rowToRemove.SetProfilePropertyIDNull();
 
             // The filtered source is rebuilt so that the hidden row drops out of the view.
             DataSetHelper.SetDataSource(this.FindResource("cvsProfileProperty"), _data.Where(x => !x.IsProfilePropertyIDNull()));
