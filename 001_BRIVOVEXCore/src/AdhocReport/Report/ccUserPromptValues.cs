@@ -444,7 +444,7 @@ namespace BRIVOVEX.Core.AdhocReport.Report
                 }
                 else if (((FunctionOperator)Operator.RightOperand).Operands.Count() > 1 && 
                     ((FunctionOperator)Operator.RightOperand).Operands[0] is ConstantValue && 
-                    ((OperandValue)(ConstantValue)((FunctionOperator)Operator.RightOperand).Operands[0]).Value.ToString() == "%" )
+                    ((ConstantValue)((FunctionOperator)Operator.RightOperand).Operands[0]).Value.ToString() == "%" )
                 {
                     // Two parts with '%' first, i.e. '%' + value, so the match is at the end.
                     if (IsNegated)
@@ -454,7 +454,7 @@ namespace BRIVOVEX.Core.AdhocReport.Report
                 }
                 else if (((FunctionOperator)Operator.RightOperand).Operands.Count() > 1 &&
                     ((FunctionOperator)Operator.RightOperand).Operands[1] is ConstantValue &&
-                    ((OperandValue)(ConstantValue)((FunctionOperator)Operator.RightOperand).Operands[1]).Value.ToString() == "%")
+                    ((ConstantValue)((FunctionOperator)Operator.RightOperand).Operands[1]).Value.ToString() == "%")
                 {
                     // Two parts with '%' second, i.e. value + '%', so the match is at the start.
                     if (IsNegated)

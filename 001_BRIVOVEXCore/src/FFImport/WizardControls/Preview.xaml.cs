@@ -189,7 +189,7 @@ namespace BRIVOVEX.Core.FFImport.WizardControls
     /// </summary>
     private void ImportData(IProgressContext progressControl)
     {
-      _settings.FFImport.Progress = (IProgressContext)progressControl;
+      _settings.FFImport.Progress = progressControl;
       _settings.FFImport.ProgressStatus = "Formatting data...";
       _settings.FFImport.ImportDataMonitored();
     }

@@ -271,7 +271,7 @@ namespace BRIVOVEX.Core.Viewer.PopupViewerLight
 			((PopupContainer)popup).Close -= new EventHandler(popupCont_Close);
 
 			if (((PopupContainer)popup).content.Content is IPart)
-				((IPart)content).PartTitleChanged -= new EventHandler(Part_TitleChanged);
+				content.PartTitleChanged -= new EventHandler(Part_TitleChanged);
 
 			// OpenParts still includes the initial part, so a count above 1 means another overlay
 			// remains and the new last child is a PopupContainer.
@@ -306,7 +306,7 @@ namespace BRIVOVEX.Core.Viewer.PopupViewerLight
 			((PopupContainer)popup).Close -= new EventHandler(popupContInPopout_Close);
 
 			if (((PopupContainer)popup).content.Content is IPart)
-				((IPart)content).PartTitleChanged -= new EventHandler(Part_TitleChanged);
+				content.PartTitleChanged -= new EventHandler(Part_TitleChanged);
 
 			if (window.OpenParts.Count > 1)
 			{
