@@ -85,13 +85,13 @@ namespace BRIVOVEX.Core.Deployment {
             // return type is nullable, but every path yields true or false.
             long x = System.Convert.ToInt64(DeploymentFile["DeploymentCheckTypeID"]);
             switch (x) {
-                case 1:
+                case (long)DeploymentHelper.DeploymentCheckType.VersionNumber:
                     return IsLocalVersionDifferent(DeploymentFile, sourceFile);
-                case 2:
+                case (long)DeploymentHelper.DeploymentCheckType.DateTime:
                     return IsLocalDateDifferent(DeploymentFile, sourceFile);
-                case 4:
+                case (long)DeploymentHelper.DeploymentCheckType.MD5Checksum:
                     return IsLocalChecksumDifferent(DeploymentFile, sourceFile);
-                case 5:
+                case (long)DeploymentHelper.DeploymentCheckType.FileSize:
                     return IsLocalSizeDifferent(DeploymentFile, sourceFile);
             }
             return false;

@@ -20,7 +20,7 @@ namespace BRIVOVEX.Tests.Deployment
             File.WriteAllText(_file, "abc");
             var data = new dsdDeployment3();
             _row = data.DeploymentFile.NewTypedRow();
-            _row.DeploymentCheckTypeID = 5;
+            _row.DeploymentCheckTypeID = (long)DeploymentHelper.DeploymentCheckType.FileSize;
             _row.FileLength = 3;
             _row.FileVersion = "";
             _row.FileChecksum = "";
@@ -50,7 +50,7 @@ namespace BRIVOVEX.Tests.Deployment
         [Fact]
         public void DateCheckAsksForAnUpdateOnlyWhenTheLocalFileIsNewer()
         {
-            _row.DeploymentCheckTypeID = 2;
+            _row.DeploymentCheckTypeID = (long)DeploymentHelper.DeploymentCheckType.DateTime;
             Assert.False(Helpers3.DoesFileRequireUpdate(_row, _file));
             _row.FileCreatedOn = Helpers3.GetFileDate(_file).AddSeconds(-1);
             Assert.True(Helpers3.DoesFileRequireUpdate(_row, _file));
@@ -61,7 +61,7 @@ namespace BRIVOVEX.Tests.Deployment
         [Fact]
         public void ChecksumCheckComparesTheMd5AndAMissingFileNeedsAnUpdate()
         {
-            _row.DeploymentCheckTypeID = 4;
+            _row.DeploymentCheckTypeID = (long)DeploymentHelper.DeploymentCheckType.MD5Checksum;
             _row.FileChecksum = Helpers3.GetFileChecksum(_file);
             Assert.False(Helpers3.DoesFileRequireUpdate(_row, _file));
             Assert.True(Helpers3.DoesFileRequireUpdate(_row, _file + ".missing"));
@@ -72,9 +72,9 @@ namespace BRIVOVEX.Tests.Deployment
         {
             _row.DeploymentCheckTypeID = 3;
             Assert.False(Helpers3.DoesFileRequireUpdate(_row, _file));
-            _row.DeploymentCheckTypeID = 2;
+            _row.DeploymentCheckTypeID = (long)DeploymentHelper.DeploymentCheckType.DateTime;
             Assert.False(Helpers3.DoesFileRequireUpdate(_row, _file + ".missing"));
-            _row.DeploymentCheckTypeID = 5;
+            _row.DeploymentCheckTypeID = (long)DeploymentHelper.DeploymentCheckType.FileSize;
             Assert.Throws<FileNotFoundException>(() => Helpers3.DoesFileRequireUpdate(_row, _file + ".missing"));
         }
 

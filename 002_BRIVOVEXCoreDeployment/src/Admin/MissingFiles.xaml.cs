@@ -259,13 +259,13 @@ namespace BRIVOVEX.Core.Deployment.Admin
 
                     // Set defaults
                     if (deploymentFileRow.Title.ToLower().EndsWith(".dll") || deploymentFileRow.Title.ToLower().EndsWith(".exe"))
-                        deploymentFileRow.DeploymentCheckTypeID = 1;
+                        deploymentFileRow.DeploymentCheckTypeID = (long)DeploymentHelper.DeploymentCheckType.VersionNumber;
                     else if (deploymentFileRow.Title.ToLower().EndsWith(".pdb"))
-                        deploymentFileRow.DeploymentCheckTypeID = 4;
+                        deploymentFileRow.DeploymentCheckTypeID = (long)DeploymentHelper.DeploymentCheckType.MD5Checksum;
                     else if (deploymentFileRow.Title.ToLower().EndsWith(".config"))
                     {
                         deploymentFileRow.IsCompressed = false;
-                        deploymentFileRow.DeploymentCheckTypeID = 4;
+                        deploymentFileRow.DeploymentCheckTypeID = (long)DeploymentHelper.DeploymentCheckType.MD5Checksum;
                     }
 
                     // Add permissions

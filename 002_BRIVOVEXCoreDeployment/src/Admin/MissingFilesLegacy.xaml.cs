@@ -173,13 +173,13 @@ namespace BRIVOVEX.Core.Deployment.Admin
                             // type 4, and .config files are sent uncompressed. Other extensions
                             // keep type 2.
                             if (dr.Title.ToLower().EndsWith(".dll") || dr.Title.ToLower().EndsWith(".exe"))
-                                dr.DeploymentCheckTypeID = 1;
+                                dr.DeploymentCheckTypeID = (long)DeploymentHelper.DeploymentCheckType.VersionNumber;
                             else if (dr.Title.ToLower().EndsWith(".pdb"))
-                                dr.DeploymentCheckTypeID = 4;
+                                dr.DeploymentCheckTypeID = (long)DeploymentHelper.DeploymentCheckType.MD5Checksum;
                             else if (dr.Title.ToLower().EndsWith(".config"))
                             {
                                 dr.IsCompressed = false;
-                                dr.DeploymentCheckTypeID = 4;
+                                dr.DeploymentCheckTypeID = (long)DeploymentHelper.DeploymentCheckType.MD5Checksum;
                             }
 
                             _deploymentData.Data.DeploymentFile.ImportRow(dr);
