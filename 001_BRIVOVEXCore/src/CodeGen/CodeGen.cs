@@ -1,5 +1,5 @@
-// Kept only so that PortalController's first-commit field and handler for Code Gen compile: the
-// first commit has no Code Gen view and nothing says what it shows, so no button opens it.
+// Kept only so that PortalController's field and handler for Code Gen compile: there is no Code
+// Gen view and nothing says what it shows, so no button opens it.
 using System.Windows.Controls;
 
 namespace BRIVOVEX.Core.CodeGen
