@@ -55,8 +55,6 @@ namespace BRIVOVEX.Core
             // LinkItems.
             Loaded -= PortalController_Loaded;
 
-            Setter s = new Setter(WidthProperty, 250);
-
             List<IHomeScreenLink> links = GetDashboardInterfaces();
 
             ItemsControl lk = new ItemsControl();

@@ -123,8 +123,6 @@ namespace BRIVOVEX.LaunchPad
         {
             _requireRestart = true;
 
-            string currentRoot = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\') + @"\";
-
             var session = WCF.Create<ISession>(_baseURI);
             try
             {

@@ -659,7 +659,6 @@ namespace BRIVOVEX.Core.FFImport
                 }
                 catch (Exception anyEx)
                 {
-                    int j = Utility.Data.GetRowIndex(drSource) + 1;
                     _errors.AddErrorsRow(Utility.Data.GetRowIndex(drSource) + 1, string.Format("Unhandled Error on Row [{0}]: {1}",  (Utility.Data.GetRowIndex(drSource) + 1), anyEx.Message), "Error(s)", drFields.MappedField, drFields.FieldName);
                     _totalErrors++;
                 }

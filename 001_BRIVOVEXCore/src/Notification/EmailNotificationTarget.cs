@@ -249,7 +249,6 @@ namespace BRIVOVEX.Core.Notification
             Regex ruleReplace = new Regex("<HR[ /]*>", RegexOptions.IgnoreCase);
             Regex listItemReplace = new Regex("<LI>", RegexOptions.IgnoreCase);
             Regex removeTags = new Regex("<UL>|</UL>|<OL>|</OL>|</LI>|</P>|</DIV>", RegexOptions.IgnoreCase);
-            Regex newLineReplace = new Regex("[\r\n]+");
             Regex stripOut = new Regex("<[^>]*>");
 
             // Entities are decoded before tags are removed, so an encoded "&lt;b&gt;" turns into a

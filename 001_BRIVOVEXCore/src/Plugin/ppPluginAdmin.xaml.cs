@@ -147,7 +147,6 @@ namespace BRIVOVEX.Core.Plugin
 
         private string IndentXMLString(string xml)
         {
-            string outXml = string.Empty;
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
             System.Xml.XmlTextWriter xtw = new System.Xml.XmlTextWriter(ms, Encoding.Unicode);
             System.Xml.XmlDocument doc = new System.Xml.XmlDocument();

@@ -33,7 +33,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
             // The returned release list is not used in this constructor.
             DispatchLauncher.Launch(delegate()
             {
-                dsdAvailRelease al1 = Helpers3.GetAllReleases();
+                Helpers3.GetAllReleases();
             }, true);
 
             Loaded += new RoutedEventHandler(ppRelease_Loaded);

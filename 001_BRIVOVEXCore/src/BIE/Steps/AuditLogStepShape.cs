@@ -62,7 +62,7 @@ namespace BRIVOVEX.Core.BIE.Steps
             case "ExecuteTrue":
               bool boolVal;
               // An unparseable value leaves boolVal false, so the checkbox ends up unchecked.
-              bool result = Boolean.TryParse(rowProp.Value, out boolVal);
+              Boolean.TryParse(rowProp.Value, out boolVal);
               _ui.ExecuteTrue = boolVal;
               break;
           }

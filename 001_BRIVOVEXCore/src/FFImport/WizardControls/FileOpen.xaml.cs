@@ -131,7 +131,7 @@ namespace BRIVOVEX.Core.FFImport.WizardControls
             // The extension test is case-sensitive, so a name ending in ".XLSX" does not pass it.
             if (!_settings.ExcelFileName.EndsWith(".xls") && !_settings.ExcelFileName.EndsWith(".xlsx"))
             {
-                MessageBoxResult _dialogResult = MsgBox.Show("The imported file must be in Excel file format (.xls or .xlsx)", "File Format Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                MsgBox.Show("The imported file must be in Excel file format (.xls or .xlsx)", "File Format Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
 

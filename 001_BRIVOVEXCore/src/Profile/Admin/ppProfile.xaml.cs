@@ -138,7 +138,6 @@ namespace BRIVOVEX.Core.Profile.Admin {
             var dlg = new ProfilePickerDialog { AllowMultiSelect = false, WindowStartupLocation = WindowStartupLocation.CenterScreen};
 			if (dlg.ShowDialog() == true){
 				var tmp = dlg.ProfileID.Value;
-				var tmp2 = GetCurrentRow().ProfileID;
 				GetCurrentRow().ParentProfileID = tmp;
 			}
 		}

@@ -355,9 +355,6 @@ namespace BRIVOVEX.Core.Viewer.PopupViewerLight
 			_initialPart = InitialPart;
 			_initialPartUC = (UserControl)InitialPart;
 
-			double InitialPartWidth = _initialPartUC.Width;
-			double InitialPartHeight = _initialPartUC.Height;
-
 			_mainWindow = new MainWindow();
 
 			if (_iconPath != "")
