@@ -22,10 +22,6 @@ namespace BRIVOVEX.Core.Viewer
             if(watermarkFormatting != null)
                 _watermarkFormatting = watermarkFormatting ;
 
-            //center
-            Rect r = new Rect(this.AdornedElement.RenderSize);
-            Point rCenter = new Point(r.TopRight.X/2, r.BottomLeft.Y/2);
-
             // The rotation is applied to this adorner's own drawing in OnRender, about the
             // centre of the adorned element, so other adorners in the layer are not turned.
         }
