@@ -1,4 +1,5 @@
 using System;
+using BRIVOVEX.Core.DataManager;
 using BRIVOVEX.Core.Scheduling;
 using BRIVOVEX.Core.Scheduling.ScheduleProcessing;
 using Xunit;
@@ -28,7 +29,7 @@ namespace BRIVOVEX.Tests.AutoReport
         [Fact]
         public void EveryXDaysStepsWholeIntervalsFromTheLastRunAndStopsAtTheLifetimeEnd()
         {
-            var ds = Schedule(2, 2);
+            var ds = Schedule((long)ScheduleType.Daily, 2);
             ds.NFY_Schedule[0].EXD_RunWindowStart = new DateTime(1900, 1, 1, 9, 0, 0);
             var last = new DateTime(2020, 3, 10, 14, 0, 0);
             Assert.Equal(new DateTime(2020, 3, 12, 9, 0, 0), new EveryXDaysScheduleProcessor(ds, last).CalculateNextRun());
@@ -40,7 +41,7 @@ namespace BRIVOVEX.Tests.AutoReport
         [Fact]
         public void EveryXMonthsOnDayRunsOnThatDayAtQuarterPastMidnight()
         {
-            var ds = Schedule(3, 3);
+            var ds = Schedule((long)ScheduleType.MonthOnDate, 3);
             ds.NFY_Schedule[0].EXM_DayOfMonth = 5;
             Assert.Equal(new DateTime(2020, 6, 5, 0, 15, 0), new EveryXMonthsOnDayScheduleProcessor(ds, new DateTime(2020, 3, 20)).CalculateNextRun());
         }
@@ -48,7 +49,7 @@ namespace BRIVOVEX.Tests.AutoReport
         [Fact]
         public void EveryXMonthsOnDayRunsOnTheLastDayOfAShorterMonth()
         {
-            var ds = Schedule(3, 1);
+            var ds = Schedule((long)ScheduleType.MonthOnDate, 1);
             ds.NFY_Schedule[0].EXM_DayOfMonth = 31;
             Assert.Equal(new DateTime(2020, 2, 29, 0, 15, 0), new EveryXMonthsOnDayScheduleProcessor(ds, new DateTime(2020, 2, 10)).CalculateNextRun());
         }
@@ -57,7 +58,7 @@ namespace BRIVOVEX.Tests.AutoReport
         public void EveryXMonthsOnOccurrenceFindsTheNthMatchingDayOrThrows()
         {
             // February 2020 starts on a Saturday: its Mondays are the 3rd, 10th, 17th and 24th.
-            var ds = Schedule(4, 1);
+            var ds = Schedule((long)ScheduleType.MonthOnOccurrence, 1);
             ds.NFY_Schedule[0].ScheduleOccurrenceTargetID = 1;
             ds.NFY_Schedule[0].EXM_OccurrenceNum = 2;
             var last = new DateTime(2020, 1, 15);
@@ -74,7 +75,7 @@ namespace BRIVOVEX.Tests.AutoReport
         [Fact]
         public void EveryXWeeksOnDaysTakesTheNextSelectedDayWithinTheLifetime()
         {
-            var ds = Schedule(5, 1);
+            var ds = Schedule((long)ScheduleType.Weekly, 1);
             var row = ds.NFY_Schedule[0];
             row.RunOnOrAfterTime = new DateTime(1900, 1, 1, 9, 0, 0);
             ds.NFY_ScheduleExecuteDay.AddNFY_ScheduleExecuteDayRow(row, 1);
@@ -90,7 +91,7 @@ namespace BRIVOVEX.Tests.AutoReport
         [Fact]
         public void FineGrainTakesTheNextSlotOfTheWindowAndRefusesAZeroInterval()
         {
-            var ds = Schedule(1, 15);
+            var ds = Schedule((long)ScheduleType.TimeInterval, 15);
             var row = ds.NFY_Schedule[0];
             row.FG_RunWindowStart = new DateTime(1900, 1, 1, 8, 0, 0);
             row.FG_RunWindowEnd = new DateTime(1900, 1, 1, 17, 0, 0);
@@ -109,7 +110,7 @@ namespace BRIVOVEX.Tests.AutoReport
         [Fact]
         public void FineGrainPastTheWindowEndOfTheLastRunDayTakesTheNextDaysWindowStart()
         {
-            var ds = Schedule(1, 15);
+            var ds = Schedule((long)ScheduleType.TimeInterval, 15);
             var row = ds.NFY_Schedule[0];
             row.FG_RunWindowStart = new DateTime(1900, 1, 1, 8, 0, 0);
             row.FG_RunWindowEnd = new DateTime(1900, 1, 1, 17, 0, 0);

@@ -17,7 +17,7 @@ namespace BRIVOVEX.Tests.AutoReport
         [Fact]
         public void LiveChecksFlagTheEditedColumnAndATypeChangeClearsThem()
         {
-            var data = new ScheduleData { Data = ScheduleProcessorTests.Schedule(2, 1), dsValidation = new dsdValidation() };
+            var data = new ScheduleData { Data = ScheduleProcessorTests.Schedule((long)ScheduleType.Daily, 1), dsValidation = new dsdValidation() };
             var row = data.Data.NFY_Schedule[0];
             using (new ScheduleValidation(data))
             {
@@ -33,7 +33,7 @@ namespace BRIVOVEX.Tests.AutoReport
                 Assert.Equal("", row.GetColumnError("ScheduleName"));
                 Assert.Equal(2, data.dsValidation.Validation.Count);
 
-                row.ScheduleTypeID = 3;
+                row.ScheduleTypeID = (long)ScheduleType.MonthOnDate;
                 Assert.Equal(0, data.dsValidation.Validation.Count);
                 Assert.False(row.HasErrors);
             }
@@ -44,7 +44,7 @@ namespace BRIVOVEX.Tests.AutoReport
         [Fact]
         public void ClearingALifetimeDateRecordsNoError()
         {
-            var data = new ScheduleData { Data = ScheduleProcessorTests.Schedule(3, 1), dsValidation = new dsdValidation() };
+            var data = new ScheduleData { Data = ScheduleProcessorTests.Schedule((long)ScheduleType.MonthOnDate, 1), dsValidation = new dsdValidation() };
             var row = data.Data.NFY_Schedule[0];
             row.ScheduleLifetimeStart = new DateTime(2020, 1, 1);
             row.ScheduleLifetimeEnd = new DateTime(2021, 1, 1);
