@@ -1,5 +1,5 @@
 // Stand-in for Microsoft.Web.Administration, written from this program's calls:
-// 002 ccDeploymentServerSpec.LoadIISServerInfo opens ServerManager.OpenRemote(serverName), walks
+// BRIVOVEX.Core.Deployment ccDeploymentServerSpec.LoadIISServerInfo opens ServerManager.OpenRemote(serverName), walks
 // Sites (Site.Name, Site.Applications -> Application.Path) and ApplicationPools
 // (ApplicationPool.Name), and on any exception shows "Error connecting to IIS: ..." and leaves its
 // lists empty. IDeployment3.cs and ccDeploymentStepByStep only import the namespace.
