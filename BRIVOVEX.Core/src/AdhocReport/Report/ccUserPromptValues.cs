@@ -1293,7 +1293,7 @@ namespace BRIVOVEX.Core.AdhocReport.Report
             // clean state.
             ClearTextBoxError((TextBox)sender);
 
-            if (txt != null)
+            if (!String.IsNullOrEmpty(txt))
             {
                 //cast the value to the appropriate data type
                 OperandValue Op;
