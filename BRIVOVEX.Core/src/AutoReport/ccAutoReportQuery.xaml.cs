@@ -161,7 +161,7 @@ namespace BRIVOVEX.Core.AutoReport
 
             try
             {
-                using (FileStream stream = new FileStream(txtTemplateFile.Text, FileMode.Open))
+                using (FileStream stream = new FileStream(txtTemplateFile.Text, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     if (!System.IO.File.Exists(filename) || stream == null)
                     {

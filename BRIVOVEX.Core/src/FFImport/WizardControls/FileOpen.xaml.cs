@@ -146,11 +146,10 @@ namespace BRIVOVEX.Core.FFImport.WizardControls
                 {
                     using (ExcelPackage package = new ExcelPackage())
                     {
-                        // This FileStream constructor asks for read/write access. A workbook that
-                        // is open in another process fails with the "used by another process"
-                        // IOException handled below. The stream is closed as soon as the package
-                        // is loaded.
-                        using (System.IO.FileStream stream = new System.IO.FileStream(_settings.ExcelFileName, FileMode.Open))
+                        // The workbook is only read, and others may keep it open for writing, so
+                        // a read-only file or one still open in the spreadsheet program loads.
+                        // The stream is closed as soon as the package is loaded.
+                        using (System.IO.FileStream stream = new System.IO.FileStream(_settings.ExcelFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                         {
                             package.Load(stream);
                         }
@@ -214,7 +213,7 @@ namespace BRIVOVEX.Core.FFImport.WizardControls
                 {
                     using (ExcelPackage package = new ExcelPackage())
                     {
-                        using (System.IO.FileStream stream = new System.IO.FileStream(_settings.ExcelFileName, FileMode.Open))
+                        using (System.IO.FileStream stream = new System.IO.FileStream(_settings.ExcelFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                         {
                             package.Load(stream);
                         }
