@@ -41,14 +41,13 @@ namespace BRIVOVEX.Core.Test.TestEditor
         #region Event Handlers
 
         /// <summary>
-        /// This clears the manager and data, so a later Loaded needs Manager set again before it
-        /// can read the data.
+        /// This clears the data; the manager stays until the part closes, so a later Loaded reads
+        /// the data again.
         /// </summary>
         void ccChild_Unloaded(object sender, RoutedEventArgs e) {
             _data.RowChanged -= new System.Data.DataRowChangeEventHandler(TEST_Child_RowChanged);
             if(_cancelTracker != null) _cancelTracker.Dispose();
             _cancelTracker = null;
-            _manager = null;
             _data = null;
             _isLoaded = false;
         }
@@ -96,7 +95,7 @@ namespace BRIVOVEX.Core.Test.TestEditor
             set { _manager = (TestManager)value; } 
         }
         public bool IsNewRow { get; set; }
-        public bool ClosePart() { return true; }
+        public bool ClosePart() { _manager = null; return true; }
         /// <summary>
         /// A new row has no earlier state to return to, so cancel deletes it; an existing row is
         /// rolled back instead.

@@ -38,13 +38,13 @@ namespace BRIVOVEX.Core.Test.TestEditor
 
         #region Event Handlers
         /// <summary>
-        /// This clears the manager and data, so a later Loaded needs Manager set again first.
+        /// This clears the data; the manager stays until the part closes, so a later Loaded reads
+        /// the data again.
         /// </summary>
         void ccGrandChild_Unloaded(object sender, RoutedEventArgs e) {
             _data.RowChanged -= new System.Data.DataRowChangeEventHandler(TEST_GrandChild_RowChanged);
             if(_cancelTracker != null) _cancelTracker.Dispose();
             _cancelTracker = null;
-            _manager = null;
             _data = null;
             _isLoaded = false;
         }
@@ -92,7 +92,7 @@ namespace BRIVOVEX.Core.Test.TestEditor
             set { _manager = (TestManager)value; } 
         }
         public bool IsNewRow { get; set; }
-        public bool ClosePart() { return true; }
+        public bool ClosePart() { _manager = null; return true; }
         /// <summary>
         /// Cancel deletes a new row, since there is nothing to roll back to, and rolls back an
         /// existing one.
