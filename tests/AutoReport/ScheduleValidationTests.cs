@@ -70,6 +70,12 @@ namespace BRIVOVEX.Tests.AutoReport
             Assert.Equal("Occurrence Day is Required", row.GetColumnError("ScheduleOccurrenceTargetID"));
 
             row.ScheduleOccurrenceTargetID = 1;
+            row.ExecutionInterval = 0;
+            validation = new ScheduleValidationClient().Validate(ds, false);
+            Assert.Equal("Month Number is Required", validation.Validation.Single().Name);
+            Assert.Equal("Month Number is Required", row.GetColumnError("ExecutionInterval"));
+
+            row.ScheduleOccurrenceTargetID = 1;
             row.ScheduleTypeID = (long)ScheduleType.Weekly;
             row.ScheduleLifetimeEnd = new DateTime(2019, 1, 1);
             validation = new ScheduleValidationClient().Validate(ds, false);

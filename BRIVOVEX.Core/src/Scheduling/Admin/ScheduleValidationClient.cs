@@ -261,6 +261,14 @@ namespace BRIVOVEX.Core.Scheduling.Admin
                 scheduleRow.SetColumnError("ScheduleOccurrenceTargetID", "Occurrence Day is Required");
                 passed = false;
             }
+
+            // For this type too, ExecutionInterval is the number of months between runs.
+            if (scheduleRow.IsExecutionIntervalNull() || scheduleRow.ExecutionInterval <= 0)
+            {
+                validationData.AddValidation(DataManager.ValidationType.Error, "Month Number is Required", "Month Number cannot be blank or less than 1.", scheduleRow, "ExecutionInterval");
+                scheduleRow.SetColumnError("ExecutionInterval", "Month Number is Required");
+                passed = false;
+            }
             return passed;
         }
         #endregion
