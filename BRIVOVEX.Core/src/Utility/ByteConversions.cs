@@ -20,6 +20,15 @@ namespace BRIVOVEX.Core.Utility
             return data == null ? "" : Encoding.UTF8.GetString(data);
         }
 
+        /// <summary>The bytes read in the encoding given, e.g. an X12 file in ASCII or Unicode.</summary>
+        public static string ConvertBytesToString(byte[] data, EncodingType encoding)
+        {
+            Encoding enc = encoding == EncodingType.ASCII ? Encoding.ASCII
+                : encoding == EncodingType.Unicode ? Encoding.Unicode
+                : encoding == EncodingType.UTF7 ? Encoding.UTF7 : Encoding.UTF8;
+            return data == null ? "" : enc.GetString(data);
+        }
+
         /// <summary>A serializable object in binary form, gzip-compressed unless compress is false.</summary>
         public static byte[] ConvertObjectToBytes(object obj, bool compress = true)
         {

@@ -170,7 +170,7 @@ namespace BRIVOVEX.Core.Transmission.X12
             {
                 Mouse.OverrideCursor = Cursors.Wait;
 
-                String x12 = Utility.ByteConversions.ConvertBytesToString(rawData);
+                String x12 = Utility.ByteConversions.ConvertBytesToString(rawData, encoding);
                 // A trailing delimiter leaves an empty last entry, which becomes a row with one
                 // empty element.
                 RawSegments = x12.Split(segmentDelimiter).ToList();
