@@ -53,6 +53,7 @@ namespace BRIVOVEX.Tests.Deployment
             Assert.True(manager.Close());
             Assert.Equal(new[] { "lock-token|R1" }, FakeRelease.Unlocked);
             Assert.Empty(FakeDeployment3.Unlocked);
+            Assert.Null(manager.Data);
         }
     }
 }

@@ -72,9 +72,9 @@ namespace BRIVOVEX.Core.Deployment.Admin
                 {
                     IRelease R = WCF.Create<IRelease>();
                     R.Unlock(Cache.SessionToken, _releaseData.LockToken);
-                    // After unlocking, the instance holds no data and cannot be reused without a
-                    // fresh ReleaseData.
-                    _releaseData = null;
+                    // After unlocking, the instance holds an empty ReleaseData, so a later Create
+                    // or Open passes its guard.
+                    _releaseData = new ReleaseData();
                 }
             }
             this.ClearValidationEvents();
@@ -173,7 +173,7 @@ namespace BRIVOVEX.Core.Deployment.Admin
 
             IRelease R = WCF.Create<IRelease>();
             // The lock token and the server's findings are taken from the result, and the local
-            // rows are then marked unchanged.
+            // rows are then marked unchanged unless the findings hold an error.
             ReleaseData Result = R.Save(Cache.SessionToken, _releaseData, false);
 
             //Clear Cache
@@ -182,6 +182,12 @@ namespace BRIVOVEX.Core.Deployment.Admin
             //Set LockToken
             this._releaseData.LockToken = Result.LockToken;
             _releaseData.Validation = Result.Validation;
+            // On errors the edits stay pending, so they can be corrected and saved again.
+            if (_releaseData.Validation.ValidationItems.Any(x => x.ValidationLevel == ValidationType.Error))
+            {
+                ConvertAndSetViewerValidations();
+                return false;
+            }
             // Accepting changes clears HasChanges, which DeployFiles requires before it will
             // deploy.
             _releaseData.Data.AcceptChanges();
