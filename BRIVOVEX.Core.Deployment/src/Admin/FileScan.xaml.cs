@@ -152,8 +152,14 @@ namespace BRIVOVEX.Core.Deployment.Admin
                 _uploadThread = null;
                 Dispatcher.BeginInvoke(new Action(Close));
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                // A halt from Window_Closing ends the thread quietly. Any other failure stops the
+                // remaining uploads, is shown, and leaves the window open to be closed.
+                if (ex is ThreadAbortException) return;
+                _uploadThread = null;
+                Dispatcher.BeginInvoke(new Action(() => Utility.MsgBox.MsgBox.Show(this, ex.Message, "Upload Error", MessageBoxButton.OK, MessageBoxImage.Error)));
+            }
         }
 
         /// <summary>
