@@ -29,17 +29,19 @@ namespace BRIVOVEX.Tests.Party
             var ds = new dsdParty();
             imp.AddDictionaryDefinition(ds.DG35Party_Party.NameColumn, "Party Name");
             imp.AddDictionaryDefinition(ds.DG35Party_Party.StateColumn, "State/Province", true);
+            imp.AddDictionaryDefinition(ds.DG35Party_Party.IsFTZColumn, "Is FTZ", true);
             imp.SetRowAdder(new FFImportRowAdder { EntityID = 42 });
             imp.SetDestDataSet(ds);
             var sheet = new DataTable();
             sheet.Columns.Add("Company");
             sheet.Columns.Add("Prov");
-            sheet.Rows.Add("Acme", "il");
-            sheet.Rows.Add("Acme", "il");
-            sheet.Rows.Add("Beta", "on");
+            sheet.Columns.Add("FTZ");
+            sheet.Rows.Add("Acme", "il", "y");
+            sheet.Rows.Add("Acme", "il", "y");
+            sheet.Rows.Add("Beta", "on", "");
             imp.SetSourceDataTable(sheet);
             foreach (dsdFFImport.DataDefinitionRow d in imp.ImportDataDefinition.DataDefinition)
-                d.MappedField = d.FieldName == "Name" ? "Company" : "Prov";
+                d.MappedField = d.FieldName == "Name" ? "Company" : d.FieldName == "IsFTZ" ? "FTZ" : "Prov";
             imp.Progress = new NullProgress();
 
             imp.ImportDataMonitored();
@@ -50,7 +52,7 @@ namespace BRIVOVEX.Tests.Party
             imp.RowAdder.Progress = new NullProgress();
             imp.RowAdder.SaveData(imp);
             Assert.True(imp.RowAdder.IsCompleteSave());
-            Assert.Equal(new[] { "Acme IL 42", "Beta ON 42" }, FakeParty.Saved.Select(x => x.Name + " " + x.State + " " + x.ProfileID));
+            Assert.Equal(new[] { "Acme IL 42 True", "Beta ON 42 False" }, FakeParty.Saved.Select(x => x.Name + " " + x.State + " " + x.ProfileID + " " + x.IsFTZ));
         }
 
         [Fact]

@@ -743,15 +743,47 @@ namespace BRIVOVEX.Core.FFImport
                         // Upper-cased as in ImportMappedFields, so a ToUpper field compares equal
                         // to what was stored.
                         string t = (drMappedField.ToUpper) ? Convert.ToString(drSource[drMappedField.MappedField]).ToUpper() : Convert.ToString(drSource[drMappedField.MappedField]);
-                        // Compared as text, so any stored value whose text differs from the source
-                        // text reports a change. A field truncated to MaxLength, or a bool stored
-                        // from "Y" (text "True"), differs on every row.
-                        if (t != Convert.ToString(drRow[dcDestField])) return true;
+                        // Compared as ImportMappedFields stores it: text cut to MaxLength, and
+                        // other types as the value made of the text, so "Y" matches a stored true
+                        // and a date or number matches whatever its text form. A null stored
+                        // value is compared as empty text.
+                        if (dcDestField.DataType == typeof(string) && dcDestField.MaxLength > 0 && t.Length > dcDestField.MaxLength) t = t.Substring(0, dcDestField.MaxLength);
+                        if (dcDestField.DataType != typeof(string) && !drRow.IsNull(dcDestField))
+                        {
+                            if (!Equals(SourceAsStored(t, dcDestField), drRow[dcDestField])) return true;
+                        }
+                        else if (t != Convert.ToString(drRow[dcDestField])) return true;
                     }
                 }
             }
             return false;
 
+        }
+
+        /// <summary>
+        /// The value ImportMappedFields makes of a source text for a non-text column: Y/N style
+        /// booleans, Excel day serials for dates, and otherwise the column's own conversion. Text
+        /// that does not convert is returned as it is, so it compares as changed.
+        /// </summary>
+        private object SourceAsStored(string text, System.Data.DataColumn dcDestField)
+        {
+            try
+            {
+                if (dcDestField.DataType == typeof(DateTime) && !IsDate(text) && IsExcelDate(text)) return ConvertFromExcelDate(Convert.ToDouble(text));
+                if (dcDestField.DataType == typeof(bool))
+                {
+                    switch (text.ToUpper().Trim())
+                    {
+                        case "Y": case "YES": case "X": case "1": return true;
+                        case "N": case "NO": case "": case "0": return false;
+                    }
+                }
+                return Convert.ChangeType(text, dcDestField.DataType, dcDestField.Table.Locale);
+            }
+            catch
+            {
+                return text;
+            }
         }
 
         // Determines if the destination table has any fields or if it is a parent table which has mappable child rows 
