@@ -579,9 +579,16 @@ namespace BRIVOVEX.Core.Trace
          else if (e.Error != null)
          {
             // Any flush error disables local storage for the rest of the process, and the error
-            // goes straight to the server.
+            // goes straight to the server. That server may be the one that just failed, so a
+            // failed report is dropped rather than thrown out of this callback.
             _initialized = false;
-            SaveExceptionTrace(e.Error, "Trace::worker_RunWorkerCompleted - Client Database Flush Error.  Cancelling Client Storage");
+            try
+            {
+               SaveExceptionTrace(e.Error, "Trace::worker_RunWorkerCompleted - Client Database Flush Error.  Cancelling Client Storage");
+            }
+            catch
+            {
+            }
          }
       }
 
