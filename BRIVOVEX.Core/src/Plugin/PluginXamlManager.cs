@@ -170,7 +170,7 @@ namespace BRIVOVEX.Core.Plugin
                         {
                             // The first load passes false. If the first validation entry is
                             // "Locked", the user may load again with true as a read-only copy. If
-                            // they decline, ReadOnly keeps the value passed in.
+                            // they decline, nothing opens.
                             _pluginData = svc.LoadTicketUDFCustomFieldsProfileProperty(Cache.SessionToken, false);
                             if (_pluginData.DataValidation.Validation.Count > 0)
                                 if (_pluginData.DataValidation.Validation[0].Name == "Locked")
@@ -180,6 +180,8 @@ namespace BRIVOVEX.Core.Plugin
                                         _pluginData = svc.LoadTicketUDFCustomFieldsProfileProperty(Cache.SessionToken, true);
                                         ReadOnly = true;
                                     }
+                                    else
+                                        return;
                                 }
 
                             // With no stored row, an empty Added row is created for the current
@@ -214,6 +216,8 @@ namespace BRIVOVEX.Core.Plugin
                                         _pluginData = svc.LoadTicketCustomerInfoProfileProperty(Cache.SessionToken, true);
                                         ReadOnly = true;
                                     }
+                                    else
+                                        return;
                                 }
 
                             if (!(_pluginData.Data.ProfileProperty.Count > 0))
