@@ -2,13 +2,13 @@
 // sets x:Name, FontFamily, ShowLineNumbers, IsEnabled, Horizontal/VerticalScrollBarVisibility,
 // MinHeight, TextChanged and MouseLeftButtonUp; the code uses Text, SyntaxHighlighting,
 // SelectionStart, Focus() and TextChanged as an EventHandler event (ppModule, ccAutoReportQuery,
-// ppAutoReport); the MouseLeftButtonUp handlers focus the editor and put the caret at the end
-// when a click is not taken by the text. It is a multi-line WPF TextBox; SyntaxHighlighting and
-// ShowLineNumbers are kept but not drawn.
+// ppAutoReport); the MouseLeftButtonUp handlers focus the editor and put the caret at the end.
+// That event is the TextBox's own, which a click that places the caret or selects text marks
+// handled, so those handlers run only for other clicks. It is a multi-line WPF TextBox;
+// SyntaxHighlighting and ShowLineNumbers are kept but not drawn.
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Input;
 using System.Windows.Media;
 using ICSharpCode.AvalonEdit.Highlighting;
 
@@ -50,17 +50,6 @@ namespace ICSharpCode.AvalonEdit
         /// of the same name is still raised as well, through TextBox.TextChangedEvent.)
         /// </summary>
         public new event EventHandler TextChanged;
-
-        /// <summary>
-        /// Raised when the left mouse button is released over the editor and the text did not
-        /// take the click. A click that places the caret or selects text is marked handled by the
-        /// TextBox, so the callers' handlers (which move the caret to the end) leave it alone.
-        /// </summary>
-        public new event MouseButtonEventHandler MouseLeftButtonUp
-        {
-            add { AddHandler(MouseLeftButtonUpEvent, value, false); }
-            remove { RemoveHandler(MouseLeftButtonUpEvent, value); }
-        }
 
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
