@@ -132,9 +132,10 @@ namespace BRIVOVEX.Core.AutoReport
             // Handlers are detached before the manager lets go of the data set.
             this.Unbind_AllValidationEvents();
 
-            // Unlocks only a lock this screen holds. Read-only opens are skipped, and new or
-            // copied reports carry an empty token.
+            // Unlocks only a lock this screen holds. Nothing loaded and read-only opens are
+            // skipped, and new or copied reports carry an empty token.
             if (!this.ReadOnly
+                && this._payload != null
                 && this._payload.LockToken != null
                 && this._payload.LockToken.Length > 0)
             {
