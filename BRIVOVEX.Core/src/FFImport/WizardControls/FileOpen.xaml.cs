@@ -230,8 +230,8 @@ namespace BRIVOVEX.Core.FFImport.WizardControls
                         {
                             foreach (var firstRowCell in worksheet.Cells[1, 1, 1, worksheet.Dimension.End.Column])
                             {
-                                // DataTable rejects two columns with the same header text, and a
-                                // blank header gets a generated name.
+                                // DataTable rejects two columns with the same header text, which
+                                // is reported below, and a blank header gets a generated name.
                                 _dt.Columns.Add(hasHeader
                                     ? firstRowCell.Text
                                     : string.Format("Column {0}", firstRowCell.Start.Column));
@@ -292,6 +292,10 @@ namespace BRIVOVEX.Core.FFImport.WizardControls
 
                 // Next appears only after a preview has been built without an exception.
                 ShowNext = true;
+            }
+            catch (DuplicateNameException exDup)
+            {
+                MsgBox.Show(exDup.Message + "\r\n\r\nPlease give each column in the first row of the worksheet its own name and try again.", "File Format Error", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
             finally
             {
