@@ -1101,14 +1101,16 @@ namespace BRIVOVEX.Core.Viewer.PopupViewer
 
         private void wndMain_SourceInitialized(object sender, EventArgs e)
         {
-            // Runs once the window handle exists and before the window is shown, so the first
-            // display already has the fitted size.
+            // Runs once the window handle exists, before the first layout pass, so the part and
+            // the scroller still measure zero and this first size holds the chrome alone.
             ResizeMainWindow();
         }
 
         private void wndMain_Loaded(object sender, RoutedEventArgs e)
         {
-
+            // Layout has measured the part and the scroller by now, so the window is fitted to
+            // the part's real size.
+            ResizeMainWindow();
         }
 
         #region Menu Buttons

@@ -425,6 +425,9 @@ namespace BRIVOVEX.Core.Viewer.PopupViewerLight
             #endregion
             #region Mouse Set
         private void wndMain_Loaded(object sender, RoutedEventArgs e) {
+            // SourceInitialized runs before layout, when the part still measures zero, so the
+            // window is fitted again once layout has measured it.
+            ResizeMainWindow();
         }
             #endregion
             #region Splitter
